@@ -1,0 +1,16 @@
+namespace ValmeTec.Phone.FinanceServices.Models
+{
+    /// <summary>
+    /// Plain model with string fields only and no serialization attributes.
+    /// </summary>
+    public class Indexes
+    {
+        public string Ert { get; set; }
+
+        public string Tkr { get; set; }
+
+        public string Sec { get; set; }
+
+        public string Nm { get; set; }
+    }
+}

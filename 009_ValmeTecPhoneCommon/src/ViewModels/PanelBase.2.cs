@@ -1,0 +1,60 @@
+namespace ValmeTec.Phone.Common.ViewModels
+{
+    using ValmeTec.Phone.Common.DAL;
+    using ValmeTec.Phone.Common.Network;
+    using ValmeTec.Phone.Common.Providers;
+    using ValmeTec.Phone.Common.SelectionProviders;
+    using ValmeTec.Phone.Common.Settings;
+    using ValmeTec.Phone.Common.Utils;
+    using ValmeTec.Phone.Controls;
+    using CSS.Core.WP8.MemoryCache;
+    using Microsoft.Phone.Shell;
+    using Microsoft.Practices.Mobile.Services;
+    using Newtonsoft.Json;
+    using Newtonsoft.Json.Linq;
+    using Platform.Instrumentation;
+    using Platform.Networking.Certificates;
+    using System.Diagnostics.CodeAnalysis;
+
+    /// <summary>
+    /// Lets a page host a panel.
+    /// </summary>
+    public interface IPageProxy
+    {
+        void SetPanel(IPanelViewModel panel);
+    }
+
+    public interface IPageViewModel : IViewModel
+    {
+        string Title { get; }
+    }
+
+    public interface IPanelViewModel : IViewModel
+    {
+        string Title { get; }
+    }
+
+    /// <summary>
+    /// Load state of a whole page.
+    /// </summary>
+    public enum PageState
+    {
+        Ready,
+        Loading,
+        Error,
+        OfflineError,
+    }
+
+    /// <summary>
+    /// Load state of a panel. NoResults means loaded but empty, distinct from Error.
+    /// </summary>
+    public enum PanelState
+    {
+        Loading,
+        Ready,
+        ReLoading,
+        NoResults,
+        Error,
+        OfflineError,
+    }
+}

@@ -1,0 +1,7 @@
+namespace BackgroundServices.TileManagement
+{
+    interface ITileUpdateHelper
+    {
+        void UpdateTile(TileUpdateData tileUpdateData);
+    }
+}
