@@ -93,7 +93,7 @@ namespace ValmeTec.Phone.SportsAgent
             {
                 // The name must match the one used wherever the live tile settings are written, or
                 // the lock does not exclude those writes.
-                LiveTileSettingsMutex = new Mutex(false, "valmetec.sports.services.mutex.livetile");
+                LiveTileSettingsMutex = new Mutex(false, "appex.sports.services.mutex.livetile");
                 LiveTileSettingsMutex.WaitOne();
             }
             catch (Exception)

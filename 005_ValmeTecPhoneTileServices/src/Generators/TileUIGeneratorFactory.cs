@@ -13,7 +13,7 @@ namespace ValmeTec.Phone.TileServices.Generators
 
             switch (tileSize)
             {
-                case TileSize.Large:
+                case TileSize.Wide:
                     switch (tileTemplateType)
                     {
                         case TileTemplateType.Default:

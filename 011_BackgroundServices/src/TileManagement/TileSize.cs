@@ -1,12 +1,12 @@
 namespace BackgroundServices.TileManagement
 {
     /// <summary>
-    /// Tile size names; nothing shown here refers to them.
+    /// Tile size names, as the finance agent and tile services spell them; Wide is the large tile.
     /// </summary>
     public enum TileSize
     {
-        SMALL,
-        MEDIUM,
-        LARGE
+        Small,
+        Medium,
+        Wide
     }
 }

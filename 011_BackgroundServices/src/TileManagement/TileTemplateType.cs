@@ -8,7 +8,9 @@ namespace BackgroundServices.TileManagement
     {
         FLIP,
         CYCLIC,
-        ICONIC
+        ICONIC,
+        Flip = FLIP,
+        Default = FLIP
     }
 
 }

@@ -5,6 +5,6 @@ namespace BackgroundServices.TileManagement
     /// </summary>
     public enum TileType
     {
-        PRIMARY, SECONDARY
+        Primary, Secondary
     }
 }

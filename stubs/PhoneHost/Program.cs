@@ -1,0 +1,159 @@
+// The phone's part, played by a console program: it pins tiles, lays the settings an absent
+// foreground app leaves, runs an app's scheduled agent as the phone's scheduler does, and prints
+// what the phone would show. Each run is one process, as each app or agent run is on the phone.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Linq;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Media.Imaging;
+using Microsoft.Phone.Scheduler;
+using Microsoft.Phone.Shell;
+using Newtonsoft.Json;
+
+namespace PhoneHost
+{
+    public static class Program
+    {
+        /// <summary>What the phone gives a periodic agent before it ends it.</summary>
+        static readonly TimeSpan AgentTimeLimit = TimeSpan.FromSeconds(25);
+
+        const string Usage = @"usage: PhoneHost [--app NAME] COMMAND
+  reset               remove the app's isolated store: settings, tiles and files
+  pin URI [TITLE]     pin a secondary tile that opens URI
+  set KEY VALUE       lay a setting: true/false as a bool, a JSON object as a string map, else a string
+  run-agent ASSEMBLY  run the scheduled agent in ASSEMBLY until it calls NotifyComplete, then print
+  tiles               print every tile
+  settings            print every setting";
+
+        public static int Main(string[] args)
+        {
+            if (args.Length > 1 && args[0] == "--app")
+            {
+                // Each app has an isolated store of its own on the phone.
+                string data = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(data, "PhoneHost", args[1]));
+                args = args.Skip(2).ToArray();
+            }
+            return Run(args, Console.Out);
+        }
+
+        public static int Run(string[] args, TextWriter output)
+        {
+            switch (args.FirstOrDefault())
+            {
+                case "reset" when args.Length == 1:
+                    IsolatedStorageFile.GetUserStoreForApplication().Remove();
+                    IsolatedStorageSettings.ApplicationSettings.Reload();
+                    ShellTile.Reload();
+                    return 0;
+                case "pin" when args.Length >= 2:
+                    ShellTile.Create(new Uri(args[1], UriKind.RelativeOrAbsolute), new FlipTileData { Title = args.ElementAtOrDefault(2) });
+                    return 0;
+                case "set" when args.Length == 3:
+                    IsolatedStorageSettings.ApplicationSettings[args[1]] = ParseValue(args[2]);
+                    IsolatedStorageSettings.ApplicationSettings.Save();
+                    return 0;
+                case "run-agent" when args.Length == 2:
+                    int result = RunAgent(args[1], output);
+                    PrintTiles(output);
+                    PrintSettings(output);
+                    return result;
+                case "tiles" when args.Length == 1:
+                    PrintTiles(output);
+                    return 0;
+                case "settings" when args.Length == 1:
+                    PrintSettings(output);
+                    return 0;
+                default:
+                    output.WriteLine(Usage);
+                    return 2;
+            }
+        }
+
+        static object ParseValue(string text)
+        {
+            bool flag;
+            if (bool.TryParse(text, out flag))
+                return flag;
+            if (text.TrimStart().StartsWith("{"))
+                return JsonConvert.DeserializeObject<Dictionary<string, string>>(text);
+            return text;
+        }
+
+        static int RunAgent(string assemblyName, TextWriter output)
+        {
+            Type agentType = Assembly.Load(new AssemblyName(assemblyName)).GetTypes()
+                .Single(type => typeof(ScheduledTaskAgent).IsAssignableFrom(type) && !type.IsAbstract);
+            if (Application.Current == null)
+                new Application();
+            ScheduledTaskAgent agent = (ScheduledTaskAgent)Activator.CreateInstance(agentType);
+            Exception failure;
+            bool completed = agent.Invoke(new ScheduledTask { Name = agentType.FullName }, AgentTimeLimit, out failure);
+            // The phone keeps the settings when the agent's process ends.
+            IsolatedStorageSettings.ApplicationSettings.Save();
+            if (completed)
+                output.WriteLine("agent {0}: completed", agentType.FullName);
+            else if (failure != null)
+                output.WriteLine("agent {0}: ended by an unhandled exception: {1}", agentType.FullName, failure);
+            else
+                output.WriteLine("agent {0}: did not call NotifyComplete within {1} s", agentType.FullName, AgentTimeLimit.TotalSeconds);
+            return completed ? 0 : 1;
+        }
+
+        static void PrintTiles(TextWriter output)
+        {
+            int number = 0;
+            foreach (ShellTile tile in ShellTile.ActiveTiles)
+            {
+                output.WriteLine("tile {0}: {1} ({2})", ++number, tile.NavigationUri, tile.Data?.GetType().Name ?? "no data");
+                if (tile.Data == null)
+                    continue;
+                foreach (PropertyInfo property in tile.Data.GetType().GetProperties())
+                {
+                    object value = property.GetValue(tile.Data);
+                    if (value is IEnumerable<Uri> uris)
+                        foreach (Uri uri in uris)
+                            output.WriteLine("  {0}: {1}", property.Name, DescribeImage(uri));
+                    else if (value != null)
+                        output.WriteLine("  {0}: {1}", property.Name, value is Uri uri ? DescribeImage(uri) : value);
+                }
+            }
+        }
+
+        /// <summary>An isostore: image with its size in pixels and bytes, read from the app's store.</summary>
+        static string DescribeImage(Uri uri)
+        {
+            const string scheme = "isostore:";
+            string text = uri.OriginalString;
+            if (!text.StartsWith(scheme))
+                return text;
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                string path = text.Substring(scheme.Length);
+                if (!store.FileExists(path))
+                    return text + " (missing)";
+                using (Stream file = store.OpenFile(path, FileMode.Open, FileAccess.Read))
+                {
+                    long length = file.Length;
+                    BitmapImage image = new BitmapImage();
+                    try { image.SetSource(file); }
+                    catch (Exception) { }
+                    return string.Format("{0} ({1}x{2}, {3} bytes)", text, image.PixelWidth, image.PixelHeight, length);
+                }
+            }
+        }
+
+        static void PrintSettings(TextWriter output)
+        {
+            IsolatedStorageSettings settings = IsolatedStorageSettings.ApplicationSettings;
+            foreach (string key in settings.Keys.OrderBy(key => key, StringComparer.Ordinal))
+            {
+                object value = settings[key];
+                output.WriteLine("setting {0}: {1}", key, value == null || value is string || value.GetType().IsPrimitive ? value : value.GetType().Name);
+            }
+        }
+    }
+}

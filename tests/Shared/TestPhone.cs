@@ -1,0 +1,66 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Xunit;
+
+// The phone's state (settings, tiles, the store) is one per process, as on the phone.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace PhoneTests
+{
+    /// <summary>
+    /// The phone host and the content server for the tests: the host's commands run in this
+    /// process (or in a process of their own), against test data from tests/data on a free port.
+    /// </summary>
+    public static class TestPhone
+    {
+        static readonly Lazy<ContentServer.ContentServer> Server = new Lazy<ContentServer.ContentServer>(
+            () => new ContentServer.ContentServer(Path.Combine(AppContext.BaseDirectory, "data")));
+
+        /// <summary>Each test process keeps its isolated store in a folder of its own.</summary>
+        [ModuleInitializer]
+        internal static void UseStoreOfItsOwn()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", NewFolder());
+        }
+
+        static string NewFolder() => Path.Combine(Path.GetTempPath(), "phone-tests", Guid.NewGuid().ToString("N"));
+
+        public static string Url(string path) => Server.Value.BaseUrl + path;
+
+        /// <summary>Runs host commands in this process, one after another; returns what they printed.</summary>
+        public static string Host(params string[][] commands)
+        {
+            StringWriter output = new StringWriter();
+            foreach (string[] command in commands)
+                PhoneHost.Program.Run(command, output);
+            return output.ToString();
+        }
+
+        /// <summary>
+        /// Runs host commands each in a process of its own, as the phone runs an app or an agent;
+        /// offline ones in a network namespace that has no network.
+        /// </summary>
+        public static string HostProcesses(params string[][] commands)
+        {
+            string store = NewFolder(), output = "";
+            foreach (string[] command in commands)
+            {
+                bool offline = command[0] == "offline";
+                ProcessStartInfo start = new ProcessStartInfo(offline ? "unshare" : "dotnet") { RedirectStandardOutput = true };
+                string[] launcher = offline ? new[] { "-n", "dotnet" } : new string[0];
+                foreach (string argument in launcher.Append(Path.Combine(AppContext.BaseDirectory, "PhoneHost.dll")).Concat(offline ? command[1..] : command))
+                    start.ArgumentList.Add(argument);
+                start.Environment["XDG_DATA_HOME"] = store;
+                using (Process process = Process.Start(start))
+                {
+                    output += process.StandardOutput.ReadToEnd();
+                    process.WaitForExit();
+                }
+            }
+            return output;
+        }
+    }
+}

@@ -1,0 +1,1 @@
+{ "clusters": [ { "type": "EntityList", "entityList": { "title": "Top stories", "entities": [] } } ] }
