@@ -17,6 +17,53 @@ namespace System.Windows.Controls
 
     public class Grid : Panel
     {
+        public Collection<ColumnDefinition> ColumnDefinitions { get; } = new Collection<ColumnDefinition>();
+        public Collection<RowDefinition> RowDefinitions { get; } = new Collection<RowDefinition>();
+
+        /// <summary>Layout is not rebuilt, so the cell an element sits in is not kept.</summary>
+        public static void SetColumn(UIElement element, int value)
+        {
+        }
+
+        public static void SetRow(UIElement element, int value)
+        {
+        }
+    }
+
+    public class ColumnDefinition
+    {
+        public GridLength Width { get; set; }
+    }
+
+    public class RowDefinition
+    {
+        public GridLength Height { get; set; }
+    }
+
+    public enum Orientation
+    {
+        Vertical,
+        Horizontal
+    }
+
+    public class StackPanel : Panel
+    {
+        public Orientation Orientation { get; set; }
+    }
+
+    public class Border : FrameworkElement
+    {
+    }
+
+    public class TextBlock : FrameworkElement
+    {
+        public string Text { get; set; }
+        public double FontSize { get; set; }
+        public double LineHeight { get; set; }
+        public TextTrimming TextTrimming { get; set; }
+        public TextWrapping TextWrapping { get; set; }
+        public FontFamily FontFamily { get; set; }
+        public Brush Foreground { get; set; }
     }
 
     public class Image : FrameworkElement
@@ -30,6 +77,22 @@ namespace System.Windows.Controls
 namespace System.Windows.Controls.Primitives
 {
     public class Popup : FrameworkElement
+    {
+    }
+}
+
+namespace System.Windows.Shapes
+{
+    public abstract class Shape : FrameworkElement
+    {
+        public Brush Fill { get; set; }
+    }
+
+    public class Ellipse : Shape
+    {
+    }
+
+    public class Rectangle : Shape
     {
     }
 }

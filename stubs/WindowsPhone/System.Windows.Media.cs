@@ -23,6 +23,7 @@ namespace System.Windows.Media
     public static class Colors
     {
         public static Color White => Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF);
+        public static Color Red => Color.FromArgb(0xFF, 0xFF, 0x00, 0x00);
     }
 
     public abstract class Brush
@@ -57,6 +58,16 @@ namespace System.Windows.Media
         UniformToFill
     }
 
+    public class FontFamily
+    {
+        public FontFamily(string familyName)
+        {
+            Source = familyName;
+        }
+
+        public string Source { get; }
+    }
+
     public abstract class ImageSource
     {
     }
@@ -68,6 +79,14 @@ namespace System.Windows.Media
 
 namespace System.Windows.Media.Imaging
 {
+    public enum BitmapCreateOptions
+    {
+        None = 0,
+        DelayCreation = 2,
+        IgnoreImageCache = 8,
+        BackgroundCreation = 16
+    }
+
     public abstract class BitmapSource : ImageSource
     {
         internal SKBitmap Bitmap { get; set; }
@@ -92,6 +111,7 @@ namespace System.Windows.Media.Imaging
         }
 
         public Uri UriSource { get; set; }
+        public BitmapCreateOptions CreateOptions { get; set; }
     }
 
     public class WriteableBitmap : BitmapSource

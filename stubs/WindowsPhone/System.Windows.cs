@@ -46,14 +46,133 @@ namespace System.Windows
         public System.Windows.Threading.Dispatcher Dispatcher { get; } = new System.Windows.Threading.Dispatcher();
     }
 
+    /// <summary>Layout is not rebuilt: measuring and arranging change nothing.</summary>
     public class UIElement
     {
+        public double Opacity { get; set; } = 1.0;
+
+        public void Measure(Size availableSize)
+        {
+        }
+
+        public void Arrange(Rect finalRect)
+        {
+        }
+
+        public void UpdateLayout()
+        {
+        }
     }
 
     public class FrameworkElement : UIElement
     {
         public double Width { get; set; } = double.NaN;
         public double Height { get; set; } = double.NaN;
+        public Thickness Margin { get; set; }
+        public HorizontalAlignment HorizontalAlignment { get; set; } = HorizontalAlignment.Stretch;
+        public VerticalAlignment VerticalAlignment { get; set; } = VerticalAlignment.Stretch;
+        public FlowDirection FlowDirection { get; set; }
+    }
+
+    public struct Size
+    {
+        public Size(double width, double height)
+        {
+            Width = width;
+            Height = height;
+        }
+
+        public double Width { get; set; }
+        public double Height { get; set; }
+    }
+
+    public struct Rect
+    {
+        public Rect(double x, double y, double width, double height)
+        {
+            X = x;
+            Y = y;
+            Width = width;
+            Height = height;
+        }
+
+        public double X { get; set; }
+        public double Y { get; set; }
+        public double Width { get; set; }
+        public double Height { get; set; }
+    }
+
+    public struct Thickness
+    {
+        public Thickness(double left, double top, double right, double bottom)
+        {
+            Left = left;
+            Top = top;
+            Right = right;
+            Bottom = bottom;
+        }
+
+        public double Left { get; set; }
+        public double Top { get; set; }
+        public double Right { get; set; }
+        public double Bottom { get; set; }
+    }
+
+    public enum GridUnitType
+    {
+        Auto,
+        Pixel,
+        Star
+    }
+
+    public struct GridLength
+    {
+        public GridLength(double pixels) : this(pixels, GridUnitType.Pixel)
+        {
+        }
+
+        public GridLength(double value, GridUnitType type)
+        {
+            Value = value;
+            GridUnitType = type;
+        }
+
+        public double Value { get; }
+        public GridUnitType GridUnitType { get; }
+    }
+
+    public enum HorizontalAlignment
+    {
+        Left,
+        Center,
+        Right,
+        Stretch
+    }
+
+    public enum VerticalAlignment
+    {
+        Top,
+        Center,
+        Bottom,
+        Stretch
+    }
+
+    public enum FlowDirection
+    {
+        LeftToRight,
+        RightToLeft
+    }
+
+    public enum TextTrimming
+    {
+        None,
+        WordEllipsis
+    }
+
+    public enum TextWrapping
+    {
+        Wrap,
+        NoWrap
     }
 }
 
