@@ -164,6 +164,15 @@ namespace ValmeTec.Phone.FinanceBackgroundAgent
     }
 
 
+    /// <summary>
+    /// The primary tile is drawn and updated by UpdateAppTileData, not through the tile cache, so
+    /// there is no entry for it; TileManagerHelper.UpdateTile(null) does nothing.
+    /// </summary>
+    public TileUpdateData GetTileUpdateDataForPrimaryTile()
+    {
+      return null;
+    }
+
     public IEnumerable<TileUpdateData> GetTileUpdateDataForSecondaryTiles()
     {
       IList<TileUpdateData> tileUpdateList = new List<TileUpdateData>();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using ValmeTec.Phone.FinanceServices.Serialization;
 using ValmeTec.Phone.FinanceServices.Models;
 
 

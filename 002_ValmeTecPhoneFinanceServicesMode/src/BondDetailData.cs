@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using ValmeTec.Phone.Common.ViewModels;
-using ValmeTec.Phone.FinanceServices.Serialization;
 
 namespace ValmeTec.Phone.FinanceServices.Models
 {

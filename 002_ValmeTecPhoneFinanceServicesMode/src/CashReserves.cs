@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using ValmeTec.Phone.FinanceServices.Serialization;
 
 namespace ValmeTec.Phone.FinanceServices.Models
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ValmeTec.Phone.FinanceServices.Serialization;
 using System.Runtime.Serialization;
 using System;
 using System.Text;

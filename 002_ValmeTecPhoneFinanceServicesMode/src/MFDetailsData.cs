@@ -1,5 +1,4 @@
 using ValmeTec.Phone.FinanceServices.Models;
-using ValmeTec.Phone.FinanceServices.DataMarketPlaceHelper;
 
 namespace ValmeTec.Phone.FinanceServices.Models
 {

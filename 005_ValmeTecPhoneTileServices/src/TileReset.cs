@@ -2,6 +2,7 @@ using Microsoft.Phone.Shell;
 using System;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Net;
 
 namespace ValmeTec.Phone.TileServices
 {

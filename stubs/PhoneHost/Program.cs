@@ -24,6 +24,7 @@ namespace PhoneHost
   reset               remove the app's isolated store: settings, tiles and files
   pin URI [TITLE]     pin a secondary tile that opens URI
   set KEY VALUE       lay a setting: true/false as a bool, a JSON object as a string map, else a string
+  set KEY JSON TYPE   lay a setting of the type named TYPE (""Namespace.Type, Assembly"") read from JSON
   run-agent ASSEMBLY  run the scheduled agent in ASSEMBLY until it calls NotifyComplete, then print
   tiles               print every tile
   settings            print every setting";
@@ -54,6 +55,10 @@ namespace PhoneHost
                     return 0;
                 case "set" when args.Length == 3:
                     IsolatedStorageSettings.ApplicationSettings[args[1]] = ParseValue(args[2]);
+                    IsolatedStorageSettings.ApplicationSettings.Save();
+                    return 0;
+                case "set" when args.Length == 4:
+                    IsolatedStorageSettings.ApplicationSettings[args[1]] = JsonConvert.DeserializeObject(args[2], Type.GetType(args[3], true));
                     IsolatedStorageSettings.ApplicationSettings.Save();
                     return 0;
                 case "run-agent" when args.Length == 2:

@@ -146,6 +146,11 @@ namespace System.Windows.Media.Imaging
             }
             canvas.DrawBitmap(picture, target);
         }
+
+        /// <summary>The pixels are drawn once, when the bitmap is made: nothing to redraw.</summary>
+        public void Invalidate()
+        {
+        }
     }
 
     public static class Extensions
