@@ -315,7 +315,12 @@ namespace ValmeTec.Phone.FinanceBackgroundAgent
             tileData = TileDataHelper.GetTileData(html, shortName,resultantType);
         }
         else
+        {
+          // No data for this instrument: drop the last one's, or the next face of this
+          // instrument would show it.
+          tileData = null;
           return UIElementinfo;
+        }
 
         timeSpanToLive = TileHTTPHelper.GetTTL(response);
         response = null;

@@ -1,0 +1,100 @@
+using System;
+using System.Text.RegularExpressions;
+using Xunit;
+using static PhoneTests.TestPhone;
+
+namespace PhoneTests
+{
+    /// <summary>A3: the finance agent run by the phone's scheduler (the host).</summary>
+    public class FinanceAgentTests
+    {
+        const string Agent = "ValmeTec.Phone.FinanceBackgroundAgent";
+        const string Index = "/Views/IndexDetails.xaml?name=FTSE%20100&entity=199.10.UKX&dest=IndexDetails&panel=Overview&decodedentity=199.10.UKX&indexShortName=FTSE";
+        const string Stock = "/Views/StockDetails.xaml?name=MICROSOFT%20CORP&entity=126.1.MSFT.NAS&dest=StockDetails&panel=Overview&decodedentity=126.1.MSFT.NAS";
+        const string Fund = "/Views/MfDetails.xaml?name=VANGUARD%20500%20INDEX%20ADMIRAL&entity=F00000VFIAX&dest=MfDetails&panel=Overview&decodedentity=F00000VFIAX";
+        const string GlobSettings = @"{""currentMarket"":""en-GB"",""HomePageIndices"":[
+            {""symbol"":""DJI"",""fullInstrument"":""126.10.!DJI.126.$INDU"",""LocalizedShortName"":""DOW""},
+            {""symbol"":""UKX"",""fullInstrument"":""199.10.UKX"",""LocalizedShortName"":""FTSE""}]}";
+
+        static string[] Set(string key, string value) => new[] { "set", key, value };
+        static string[] Pin(string uri) => new[] { "pin", uri };
+        static readonly string[] Reset = { "reset" };
+        static readonly string[] RunAgent = { "run-agent", Agent };
+
+        /// <summary>The finance app's settings; each tile kind has a URL template of its own.</summary>
+        static string[][] FinanceApp(bool permission) => new[]
+        {
+            Reset,
+            Set("LiveTilePermission", permission.ToString()),
+            Set("LocAppTitle", "Markets"),
+            Set("LiveTileData", Url("/finance/tile/{0}.json")),
+            Set("LiveTileRealTime", Url("/finance/quote/{0}.json")),
+            Set("MF_LiveTileRealTime", Url("/finance/fund/{0}.json")),
+        };
+
+        static readonly string[] HomePageIndices = { "set", "GlobSettings", GlobSettings, "ValmeTec.Phone.TileServices.GlobSettings, ValmeTec.Phone.TileServices" };
+
+        /// <summary>What the host printed for tile number n.</summary>
+        static string Tile(string shown, int n) => Regex.Match(shown, $@"tile {n}: .*?(?=\ntile |\nsetting |$)", RegexOptions.Singleline).Value;
+
+        static string Image(string property, string folder, string name, string size) =>
+            $@"  {property}: isostore:/Shared/ShellContent/{Regex.Escape(folder)}/-?\d+_{name}\.jpg \({size}, \d+ bytes\)";
+
+        [Fact]
+        public void PrimaryTileShowsTheHomePageIndicesAndPinnedTilesTheirQuotes()
+        {
+            string[][] commands = FinanceApp(true);
+            string shown = Host(commands[0], commands[1], commands[2], commands[3], commands[4], commands[5], HomePageIndices,
+                Pin(Index), Pin(Stock), Pin(Fund), RunAgent);
+
+            Assert.Contains("agent Valmetec.Phone.FinanceBackgroundAgent.ScheduledAgent: completed", shown);
+            string primary = Tile(shown, 1);
+            Assert.Contains("  Title: Markets", primary);
+            Assert.Matches(Image("WideBackgroundImage", "PRIMARY_TILE", "Primary_Widefront", "691x336"), primary);
+            Assert.Matches(Image("BackgroundImage", "PRIMARY_TILE", "Primary_Mediumfront", "336x336"), primary);
+            Assert.Matches(Image("WideBackBackgroundImage", "PRIMARY_TILE", "Primary_Wideback", "691x336"), primary);
+            Assert.Matches(Image("BackBackgroundImage", "PRIMARY_TILE", "Primary_Mediumback", "336x336"), primary);
+
+            Assert.Contains("  Title: FTSE 100", Tile(shown, 2));
+            Assert.Matches(Image("BackgroundImage", "199.10.UKX", "Secondary_Mediumback", "336x336"), Tile(shown, 2));
+            Assert.Contains("  Title: Microsoft Corp", Tile(shown, 3));
+            Assert.Matches(Image("BackgroundImage", "126.1.MSFT.NAS", "Secondary_Mediumback", "336x336"), Tile(shown, 3));
+            Assert.Contains("  Title: Vanguard 500 I...", Tile(shown, 4));
+            Assert.Matches(Image("BackgroundImage", "F00000VFIAX", "Secondary_Mediumback", "336x336"), Tile(shown, 4));
+        }
+
+        [Fact]
+        public void WithoutPermissionEveryTileIsResetToItsStaticArt()
+        {
+            string[][] commands = FinanceApp(false);
+            string shown = Host(commands[0], commands[1], commands[2], commands[3], commands[4], commands[5], HomePageIndices,
+                Pin(Index), Pin(Fund), RunAgent);
+
+            Assert.Contains("completed", shown);
+            Assert.DoesNotContain("isostore:", shown);
+            Assert.Contains("  Title: Markets", Tile(shown, 1));
+            Assert.Contains("  WideBackgroundImage: /Assets/Logos/Finance_FlipCycle_Large.png", Tile(shown, 1));
+            Assert.Contains("  BackgroundImage: /Assets/Logos/Index_Stock_FlipCycle_Medium.png", Tile(shown, 2));
+            Assert.Contains("  Title: FTSE 100", Tile(shown, 2));
+            Assert.Contains("  BackgroundImage: /Assets/Logos/Fund_FlipCycle_Medium.png", Tile(shown, 3));
+        }
+
+        [Fact]
+        public void WithoutGlobSettingsTheDefaultIndicesAreShownAndMissingQuotesKeepTheArt()
+        {
+            // The default back index (CCO) and the pinned stock have no quote on the server.
+            const string missing = "/Views/StockDetails.xaml?name=APPLE&entity=126.1.AAPL.NAS&dest=StockDetails&panel=Overview&decodedentity=126.1.AAPL.NAS";
+            string[][] commands = FinanceApp(true);
+            string shown = Host(commands[0], commands[1], commands[3], commands[4], commands[5], Pin(missing), RunAgent);
+
+            Assert.Contains("completed", shown);
+            string primary = Tile(shown, 1);
+            Assert.Contains("  Title: Finance", primary);
+            Assert.Matches(Image("WideBackgroundImage", "PRIMARY_TILE", "Primary_Widefront", "691x336"), primary);
+            Assert.Matches(Image("BackgroundImage", "PRIMARY_TILE", "Primary_Mediumfront", "336x336"), primary);
+            Assert.Contains("  WideBackBackgroundImage: /Assets/Logos/Finance_FlipCycle_Large.png", primary);
+            Assert.Contains("  BackBackgroundImage: /Assets/Logos/Finance_FlipCycle_Medium.png", primary);
+            Assert.DoesNotContain("BackgroundImage", Tile(shown, 2));
+        }
+    }
+}
