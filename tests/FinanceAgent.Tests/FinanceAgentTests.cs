@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 using static PhoneTests.TestPhone;
@@ -21,8 +22,8 @@ namespace PhoneTests
         static readonly string[] Reset = { "reset" };
         static readonly string[] RunAgent = { "run-agent", Agent };
 
-        /// <summary>The finance app's settings; each tile kind has a URL template of its own.</summary>
-        static string[][] FinanceApp(bool permission) => new[]
+        /// <summary>The finance app's settings (each tile kind has a URL template of its own), then more commands.</summary>
+        static string[][] FinanceApp(bool permission, params string[][] then) => new[]
         {
             Reset,
             Set("LiveTilePermission", permission.ToString()),
@@ -30,7 +31,7 @@ namespace PhoneTests
             Set("LiveTileData", Url("/finance/tile/{0}.json")),
             Set("LiveTileRealTime", Url("/finance/quote/{0}.json")),
             Set("MF_LiveTileRealTime", Url("/finance/fund/{0}.json")),
-        };
+        }.Concat(then).ToArray();
 
         static readonly string[] HomePageIndices = { "set", "GlobSettings", GlobSettings, "ValmeTec.Phone.TileServices.GlobSettings, ValmeTec.Phone.TileServices" };
 
@@ -43,9 +44,7 @@ namespace PhoneTests
         [Fact]
         public void PrimaryTileShowsTheHomePageIndicesAndPinnedTilesTheirQuotes()
         {
-            string[][] commands = FinanceApp(true);
-            string shown = Host(commands[0], commands[1], commands[2], commands[3], commands[4], commands[5], HomePageIndices,
-                Pin(Index), Pin(Stock), Pin(Fund), RunAgent);
+            string shown = Host(FinanceApp(true, HomePageIndices, Pin(Index), Pin(Stock), Pin(Fund), RunAgent));
 
             Assert.Contains("agent Valmetec.Phone.FinanceBackgroundAgent.ScheduledAgent: completed", shown);
             string primary = Tile(shown, 1);
@@ -66,9 +65,7 @@ namespace PhoneTests
         [Fact]
         public void WithoutPermissionEveryTileIsResetToItsStaticArt()
         {
-            string[][] commands = FinanceApp(false);
-            string shown = Host(commands[0], commands[1], commands[2], commands[3], commands[4], commands[5], HomePageIndices,
-                Pin(Index), Pin(Fund), RunAgent);
+            string shown = Host(FinanceApp(false, HomePageIndices, Pin(Index), Pin(Fund), RunAgent));
 
             Assert.Contains("completed", shown);
             Assert.DoesNotContain("isostore:", shown);
@@ -82,10 +79,10 @@ namespace PhoneTests
         [Fact]
         public void WithoutGlobSettingsTheDefaultIndicesAreShownAndMissingQuotesKeepTheArt()
         {
-            // The default back index (CCO) and the pinned stock have no quote on the server.
+            // The default title and indices replace the app's; the default back index (CCO) and
+            // the pinned stock have no quote on the server.
             const string missing = "/Views/StockDetails.xaml?name=APPLE&entity=126.1.AAPL.NAS&dest=StockDetails&panel=Overview&decodedentity=126.1.AAPL.NAS";
-            string[][] commands = FinanceApp(true);
-            string shown = Host(commands[0], commands[1], commands[3], commands[4], commands[5], Pin(missing), RunAgent);
+            string shown = Host(FinanceApp(true, Pin(missing), RunAgent));
 
             Assert.Contains("completed", shown);
             string primary = Tile(shown, 1);
