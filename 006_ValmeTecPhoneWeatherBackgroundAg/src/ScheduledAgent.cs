@@ -21,6 +21,7 @@ namespace ValmeTec.Phone.WeatherBackgroundAgent
                 SharedUtils.TryFreeMemory();
                 BackgroundLogger.Log("Tile update start");
                 agent.Update();
+                agent.GenerateLockScreenImage();
                 BackgroundLogger.Log("Tile update stop");
             }
             catch (Exception ex)

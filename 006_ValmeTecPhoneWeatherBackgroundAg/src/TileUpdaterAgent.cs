@@ -16,7 +16,7 @@ namespace ValmeTec.Phone.WeatherBackgroundAgent
     {
         TimeSpan mutexWaitTime = TimeSpan.FromSeconds(10);
 
-        string lockScreenUriBase = "ms-appdata:///Local/Shared/ShellContent/LOCKSCREEN/";
+        string lockScreenUriBase = "ms-appdata:///Local/Shared/ShellContent/LockScreen/";
         private TileDataProviderBase provider;
 
         public void Update()
@@ -70,7 +70,7 @@ namespace ValmeTec.Phone.WeatherBackgroundAgent
                     // The new name is derived from the current lock screen URI so the file
                     // alternates and the image source changes.
                     string tempLockString = provider.GetLockscreenFileName(LockScreen.GetImageUri().ToString());
-                    var newName = GetImageURL(AppTileType.LockScreen, tempLockString, iconicCategoryString, data);
+                    var newName = GetImageURL(AppTileType.LOCKSCREEN, tempLockString, iconicCategoryString, data);
                     // Points the lock screen at the new file only after it has been written.
                     if (newName != null)
                     {
@@ -114,21 +114,21 @@ namespace ValmeTec.Phone.WeatherBackgroundAgent
             {
                 tileId = SharedUtils.ExtractTileId(tile.NavigationUri);
             }
-            // File names join tile id, tile type and category, e.g. "HomeFlip_SmallHome", so each
+            // File names join tile id, tile type and category, e.g. "HomeFlipSmallHome", so each
             // tile and size gets its own image.
-            string flipSmallTile = tileId + AppTileType.Flip_Small + appTileCategory.ToString();
-            string flipTile = tileId + AppTileType.Flip + appTileCategory.ToString();
-            string iconicTile = tileId + AppTileType.Iconic + appTileCategory.ToString();
-            Uri smallUri = GetImageURL(AppTileType.Flip_Small, flipSmallTile, tileId, data);
-            Uri imageUri = GetImageURL(AppTileType.Flip, flipTile, tileId, data);
+            string flipSmallTile = tileId + AppTileType.FlipSmall + appTileCategory.ToString();
+            string flipTile = tileId + AppTileType.FlipMedium + appTileCategory.ToString();
+            string iconicTile = tileId + AppTileType.FlipLarge + appTileCategory.ToString();
+            Uri smallUri = GetImageURL(AppTileType.FlipSmall, flipSmallTile, tileId, data);
+            Uri imageUri = GetImageURL(AppTileType.FlipMedium, flipTile, tileId, data);
             // Default images stand in when no image can be generated or found.
             if (imageUri == null)
             {
-                imageUri = SharedUtils.GetDefaultTileImageUri(AppTileType.Flip);
+                imageUri = SharedUtils.GetDefaultTileImageUri(AppTileType.FlipMedium);
             }
             if (smallUri == null)
             {
-                smallUri = SharedUtils.GetDefaultTileImageUri(AppTileType.Flip_Small);
+                smallUri = SharedUtils.GetDefaultTileImageUri(AppTileType.FlipSmall);
             }
             FlipTileData flipTile2 = new FlipTileData
             {

@@ -44,21 +44,21 @@ namespace ValmeTec.Phone.WeatherBackgroundAgent
             }
             switch (tileType)
             {
-                // Iconic takes the large URL and Flip the medium one, which the helper fills from
+                // FlipLarge takes the large URL and FlipMedium the medium one, which the helper fills from
                 // image ids 2 and 3.
-                case AppTileType.Iconic:
+                case AppTileType.FlipLarge:
                     imageUrl = weatherTileData.ImageUrlLarge;
                     break;
 
-                case AppTileType.Flip:
+                case AppTileType.FlipMedium:
                     imageUrl = weatherTileData.ImageUrlMedium;
                     break;
 
-                case AppTileType.Flip_Small:
+                case AppTileType.FlipSmall:
                     imageUrl = weatherTileData.ImageUrlSmall;
                     break;
 
-                case AppTileType.LockScreen:
+                case AppTileType.LOCKSCREEN:
                     imageUrl = weatherTileData.ImageUrlLock;
                     break;
 

@@ -4,9 +4,9 @@ namespace ValmeTec.Phone.WeatherSharedServices
 {
     public enum AppTileCategory
     {
-        PRIMARY,
-        SECONDARY,
-        LOCKSCREEN
+        Home,
+        Secondary,
+        LockScreen
     }
 
     public enum AppTileType

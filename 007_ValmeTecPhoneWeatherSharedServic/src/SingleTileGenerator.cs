@@ -21,7 +21,7 @@ namespace ValmeTec.Phone.WeatherSharedServices
     /// </summary>
     public class SingleTileGenerator
     {
-        private const string croppedImagePath = @"/shared/shellcontent/cropped_lockscreen.jpg";
+        private const string croppedImagePath = @"/Shared/ShellContent/cropped_lockscreen.jpg";
 
         private IsolatedStorageFile isolatedStorageFile = IsolatedStorageFile.GetUserStoreForApplication();
         private AppTileType TileType;
@@ -145,7 +145,7 @@ namespace ValmeTec.Phone.WeatherSharedServices
 
         public Uri GetImageURI()
         {
-            return new Uri(@"isostore:" + GetImageFilePath(), UriKind.Relative);
+            return new Uri(@"isostore:" + GetImageFilePath(), UriKind.Absolute);
         }
 
         public Uri GetImageIfExists(string imageName, string tileId)
@@ -154,7 +154,7 @@ namespace ValmeTec.Phone.WeatherSharedServices
 
             if (isolatedStorageFile.FileExists(path))
             {
-                Uri uriToExistingImageFile = new Uri(@"isostore:" + path, UriKind.Relative);
+                Uri uriToExistingImageFile = new Uri(@"isostore:" + path, UriKind.Absolute);
                 return uriToExistingImageFile;
             }
 
@@ -200,7 +200,7 @@ namespace ValmeTec.Phone.WeatherSharedServices
                 uiElement = null;
                 SharedUtils.TryFreeMemory();
 
-                Uri imgUri = new Uri(@"isostore:" + path, UriKind.Relative);
+                Uri imgUri = new Uri(@"isostore:" + path, UriKind.Absolute);
                 return imgUri;
             }
             catch (Exception e)
@@ -292,7 +292,7 @@ namespace ValmeTec.Phone.WeatherSharedServices
                 this.mediumTileBitmap = null;
                 SharedUtils.TryFreeMemory();
 
-                Uri imgUri = new Uri(@"isostore:" + path, UriKind.Relative);
+                Uri imgUri = new Uri(@"isostore:" + path, UriKind.Absolute);
                 return imgUri;
             }
             catch (Exception e)

@@ -3,15 +3,19 @@
 // what the phone would show. Each run is one process, as each app or agent run is on the phone.
 using System;
 using System.Collections.Generic;
+using System.Device.Location;
+using System.Globalization;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone.Scheduler;
 using Microsoft.Phone.Shell;
 using Newtonsoft.Json;
+using Windows.Phone.System.UserProfile;
 
 namespace PhoneHost
 {
@@ -24,6 +28,9 @@ namespace PhoneHost
   reset               remove the app's isolated store: settings, tiles and files
   pin URI [TITLE]     pin a secondary tile that opens URI
   set KEY VALUE       lay a setting: true/false as a bool, a JSON object as a string map, else a string
+  put PATH URL        lay a file in the app's store, with the content read from URL
+  position LAT,LON    lay the position the phone's GPS reports ('position none': no position)
+  lock-screen         make the app the lock screen's provider, and print the lock screen
   run-agent ASSEMBLY  run the scheduled agent in ASSEMBLY until it calls NotifyComplete, then print
   tiles               print every tile
   settings            print every setting";
@@ -56,9 +63,28 @@ namespace PhoneHost
                     IsolatedStorageSettings.ApplicationSettings[args[1]] = ParseValue(args[2]);
                     IsolatedStorageSettings.ApplicationSettings.Save();
                     return 0;
+                case "put" when args.Length == 3:
+                    byte[] content;
+                    using (HttpClient client = new HttpClient())
+                        content = client.GetByteArrayAsync(args[2]).Result;
+                    using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+                    using (Stream file = store.OpenFile(args[1], FileMode.Create, FileAccess.Write))
+                        file.Write(content, 0, content.Length);
+                    return 0;
+                case "position" when args.Length == 2:
+                    double[] position = args[1] == "none" ? null : args[1].Split(',').Select(part => double.Parse(part, CultureInfo.InvariantCulture)).ToArray();
+                    GeoCoordinateWatcher.DevicePosition = position == null ? null : new GeoCoordinate(position[0], position[1]);
+                    return 0;
+                case "lock-screen" when args.Length == 1:
+                    LockScreenState lockScreen = LockScreen.State;
+                    lockScreen.Provider = true;
+                    LockScreen.State = lockScreen;
+                    PrintLockScreen(output);
+                    return 0;
                 case "run-agent" when args.Length == 2:
                     int result = RunAgent(args[1], output);
                     PrintTiles(output);
+                    PrintLockScreen(output);
                     PrintSettings(output);
                     return result;
                 case "tiles" when args.Length == 1:
@@ -89,6 +115,9 @@ namespace PhoneHost
                 .Single(type => typeof(ScheduledTaskAgent).IsAssignableFrom(type) && !type.IsAbstract);
             if (Application.Current == null)
                 new Application();
+            // The phone gives every app the folder its tiles and lock screen read pictures from.
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+                store.CreateDirectory("Shared/ShellContent");
             ScheduledTaskAgent agent = (ScheduledTaskAgent)Activator.CreateInstance(agentType);
             Exception failure;
             bool completed = agent.Invoke(new ScheduledTask { Name = agentType.FullName }, AgentTimeLimit, out failure);
@@ -123,16 +152,25 @@ namespace PhoneHost
             }
         }
 
-        /// <summary>An isostore: image with its size in pixels and bytes, read from the app's store.</summary>
+        static void PrintLockScreen(TextWriter output)
+        {
+            if (LockScreenManager.IsProvidedByCurrentApplication)
+                output.WriteLine("lock screen: {0}", DescribeImage(LockScreen.GetImageUri()));
+        }
+
+        /// <summary>
+        /// An image in the app's store (isostore: or ms-appdata:///Local) with its size in pixels
+        /// and bytes.
+        /// </summary>
         static string DescribeImage(Uri uri)
         {
-            const string scheme = "isostore:";
+            const string scheme = "isostore:", local = "ms-appdata:///Local";
             string text = uri.OriginalString;
-            if (!text.StartsWith(scheme))
+            if (!text.StartsWith(scheme) && !text.StartsWith(local))
                 return text;
             using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                string path = text.Substring(scheme.Length);
+                string path = text.Substring(text.StartsWith(scheme) ? scheme.Length : local.Length);
                 if (!store.FileExists(path))
                     return text + " (missing)";
                 using (Stream file = store.OpenFile(path, FileMode.Open, FileAccess.Read))

@@ -110,3 +110,10 @@ namespace System.Windows.Media.Animation
     {
     }
 }
+
+namespace System.Windows.Resources
+{
+    public class StreamResourceInfo
+    {
+    }
+}

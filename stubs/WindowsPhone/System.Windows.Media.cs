@@ -3,6 +3,7 @@
 // (a colour, or a picture); pictures are decoded and JPEGs encoded by SkiaSharp.
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows.Controls;
 using SkiaSharp;
 
@@ -28,6 +29,7 @@ namespace System.Windows.Media
 
     public abstract class Brush
     {
+        public double Opacity { get; set; } = 1.0;
     }
 
     public class SolidColorBrush : Brush
@@ -112,10 +114,72 @@ namespace System.Windows.Media.Imaging
 
         public Uri UriSource { get; set; }
         public BitmapCreateOptions CreateOptions { get; set; }
+        public int DecodePixelWidth { get; set; }
+        public int DecodePixelHeight { get; set; }
     }
 
     public class WriteableBitmap : BitmapSource
     {
+        int[] pixels;
+
+        public WriteableBitmap(int pixelWidth, int pixelHeight)
+        {
+            UsePixels(new int[pixelWidth * pixelHeight], pixelWidth, pixelHeight);
+        }
+
+        /// <summary>
+        /// Premultiplied ARGB, one int a pixel, row by row. The array is the bitmap's own memory,
+        /// so what is written to it is what is saved.
+        /// </summary>
+        public int[] Pixels
+        {
+            get
+            {
+                if (pixels == null && Bitmap != null)
+                    UsePixels(new int[Bitmap.Width * Bitmap.Height], Bitmap.Width, Bitmap.Height);
+                return pixels;
+            }
+        }
+
+        /// <summary>Nothing to redraw: the pixels are the bitmap's own memory.</summary>
+        public void Invalidate()
+        {
+        }
+
+        /// <summary>Renders the element at its Width and Height onto the bitmap's top left corner.</summary>
+        public void Render(UIElement element, Transform transform)
+        {
+            FrameworkElement framework = element as FrameworkElement;
+            if (framework == null || double.IsNaN(framework.Width) || double.IsNaN(framework.Height) || Pixels == null)
+                return;
+            using (SKCanvas canvas = new SKCanvas(Bitmap))
+            {
+                canvas.ClipRect(new SKRect(0, 0, (float)framework.Width, (float)framework.Height));
+                Fill(canvas, (element as Panel)?.Background, (int)framework.Width, (int)framework.Height);
+            }
+        }
+
+        /// <summary>Replaces the bitmap with the picture, at the picture's size.</summary>
+        internal void Load(SKBitmap picture)
+        {
+            UsePixels(new int[picture.Width * picture.Height], picture.Width, picture.Height, picture);
+        }
+
+        /// <summary>Makes a pinned array the bitmap's memory, holding what the bitmap showed so far.</summary>
+        void UsePixels(int[] values, int width, int height, SKBitmap shown = null)
+        {
+            shown = shown ?? Bitmap;
+            GCHandle handle = GCHandle.Alloc(values, GCHandleType.Pinned);
+            SKBitmap bitmap = new SKBitmap();
+            bitmap.InstallPixels(new SKImageInfo(width, height, SKColorType.Bgra8888, SKAlphaType.Premul),
+                handle.AddrOfPinnedObject(), width * 4, (address, context) => handle.Free(), null);
+            if (shown != null)
+                using (SKCanvas canvas = new SKCanvas(bitmap))
+                    canvas.DrawBitmap(shown, 0, 0);
+            pixels = values;
+            Bitmap = bitmap;
+        }
+
         /// <summary>Renders the element at its Width and Height, filled with its background.</summary>
         public WriteableBitmap(UIElement element, Transform transform)
         {
@@ -157,6 +221,12 @@ namespace System.Windows.Media.Imaging
             using (SKImage image = SKImage.FromBitmap(scaled))
             using (SKData data = image.Encode(SKEncodedImageFormat.Jpeg, quality))
                 data.SaveTo(targetStream);
+        }
+
+        /// <summary>Decodes a JPEG into the bitmap, which takes the picture's size.</summary>
+        public static void LoadJpeg(this WriteableBitmap bitmap, Stream sourceStream)
+        {
+            bitmap.Load(SKBitmap.Decode(sourceStream) ?? throw new Exception("The image cannot be decoded"));
         }
     }
 }

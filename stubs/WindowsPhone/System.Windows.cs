@@ -137,6 +137,7 @@ namespace System.Windows
             GridUnitType = type;
         }
 
+        public static GridLength Auto => new GridLength(1.0, GridUnitType.Auto);
         public double Value { get; }
         public GridUnitType GridUnitType { get; }
     }

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using WeatherSharedDataModelsPhone;
 
 namespace ValmeTec.Phone.WeatherSharedServices.TileGenerators
 {

@@ -7,6 +7,16 @@ namespace ValmeTec.Phone.WeatherSharedServices.Models.VE
     /// Member names are matched through the DataMember names, which follow the reply's
     /// lower-camel-case JSON keys.
     /// </summary>
+    /// <summary>
+    /// The root of the reply: its resource sets.
+    /// </summary>
+    [DataContract]
+    public class Response
+    {
+        [DataMember(Name = "resourceSets")]
+        public ResourceSet[] ResourceSets { get; set; }
+    }
+
     [DataContract]
     public class ResourceSet
     {
