@@ -44,8 +44,8 @@ namespace ValmeTec.Phone.WeatherBackgroundAgent
             }
             switch (tileType)
             {
-                // FlipLarge takes the large URL and FlipMedium the medium one, which the helper fills from
-                // image ids 2 and 3.
+                // FlipLarge takes the large URL and FlipMedium the medium one, which the helper
+                // fills from image ids 2 and 3.
                 case AppTileType.FlipLarge:
                     imageUrl = weatherTileData.ImageUrlLarge;
                     break;
