@@ -311,12 +311,12 @@ namespace Platform
 
         private async Task CreateCacheFolderAsync(CacheFolder rootCacheFolder, bool paramCreateFolder = true)
         {
-            this.storageFolder = await CacheFolder.CreateCacheFolderAsync(rootCacheFolder, paramCreateFolder, this.cacheFolderName, createSharedFolder: false);
+            this.storageFolder = await CacheFolder.CreateCacheFolderAsync(rootCacheFolder, paramCreateFolder, this.cacheFolderName, checkForZipFile: false);
         }
 
         private void CreateCacheFolder()
         {
-            this.storageFolder = CacheFolder.CreateCacheFolder(storageRootFolder, this.createFolder, this.cacheFolderName, createSharedFolder: false);
+            this.storageFolder = CacheFolder.CreateCacheFolder(storageRootFolder, this.createFolder, this.cacheFolderName, checkForZipFile: false);
         }
 
         internal void SwitchCaches()

@@ -54,7 +54,7 @@ namespace Platform
             string uriPrefix = string.Empty;
             StorageFolder sf = null;
 
-            if (folderType == CacheFolderType.IsolatedStore)
+            if (folderType == CacheFolderType.LocalAppData)
             {
                 uriPrefix = "ms-appdata:///Local/";
                 try

@@ -120,7 +120,7 @@ namespace Platform
 
         public void ExecuteMaintenanceTask()
         {
-            ConfigurationCache cache = Platform.Configuration.ConfigurationManager.Custom;
+            DictionaryConfigurationItem cache = Platform.Configuration.ConfigurationManager.Custom;
             bool runCacheCleanup = cache.GetDictionary("CacheSettings").GetBool("RunCacheCleanup", true);
             if (runCacheCleanup)
             {

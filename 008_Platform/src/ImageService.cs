@@ -78,7 +78,7 @@ namespace Platform
 
         public IAsyncOperationWithProgress<ResponseData, Platform.DataServices.QueryServiceProgress> DownloadImageAsync(string uri, QueryServiceOptions options, bool retrieveLocalUrl)
         {
-            return AsyncInfo.Run( ( cancellationToken, progress ) =>
+            return AsyncInfo.Run<ResponseData, Platform.DataServices.QueryServiceProgress>( ( cancellationToken, progress ) =>
             {
                 //If the given uri is null or empty, response back with an exception
                 if (String.IsNullOrEmpty(uri))

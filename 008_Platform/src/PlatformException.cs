@@ -3,7 +3,6 @@ namespace Platform
     using System;
     using System.Globalization;
 
-    using Resources;
 
     /// <summary>
     /// Platform exception class.

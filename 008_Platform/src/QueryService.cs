@@ -8,7 +8,6 @@ namespace Platform
     using System.Collections.Generic;
     using System.Runtime.InteropServices.WindowsRuntime;
     using Windows.Foundation;
-    using Platform.Utilities.Smip;
     using System.Threading;
 
     /// <summary>
@@ -42,7 +41,7 @@ namespace Platform
             // IsRandom. A missing key defaults to false, so the regular NetworkProvider is used.
             // The flag is read on every construction, so a configuration change affects only
             // services created after it.
-            ConfigurationDictionary randomContentSample = ConfigurationManager.Custom.GetDictionary("RandomNetwork");
+            DictionaryConfigurationItem randomContentSample = ConfigurationManager.Custom.GetDictionary("RandomNetwork");
             bool random = randomContentSample.GetBool("IsRandom", false);
 
             // The info is looked up before the provider is picked, but it is null-checked only

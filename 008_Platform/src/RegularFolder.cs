@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Windows.Storage;
 using Windows.Storage.FileProperties;
-using Windows.Storage.Search;
 using Windows.Storage.Streams;
 
 namespace Platform
@@ -60,7 +59,7 @@ namespace Platform
                 byte[] ret = null;
                 // Checks through System.IO first so a missing file yields null rather than an
                 // exception from GetFileAsync.
-                if (File.Exists(Path.Combine(Folder.Path, fileName)))
+                if (File.Exists(System.IO.Path.Combine(Folder.Path, fileName)))
                 {
                     var file = await Folder.GetFileAsync(fileName);
                     using (var inputStream = await file.OpenStreamForReadAsync())
@@ -148,7 +147,7 @@ namespace Platform
                     // A missing file is treated as already deleted and reports true without
                     // touching the Storage API.
                     if (!File.Exists(
-                        Path.Combine(
+                        System.IO.Path.Combine(
                             this.Folder.Path,
                             fileName
                             )

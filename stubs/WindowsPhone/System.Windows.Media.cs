@@ -64,6 +64,10 @@ namespace System.Windows.Media
     public class Transform
     {
     }
+
+    public sealed class MatrixTransform : Transform
+    {
+    }
 }
 
 namespace System.Windows.Media.Imaging
@@ -96,6 +100,24 @@ namespace System.Windows.Media.Imaging
 
     public class WriteableBitmap : BitmapSource
     {
+        public WriteableBitmap(int pixelWidth, int pixelHeight)
+        {
+            Bitmap = new SKBitmap(pixelWidth, pixelHeight);
+        }
+
+        /// <summary>Draws the element (rendered as the constructor from an element does) at the top left.</summary>
+        public void Render(UIElement element, Transform transform)
+        {
+            SKBitmap drawn = new WriteableBitmap(element, transform).Bitmap;
+            if (drawn != null)
+                using (SKCanvas canvas = new SKCanvas(Bitmap))
+                    canvas.DrawBitmap(drawn, 0, 0);
+        }
+
+        public void Invalidate()
+        {
+        }
+
         /// <summary>Renders the element at its Width and Height, filled with its background.</summary>
         public WriteableBitmap(UIElement element, Transform transform)
         {

@@ -18,6 +18,30 @@ namespace System.Windows
 
         public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
 
+        /// <summary>A file of the app's package (its output folder), or null when there is none.</summary>
+        public static System.Windows.Resources.StreamResourceInfo GetResourceStream(Uri uriResource)
+        {
+            string path = IO.Path.Combine(AppContext.BaseDirectory, Uri.UnescapeDataString(uriResource.OriginalString).TrimStart('/'));
+            return IO.File.Exists(path) ? new System.Windows.Resources.StreamResourceInfo(IO.File.OpenRead(path), null) : null;
+        }
+
+        /// <summary>An entry of the zip archive in zipPackageStreamResourceInfo, or null when it holds none of that name.</summary>
+        public static System.Windows.Resources.StreamResourceInfo GetResourceStream(System.Windows.Resources.StreamResourceInfo zipPackageStreamResourceInfo, Uri uriResource)
+        {
+            zipPackageStreamResourceInfo.Stream.Position = 0;
+            using (IO.Compression.ZipArchive zip = new IO.Compression.ZipArchive(zipPackageStreamResourceInfo.Stream, IO.Compression.ZipArchiveMode.Read, true))
+            {
+                IO.Compression.ZipArchiveEntry entry = zip.GetEntry(uriResource.OriginalString.TrimStart('/'));
+                if (entry == null)
+                    return null;
+                IO.MemoryStream content = new IO.MemoryStream();
+                using (IO.Stream stream = entry.Open())
+                    stream.CopyTo(content);
+                content.Position = 0;
+                return new System.Windows.Resources.StreamResourceInfo(content, null);
+            }
+        }
+
         internal static void RaiseUnhandledException(Exception exception)
         {
             ApplicationUnhandledExceptionEventArgs args = new ApplicationUnhandledExceptionEventArgs(exception, false);
@@ -57,6 +81,21 @@ namespace System.Windows
     }
 }
 
+namespace System.Windows.Resources
+{
+    public class StreamResourceInfo
+    {
+        public StreamResourceInfo(IO.Stream stream, string contentType)
+        {
+            Stream = stream;
+            ContentType = contentType;
+        }
+
+        public IO.Stream Stream { get; }
+        public string ContentType { get; }
+    }
+}
+
 namespace System.Windows.Threading
 {
     public class Dispatcher
@@ -73,6 +112,12 @@ namespace System.Windows.Threading
         public bool CheckAccess() => Thread.CurrentThread == thread;
 
         public void BeginInvoke(Action action) => queue.Add(action);
+
+        public void BeginInvoke(Delegate d, params object[] args) => queue.Add(() =>
+        {
+            try { d.DynamicInvoke(args); }
+            catch (System.Reflection.TargetInvocationException ex) { Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw(); }
+        });
 
         void Run()
         {

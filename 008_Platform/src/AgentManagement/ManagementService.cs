@@ -47,6 +47,29 @@ namespace Platform.AgentManagement
         }
 
         /// <summary>
+        /// Schedules a resource-intensive task, replacing any existing task with the same name. The task expires after 14 days.
+        /// </summary>
+        public void ScheduleAsResourceIntensiveTask(string taskName, string taskDescription)
+        {
+            this.Remove(taskName);
+            try
+            {
+                ScheduledActionService.Add(new ResourceIntensiveTask(taskName) { Description = taskDescription, ExpirationTime = DateTime.Now.AddDays(14) });
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Stops the task: it is taken off the schedule.
+        /// </summary>
+        public void Stop(string taskName)
+        {
+            this.Remove(taskName);
+        }
+
+        /// <summary>
         /// Removes this schedule from the background service queue
         /// </summary>
         /// <param name="taskName">The name of the schedule to remove.</param>

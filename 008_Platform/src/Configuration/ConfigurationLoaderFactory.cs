@@ -189,7 +189,11 @@ namespace Platform.Configuration
                                 hashedStoragePath,
                                 ConfigurationLoaderFactory.LocalConfigURI,
                                 buffer,
-                                string.Empty);
+                                string.Empty,
+                                null,
+                                null,
+                                false,
+                                false);
                         }
                     }
                 }

@@ -8,7 +8,6 @@ using System.Runtime.InteropServices.WindowsRuntime;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Microsoft.Phone.Net.NetworkInformation;
-using Microsoft.Phone.Info;
 using Windows.Foundation;
 using Windows.Storage;
 using Newtonsoft.Json;
@@ -515,7 +514,7 @@ namespace Platform.Configuration
             /// </returns>
             public ResponseData Transform(TransformerData data)
             {
-                if (data.Source == ResponseSource.Server)
+                if (data.Source == InputSource.Network)
                 {
                     ConfigurationManager.Instance.HasPendingFeaturesConfigUpdate = true;
                 }
@@ -1057,7 +1056,7 @@ namespace Platform.Configuration
             /// </returns>
             public ResponseData Transform(TransformerData data)
             {
-                if (data.Source == ResponseSource.Server)
+                if (data.Source == InputSource.Network)
                 {
                     BinaryConfigurationFileItem binaryRootItem = BinaryConfigurationFile.Load(data.ByteArray, true);
                     if (binaryRootItem == null)

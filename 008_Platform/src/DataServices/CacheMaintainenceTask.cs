@@ -1,6 +1,6 @@
 namespace Platform.DataServices
 {
-    using BackgroundServices = global::Platform.BackgroundServices;
+    using BackgroundServices = global::BackgroundServices;
 
     internal sealed class CacheMaintainenceTask
     {

@@ -200,7 +200,7 @@ namespace Platform.DataServices
                     suspendedEvent = true;
                 }
 
-                if (dataProviderRequest.SuspendMessaging != SuspendMessagingDirection.NoMessage)
+                if (dataProviderRequest.SuspendMessaging != QueryServiceMessaging.None)
                 {
                     // Raise SuspendMessageCode only when messages need to be displayed in UI.
                     Process.RaisePlatformUIEvent("network_request_suspended",
@@ -235,7 +235,7 @@ namespace Platform.DataServices
                 classLogger.WriteInfoDelegate(() => string.Format(CultureInfo.InvariantCulture, "Resuming request for {0} after {1} seconds, with {2} seconds remaining", dataProviderRequest.Url, elapsed, remaining));
                 QueryServiceOperation.ReportQueryServiceProgress(progress, QueryServiceStatusCode.Resuming, "Resuming after " + elapsed + " seconds, " + remaining + " seconds remain", null);
 
-                if (dataProviderRequest.SuspendMessaging != SuspendMessagingDirection.NoMessage)
+                if (dataProviderRequest.SuspendMessaging != QueryServiceMessaging.None)
                 {
                     // Raise NetworkReqResumed event when messages need to be displayed in UI.
                     Process.RaisePlatformUIEvent("network_request_resumed",

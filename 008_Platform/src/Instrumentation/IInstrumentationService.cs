@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Platform.DataServices;
-using Platform.DataServices.Feedback;
 using Microsoft.Telemetry;
 
 namespace Platform.Instrumentation

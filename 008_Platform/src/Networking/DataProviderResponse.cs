@@ -2,7 +2,6 @@ namespace Platform.Networking
 {
     using Newtonsoft.Json;
     using Platform.Diagnostics;
-    using Platform.Serialization;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -1,16 +1,13 @@
 using System;
-using System.Device.Location;
 using System.Globalization;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Windows;
 using GeoIdGetter;
-using Microsoft.AppEx.Phone.EtwWrapper;
 using Microsoft.Phone.Net.NetworkInformation;
 using Platform.Configuration;
 using Platform.Diagnostics;
-using Platform.Utils;
 using Newtonsoft.Json;
 
 namespace Platform.Networking

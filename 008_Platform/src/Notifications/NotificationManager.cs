@@ -11,7 +11,6 @@ namespace Platform.Notifications
     using Platform.Utilities;
     using Platform.Configuration;
     using System.Runtime.InteropServices.WindowsRuntime;
-    using Windows.Foundation.Diagnostics;
     using System.Threading;
 
     /// <summary>

@@ -1,4 +1,3 @@
-using Windows.ApplicationModel.Background;
 
 namespace Platform.Utilities
 {

@@ -1,0 +1,95 @@
+// Stand-in for the phone's push notification client (Microsoft.Phone.Notification): a named channel
+// that the push service gives a URI. The push service is not rebuilt: a channel's URI is made up
+// when it is opened and kept for the app, so Find sees it in a later run; no toast arrives by itself.
+using System;
+using System.Collections.Generic;
+
+namespace Microsoft.Phone.Notification
+{
+    public class NotificationEventArgs : EventArgs
+    {
+        public NotificationEventArgs(IDictionary<string, string> collection)
+        {
+            Collection = collection;
+        }
+
+        public IDictionary<string, string> Collection { get; }
+    }
+
+    public class HttpNotificationChannel : IDisposable
+    {
+        const string ChannelsFile = "__PushChannels";
+
+        public HttpNotificationChannel(string channelName)
+        {
+            ChannelName = channelName;
+        }
+
+        public string ChannelName { get; }
+
+        public Uri ChannelUri { get; private set; }
+
+        public bool IsShellToastBound { get; private set; }
+
+        public event EventHandler<NotificationEventArgs> ShellToastNotificationReceived;
+
+        public static HttpNotificationChannel Find(string channelName)
+        {
+            Dictionary<string, Channel> channels = PhoneStore.Read<Dictionary<string, Channel>>(ChannelsFile);
+            Channel channel;
+            if (channels == null || !channels.TryGetValue(channelName, out channel))
+                return null;
+            return new HttpNotificationChannel(channelName) { ChannelUri = channel.Uri, IsShellToastBound = channel.ToastBound };
+        }
+
+        public void Open()
+        {
+            if (Find(ChannelName) != null)
+                throw new InvalidOperationException("A channel with this name is open already.");
+            ChannelUri = new Uri("urn:push-channel:" + Guid.NewGuid().ToString("N"));
+            Keep();
+        }
+
+        public void BindToShellToast()
+        {
+            IsShellToastBound = true;
+            Keep();
+        }
+
+        public void UnbindToShellToast()
+        {
+            IsShellToastBound = false;
+            Keep();
+        }
+
+        public void Close()
+        {
+            Dictionary<string, Channel> channels = PhoneStore.Read<Dictionary<string, Channel>>(ChannelsFile) ?? new Dictionary<string, Channel>();
+            channels.Remove(ChannelName);
+            PhoneStore.Write(ChannelsFile, channels);
+        }
+
+        public void Dispose()
+        {
+        }
+
+        /// <summary>A toast for this channel reaching the running app.</summary>
+        internal void Deliver(IDictionary<string, string> toast)
+        {
+            ShellToastNotificationReceived?.Invoke(this, new NotificationEventArgs(toast));
+        }
+
+        void Keep()
+        {
+            Dictionary<string, Channel> channels = PhoneStore.Read<Dictionary<string, Channel>>(ChannelsFile) ?? new Dictionary<string, Channel>();
+            channels[ChannelName] = new Channel { Uri = ChannelUri, ToastBound = IsShellToastBound };
+            PhoneStore.Write(ChannelsFile, channels);
+        }
+
+        class Channel
+        {
+            public Uri Uri { get; set; }
+            public bool ToastBound { get; set; }
+        }
+    }
+}
