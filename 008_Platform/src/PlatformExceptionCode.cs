@@ -79,6 +79,11 @@ namespace Platform
         /// <summary>
         /// AppPackageManifestApi value not loaded when setting MarketMappingsConfigKey.
         /// </summary>
-        AppPacakgeManifestNotLoaded = 203
+        AppPacakgeManifestNotLoaded = 203,
+
+        /// <summary>
+        /// The service denied the app access.
+        /// </summary>
+        AuthDenied = 300
     }
 }

@@ -1,7 +1,12 @@
 // Replacement for the product's data and content servers: serves the files of a data folder by
 // request path on 127.0.0.1. In JSON, JavaScript and XML files, "{server}" stands for the server's
 // own address (http://127.0.0.1:PORT), so that the data can name its pictures on this server.
+// Files are served with an ETag and Last-Modified and answered 304 to a request that has them
+// already; a file's ".headers" beside it (lines "Name: value") adds headers, e.g. Cache-Control.
+// The notification registration service: POST to a path registers the "uri" query value and
+// answers its registration id; PUT to PATH/ID changes it; DELETE with "regid" removes it.
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -14,6 +19,9 @@ namespace ContentServer
     {
         readonly HttpListener listener = new HttpListener();
         readonly string dataFolder;
+
+        /// <summary>The registrations made with the notification service: "PATH/ID" to the channel URI.</summary>
+        public ConcurrentDictionary<string, string> Registrations { get; } = new ConcurrentDictionary<string, string>();
 
         /// <summary>Starts serving dataFolder on the port, or on a free port when it is 0.</summary>
         public ContentServer(string dataFolder, int port = 0)
@@ -64,10 +72,31 @@ namespace ContentServer
         {
             using (HttpListenerResponse response = context.Response)
             {
-                string path = Path.GetFullPath(Path.Combine(dataFolder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/')));
-                if (context.Request.HttpMethod != "GET" || !path.StartsWith(dataFolder + Path.DirectorySeparatorChar) || !File.Exists(path))
+                if (context.Request.HttpMethod != "GET")
                 {
-                    response.StatusCode = context.Request.HttpMethod == "GET" ? 404 : 405;
+                    Register(context.Request, response);
+                    return;
+                }
+                string path = Path.GetFullPath(Path.Combine(dataFolder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/')));
+                if (!path.StartsWith(dataFolder + Path.DirectorySeparatorChar) || !File.Exists(path))
+                {
+                    response.StatusCode = 404;
+                    return;
+                }
+                string etag = "\"" + File.GetLastWriteTimeUtc(path).Ticks.ToString("x") + "\"";
+                DateTime modified = File.GetLastWriteTimeUtc(path);
+                modified = modified.AddTicks(-(modified.Ticks % TimeSpan.TicksPerSecond));
+                response.AddHeader("ETag", etag);
+                response.AddHeader("Last-Modified", modified.ToString("R"));
+                if (File.Exists(path + ".headers"))
+                    foreach (string line in File.ReadAllLines(path + ".headers"))
+                        if (line.Contains(':'))
+                            response.AddHeader(line.Substring(0, line.IndexOf(':')).Trim(), line.Substring(line.IndexOf(':') + 1).Trim());
+                DateTime since;
+                if (context.Request.Headers["If-None-Match"] == etag
+                    || (context.Request.Headers["If-None-Match"] == null && DateTime.TryParse(context.Request.Headers["If-Modified-Since"], null, System.Globalization.DateTimeStyles.AdjustToUniversal, out since) && since >= modified))
+                {
+                    response.StatusCode = 304;
                     return;
                 }
                 string extension = Path.GetExtension(path).ToLowerInvariant();
@@ -89,6 +118,31 @@ namespace ContentServer
                 }
                 response.ContentLength64 = body.Length;
                 response.OutputStream.Write(body, 0, body.Length);
+            }
+        }
+
+        void Register(HttpListenerRequest request, HttpListenerResponse response)
+        {
+            string path = request.Url.AbsolutePath.TrimEnd('/');
+            string uri = request.QueryString["uri"], id = request.QueryString["regid"];
+            switch (request.HttpMethod)
+            {
+                case "POST" when uri != null:
+                    id = Guid.NewGuid().ToString("N");
+                    Registrations[path + "/" + id] = uri;
+                    byte[] body = Encoding.UTF8.GetBytes(id);
+                    response.ContentType = "text/plain; charset=utf-8";
+                    response.OutputStream.Write(body, 0, body.Length);
+                    break;
+                case "PUT" when uri != null && Registrations.ContainsKey(path):
+                    Registrations[path] = uri;
+                    break;
+                case "DELETE" when id != null:
+                    response.StatusCode = Registrations.TryRemove(path + "/" + id, out uri) ? 200 : 404;
+                    break;
+                default:
+                    response.StatusCode = request.HttpMethod == "PUT" ? 404 : 400;
+                    break;
             }
         }
 

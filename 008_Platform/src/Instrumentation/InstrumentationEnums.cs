@@ -18,7 +18,12 @@ namespace Platform.Instrumentation
         /// <summary>
         /// The Slug of the ExtraInfoPageBinding if it is not null!
         /// </summary>
-        Slug
+        Slug,
+
+        /// <summary>
+        /// The content's headline.
+        /// </summary>
+        Headline
     }
 
     /// <summary>
