@@ -16,15 +16,19 @@ namespace PhoneTests
     /// </summary>
     public static class PlatformStart
     {
-        static readonly Lazy<string> inProcess = new Lazy<string>(() => Start("en-US", TestPhone.Url("")));
+        static readonly Lazy<string> inProcess = new Lazy<string>(() =>
+        {
+            Package(TestData("configuration"));
+            return Start("en-US", TestPhone.Url(""));
+        });
 
         /// <summary>Platform in the tests' own process, with the test configuration, in market en-us.</summary>
         public static string InProcess => inProcess.Value;
 
-        /// <summary>The test configuration, packaged as the app's Configuration/Configuration.zip.</summary>
-        public static void Package(string server, string sourceFolder = null)
+        /// <summary>A configuration source, packaged as the app's Configuration/Configuration.zip.</summary>
+        public static void Package(string sourceFolder)
         {
-            MakeConfiguration.MakeZip(sourceFolder ?? TestData("configuration"), Path.Combine(AppContext.BaseDirectory, "Configuration", "Configuration.zip"), server);
+            MakeConfiguration.MakeZip(sourceFolder, Path.Combine(AppContext.BaseDirectory, "Configuration", "Configuration.zip"), TestPhone.Url(""));
         }
 
         public static string TestData(string path) => Path.Combine(AppContext.BaseDirectory, "data", "platform", path);
@@ -32,7 +36,6 @@ namespace PhoneTests
         static string Start(string culture, string server)
         {
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo(culture);
-            Package(server);
             Process.Instance.OnInitialize().AsTask().Wait();
             return ConfigurationManager.Custom.GetString("ConfigurationName");
         }
