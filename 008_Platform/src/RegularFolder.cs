@@ -187,7 +187,7 @@ namespace Platform
                         // Only a file that was found but then failed to delete can be queued; if
                         // the lookup itself failed, file is still null and nothing is queued.
                         string relativePath = file.Path.Replace(
-                            ApplicationData.Current.LocalFolder.Path + "\\",
+                            ApplicationData.Current.LocalFolder.Path + System.IO.Path.DirectorySeparatorChar,
                             String.Empty
                             );
                         relativePath = relativePath.Replace("\\", "/");

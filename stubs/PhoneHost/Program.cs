@@ -9,6 +9,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Media.Imaging;
+using Microsoft.Phone.Net.NetworkInformation;
 using Microsoft.Phone.Scheduler;
 using Microsoft.Phone.Shell;
 using Newtonsoft.Json;
@@ -24,6 +25,7 @@ namespace PhoneHost
   reset               remove the app's isolated store: settings, tiles and files
   pin URI [TITLE]     pin a secondary tile that opens URI
   set KEY VALUE       lay a setting: true/false as a bool, a JSON object as a string map, else a string
+  network on|off      turn the phone's network on or off (kept for the app, as airplane mode is)
   run-agent ASSEMBLY  run the scheduled agent in ASSEMBLY until it calls NotifyComplete, then print
   tiles               print every tile
   settings            print every setting";
@@ -55,6 +57,9 @@ namespace PhoneHost
                 case "set" when args.Length == 3:
                     IsolatedStorageSettings.ApplicationSettings[args[1]] = ParseValue(args[2]);
                     IsolatedStorageSettings.ApplicationSettings.Save();
+                    return 0;
+                case "network" when args.Length == 2 && (args[1] == "on" || args[1] == "off"):
+                    DeviceNetworkInformation.SetNetworkSwitch(args[1] == "on");
                     return 0;
                 case "run-agent" when args.Length == 2:
                     int result = RunAgent(args[1], output);

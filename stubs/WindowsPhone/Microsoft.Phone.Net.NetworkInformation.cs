@@ -32,7 +32,8 @@ namespace Microsoft.Phone.Net.NetworkInformation
         public static event EventHandler<NetworkNotificationEventArgs> NetworkAvailabilityChanged;
 
         public static bool IsNetworkAvailable =>
-            NetworkSwitchOn && NetworkInterface.GetAllNetworkInterfaces().Any(network => network.OperationalStatus == OperationalStatus.Up);
+            NetworkSwitchOn && NetworkInterface.GetAllNetworkInterfaces().Any(network => network.OperationalStatus == OperationalStatus.Up
+                || (network.NetworkInterfaceType == NetworkInterfaceType.Loopback && network.OperationalStatus != OperationalStatus.Down));
 
         public static bool IsWiFiEnabled => NetworkSwitchOn;
 

@@ -180,13 +180,13 @@ namespace Windows.Storage
         /// <summary>ms-appx:/// names the app's package, ms-appdata:///local/ and ///temp/ its data folders.</summary>
         public static IAsyncOperation<StorageFile> GetFileFromApplicationUriAsync(Uri uri)
         {
-            string path = Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/');
+            string path = Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/'), folderName = path.Split('/')[0].ToLowerInvariant();
             StorageFolder folder;
             if (uri.Scheme == "ms-appx")
                 folder = ApplicationModel.Package.Current.InstalledLocation;
-            else if (uri.Scheme == "ms-appdata" && path.StartsWith("local/"))
+            else if (uri.Scheme == "ms-appdata" && folderName == "local")
                 folder = ApplicationData.Current.LocalFolder;
-            else if (uri.Scheme == "ms-appdata" && path.StartsWith("temp/"))
+            else if (uri.Scheme == "ms-appdata" && folderName == "temp")
                 folder = ApplicationData.Current.TemporaryFolder;
             else
                 throw new ArgumentException("Not an application URI: " + uri, nameof(uri));

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Platform;
 using Platform.Configuration;
 
@@ -22,6 +23,11 @@ namespace PhoneTests
             return Start("en-US", TestPhone.Url(""));
         });
 
+        static readonly TaskCompletionSource<PlatformUIEvent> updatePrompt = new TaskCompletionSource<PlatformUIEvent>();
+
+        /// <summary>The update prompt Platform asked the app to show, as the app's handler sees it.</summary>
+        public static Task<PlatformUIEvent> UpdatePrompt => updatePrompt.Task;
+
         /// <summary>Platform in the tests' own process, with the test configuration, in market en-us.</summary>
         public static string InProcess => inProcess.Value;
 
@@ -35,6 +41,7 @@ namespace PhoneTests
 
         static string Start(string culture, string server)
         {
+            Process.RegisterPlatformUIEventHandler("show_version_update_UI", (name, value) => updatePrompt.TrySetResult(value));
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo(culture);
             Process.Instance.OnInitialize().AsTask().Wait();
             return ConfigurationManager.Custom.GetString("ConfigurationName");

@@ -30,6 +30,9 @@ namespace PhoneTests
 
         public static string Url(string path) => Server.Value.BaseUrl + path;
 
+        /// <summary>The registrations the content server's notification service holds.</summary>
+        public static System.Collections.Concurrent.ConcurrentDictionary<string, string> Registrations => Server.Value.Registrations;
+
         /// <summary>Runs host commands in this process, one after another; returns what they printed.</summary>
         public static string Host(params string[][] commands)
         {

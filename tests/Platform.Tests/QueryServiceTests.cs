@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Platform;
+using Platform.DataServices;
+using Xunit;
+using static PhoneTests.TestPhone;
+
+namespace PhoneTests
+{
+    /// <summary>QueryService fetches through the cache: template, cache hit, revalidation, expiry, offline, failures.</summary>
+    public class QueryServiceTests
+    {
+        public QueryServiceTests()
+        {
+            Assert.Equal("en-us packaged", PlatformStart.InProcess);
+        }
+
+        static Dictionary<string, string> Topic(string topic) => new Dictionary<string, string> { ["topic"] = topic };
+
+        static readonly string[] NetworkOff = { "network", "off" }, NetworkOn = { "network", "on" };
+
+        [Fact]
+        public async Task FetchFillsTheUrlTemplateThenAnswersFromTheCache()
+        {
+            QueryService headlines = new QueryService("Headlines");
+
+            ResponseData first = await headlines.FetchDataAsync(Topic("world"), null);
+            ResponseData second = await headlines.FetchDataAsync(Topic("world"), null);
+
+            Assert.Equal(Url("/platform/feeds/world.json"), headlines.GetUrl(Topic("world")));
+            Assert.Contains("Bridge opens", first.DataString);
+            Assert.False(first.IsCachedResponse);
+            Assert.True(second.IsCachedResponse);
+            Assert.Equal(first.DataString, second.DataString);
+        }
+
+        [Fact]
+        public async Task ServerMaxAgeExpiresTheEntryWhichIsThenRevalidatedWithTheServer()
+        {
+            QueryService headlines = new QueryService("Headlines");
+
+            await headlines.FetchDataAsync(Topic("weather"), null);
+            bool expiredAtOnce = await headlines.IsEntryExpiredAsync(Topic("weather"), null);
+            await Task.Delay(2500);
+            bool expiredLater = await headlines.IsEntryExpiredAsync(Topic("weather"), null);
+            ResponseData revalidated = await headlines.FetchDataAsync(Topic("weather"), null);
+
+            Assert.False(expiredAtOnce);
+            Assert.True(expiredLater);
+            Assert.True(revalidated.ServerResponseNotModified);
+            Assert.Contains("Rain tomorrow", revalidated.DataString);
+        }
+
+        [Fact]
+        public async Task OfflineAnExpiredEntryIsAnsweredStaleAndAMissingOneFails()
+        {
+            QueryService headlines = new QueryService("Headlines");
+            await headlines.FetchDataAsync(Topic("traffic"), null);
+            await Task.Delay(2500);
+            Host(NetworkOff);
+            try
+            {
+                ResponseData stale = await headlines.FetchDataAsync(Topic("traffic"), null);
+                PlatformException missing = await Assert.ThrowsAsync<PlatformException>(async () => await headlines.FetchDataAsync(Topic("world-offline"), null));
+
+                Assert.True(stale.IsStaleResponse);
+                Assert.Contains("Jam on the bridge", stale.DataString);
+                Assert.Equal(PlatformExceptionCode.NetworkFailureWithNoCachedData, missing.ExceptionCode);
+            }
+            finally
+            {
+                Host(NetworkOn);
+            }
+        }
+
+        [Fact]
+        public async Task MissingFeedAndUnknownDataSourceFailWithTheirCodes()
+        {
+            PlatformException missing = await Assert.ThrowsAsync<PlatformException>(async () => await new QueryService("Headlines").FetchDataAsync(Topic("missing"), null));
+            PlatformException unknown = Assert.Throws<PlatformException>(() => new QueryService("NoSuchDataSource"));
+
+            Assert.Equal(PlatformExceptionCode.NetworkFailureBadHttpStatusCode, missing.ExceptionCode);
+            Assert.Equal(PlatformExceptionCode.QueryServiceInfoNull, unknown.ExceptionCode);
+        }
+    }
+}
