@@ -1,5 +1,8 @@
 using System;
+using System.IO;
+using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Threading;
 using Xunit;
 using static PhoneTests.TestPhone;
 
@@ -70,6 +73,43 @@ namespace PhoneTests
             Assert.Contains("completed", offline);
             Assert.Contains("  WideBackgroundImage: isostore:/Shared/ShellContent/PRIMARY_TILE/WideFront.jpg (691x336, ", offline);
             Assert.DoesNotContain("EXCEPTION-AGENT", offline);
+        }
+
+        [Fact]
+        public void AgentRunDeletesTheCacheFilesTheAppListedUnlessTheAppIsCleaningThem()
+        {
+            const string Listed = "Cache/cachePlatformImageCache/old", Kept = "Cache/cachePlatformImageCache/current", List = "Cache/FilesToDelete0.del";
+            Host(Reset);
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                store.CreateDirectory("Cache/cachePlatformImageCache");
+                store.CreateFile(Listed).Dispose();
+                store.CreateFile(Kept).Dispose();
+                using (StreamWriter list = new StreamWriter(store.CreateFile(List)))
+                    list.WriteLine(Listed);
+            }
+
+            string whileAppCleans;
+            using (Mutex appCleaning = new Mutex(true, "SecureSharedData"))
+            {
+                whileAppCleans = Host(Set("AGENT-LIVETILEURL", Url("/news/hero.js")), RunAgent);
+                appCleaning.ReleaseMutex();
+            }
+            bool listedAfterFirstRun = InStore(Listed);
+            string afterwards = Host(RunAgent);
+
+            Assert.Contains("completed", whileAppCleans);
+            Assert.True(listedAfterFirstRun);
+            Assert.Contains("completed", afterwards);
+            Assert.False(InStore(Listed));
+            Assert.False(InStore(List));
+            Assert.True(InStore(Kept));
+        }
+
+        static bool InStore(string path)
+        {
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+                return store.FileExists(path);
         }
     }
 }
