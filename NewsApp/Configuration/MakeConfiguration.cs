@@ -9,6 +9,7 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text.Json;
 
@@ -35,12 +36,15 @@ public static class MakeConfiguration
         File.Delete(zipFile);
         using (ZipArchive zip = ZipFile.Open(zipFile, ZipArchiveMode.Create))
         {
-            foreach (string source in Directory.GetFiles(sourceFolder, "*.json"))
-                using (Stream entry = zip.CreateEntry(Path.GetFileNameWithoutExtension(source) + ".abc").Open())
-                {
-                    byte[] file = MakeFile(File.ReadAllText(source), server);
-                    entry.Write(file, 0, file.Length);
-                }
+            foreach (string source in Directory.GetFiles(sourceFolder, "*.json").OrderBy(name => name, StringComparer.Ordinal))
+            {
+                // A fixed time, so that the same source makes the same zip.
+                ZipArchiveEntry entry = zip.CreateEntry(Path.GetFileNameWithoutExtension(source) + ".abc");
+                entry.LastWriteTime = new DateTimeOffset(2000, 1, 1, 0, 0, 0, TimeSpan.Zero);
+                byte[] file = MakeFile(File.ReadAllText(source), server);
+                using (Stream stream = entry.Open())
+                    stream.Write(file, 0, file.Length);
+            }
         }
     }
 

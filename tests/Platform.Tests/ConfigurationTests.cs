@@ -13,6 +13,7 @@ namespace PhoneTests
         public void StartLoadsTheConfigurationOfTheCulturesMarket()
         {
             Assert.Equal("en-us packaged", PlatformStart.InProcess);
+            Assert.Equal("en-us", Platform.Globalization.Marketization.GetCurrentMarket(), StringComparer.OrdinalIgnoreCase);
         }
 
         [Fact]

@@ -20,7 +20,11 @@ namespace PhoneTests
         static readonly Lazy<string> inProcess = new Lazy<string>(() =>
         {
             Package(TestData("configuration"));
-            return Start("en-US", TestPhone.Url(""));
+            string configuration = Start("en-US", TestPhone.Url(""));
+            // The work Platform does a few seconds after its start ends with the version check's
+            // prompt; waiting for it keeps a test's network switch out of that work.
+            updatePrompt.Task.Wait(TimeSpan.FromSeconds(30));
+            return configuration;
         });
 
         static readonly TaskCompletionSource<PlatformUIEvent> updatePrompt = new TaskCompletionSource<PlatformUIEvent>();

@@ -41,7 +41,10 @@ namespace Platform.Diagnostics
                     {
                         this.writer.Dispose();
                         if (store.FileExists(OldLogFile))
+                        {
                             store.DeleteFile(OldLogFile);
+                        }
+
                         store.MoveFile(LogFile, OldLogFile);
                         this.writer = new StreamWriter(store.OpenFile(LogFile, FileMode.Append, FileAccess.Write, FileShare.Read));
                     }
