@@ -73,12 +73,6 @@ namespace Microsoft.Phone.Notification
         {
         }
 
-        /// <summary>A toast for this channel reaching the running app.</summary>
-        internal void Deliver(IDictionary<string, string> toast)
-        {
-            ShellToastNotificationReceived?.Invoke(this, new NotificationEventArgs(toast));
-        }
-
         void Keep()
         {
             Dictionary<string, Channel> channels = PhoneStore.Read<Dictionary<string, Channel>>(ChannelsFile) ?? new Dictionary<string, Channel>();

@@ -1,6 +1,6 @@
 // Stand-in for the WinRT async surface: Windows.Foundation's IAsyncAction / IAsyncOperation /
 // IAsyncOperationWithProgress, System.Runtime.InteropServices.WindowsRuntime.AsyncInfo.Run and the
-// System.WindowsRuntimeSystemExtensions (AsTask, GetAwaiter, AsAsyncOperation). Each async operation
+// System.WindowsRuntimeSystemExtensions (AsTask, GetAwaiter). Each async operation
 // wraps a .NET Task; progress and completion handlers are called as the real adapters call them.
 using System;
 using System.Runtime.CompilerServices;
@@ -164,7 +164,7 @@ namespace System.Runtime.InteropServices.WindowsRuntime
         public static IAsyncOperationWithProgress<TResult, TProgress> Run<TResult, TProgress>(Func<CancellationToken, IProgress<TProgress>, Task<TResult>> taskProvider) =>
             new TaskAsyncInfo<TResult, TProgress>(taskProvider);
 
-        internal static async Task<object> AsObjectTask(Task task)
+        static async Task<object> AsObjectTask(Task task)
         {
             await task.ConfigureAwait(false);
             return null;
@@ -192,12 +192,6 @@ namespace System
         public static TaskAwaiter GetAwaiter<TProgress>(this IAsyncActionWithProgress<TProgress> source) => source.AsTask().GetAwaiter();
         public static TaskAwaiter<TResult> GetAwaiter<TResult>(this IAsyncOperation<TResult> source) => source.AsTask().GetAwaiter();
         public static TaskAwaiter<TResult> GetAwaiter<TResult, TProgress>(this IAsyncOperationWithProgress<TResult, TProgress> source) => source.AsTask().GetAwaiter();
-
-        public static IAsyncAction AsAsyncAction(this Task source) =>
-            new TaskAsyncInfo<object, object>((token, progress) => System.Runtime.InteropServices.WindowsRuntime.AsyncInfo.AsObjectTask(source));
-
-        public static IAsyncOperation<TResult> AsAsyncOperation<TResult>(this Task<TResult> source) =>
-            new TaskAsyncInfo<TResult, object>((token, progress) => source);
 
         /// <summary>The operation's own task when it is one of ours; a cancellation token cancels the operation.</summary>
         static Task<TResult> AsTask<TResult>(IAsyncInfo source, CancellationToken cancellationToken, Action hookProgress)

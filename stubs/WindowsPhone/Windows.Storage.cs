@@ -112,9 +112,6 @@ namespace Windows.Storage
         public IAsyncOperation<IReadOnlyList<StorageFolder>> GetFoldersAsync() =>
             Run(() => (IReadOnlyList<StorageFolder>)Directory.GetDirectories(Path).OrderBy(path => path, StringComparer.Ordinal).Select(path => new StorageFolder(path)).ToList());
 
-        public IAsyncOperation<IReadOnlyList<StorageFile>> GetFilesAsync() =>
-            Run(() => (IReadOnlyList<StorageFile>)Directory.GetFiles(Path).OrderBy(path => path, StringComparer.Ordinal).Select(path => new StorageFile(path)).ToList());
-
         public IAsyncOperation<StorageFile> GetFileAsync(string name) => StorageFile.GetFileFromPathAsync(PathOf(name));
 
         public IAsyncOperation<StorageFile> CreateFileAsync(string desiredName) => CreateFileAsync(desiredName, CreationCollisionOption.FailIfExists);
@@ -270,14 +267,10 @@ namespace Windows.Storage.Streams
 
     public interface IRandomAccessStream : IInputStream, IOutputStream
     {
-        ulong Size { get; set; }
-        ulong Position { get; }
-        void Seek(ulong position);
     }
 
     public interface IRandomAccessStreamWithContentType : IRandomAccessStream
     {
-        string ContentType { get; }
     }
 
     /// <summary>A WinRT stream over a .NET stream.</summary>
@@ -290,10 +283,6 @@ namespace Windows.Storage.Streams
 
         internal Stream Stream { get; }
 
-        public ulong Size { get => (ulong)Stream.Length; set => Stream.SetLength((long)value); }
-        public ulong Position => (ulong)Stream.Position;
-        public string ContentType => "application/octet-stream";
-        public void Seek(ulong position) => Stream.Position = (long)position;
         public void Dispose() => Stream.Dispose();
     }
 

@@ -116,8 +116,6 @@ namespace Windows.Networking
 
         public string DisplayName { get; }
 
-        public string CanonicalName => DisplayName;
-
         public override string ToString() => DisplayName;
     }
 
