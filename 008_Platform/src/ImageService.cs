@@ -78,7 +78,7 @@ namespace Platform
 
         public IAsyncOperationWithProgress<ResponseData, Platform.DataServices.QueryServiceProgress> DownloadImageAsync(string uri, QueryServiceOptions options, bool retrieveLocalUrl)
         {
-            return AsyncInfo.Run( ( cancellationToken, progress ) =>
+            return AsyncInfo.Run<ResponseData, Platform.DataServices.QueryServiceProgress>( ( cancellationToken, progress ) =>
             {
                 //If the given uri is null or empty, response back with an exception
                 if (String.IsNullOrEmpty(uri))
@@ -116,6 +116,15 @@ namespace Platform
                 var responseData = QueryServiceController.Instance.ExecuteQueryServiceTask(serviceDescriptor, progress, cancellationToken);
                 return responseData;
             } );
+        }
+
+        /// <summary>
+        /// Method to prefetches an image with the default prefetch options
+        /// </summary>
+        /// <param name="uri">URL of the image to be prefetched</param>
+        public void PrefetchImage(string uri)
+        {
+            PrefetchImage(uri, new PrefetchQueryServiceOptions());
         }
 
         /// <summary>

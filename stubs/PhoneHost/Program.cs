@@ -12,6 +12,7 @@ using System.Net.Http;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Media.Imaging;
+using Microsoft.Phone.Net.NetworkInformation;
 using Microsoft.Phone.Scheduler;
 using Microsoft.Phone.Shell;
 using Newtonsoft.Json;
@@ -32,6 +33,7 @@ namespace PhoneHost
   put PATH URL        lay a file in the app's store, with the content read from URL
   position LAT,LON    lay the position the phone's GPS reports ('position none': no position)
   lock-screen         make the app the lock screen's provider, and print the lock screen
+  network on|off      turn the phone's network on or off (kept for the app, as airplane mode is)
   run-agent ASSEMBLY  run the scheduled agent in ASSEMBLY until it calls NotifyComplete, then print
   tiles               print every tile
   settings            print every setting";
@@ -85,6 +87,9 @@ namespace PhoneHost
                     lockScreen.Provider = true;
                     LockScreen.State = lockScreen;
                     PrintLockScreen(output);
+                    return 0;
+                case "network" when args.Length == 2 && (args[1] == "on" || args[1] == "off"):
+                    DeviceNetworkInformation.SetNetworkSwitch(args[1] == "on");
                     return 0;
                 case "run-agent" when args.Length == 2:
                     int result = RunAgent(args[1], output);

@@ -77,6 +77,10 @@ namespace System.Windows.Media
     public class Transform
     {
     }
+
+    public sealed class MatrixTransform : Transform
+    {
+    }
 }
 
 namespace System.Windows.Media.Imaging

@@ -1,11 +1,18 @@
-// Stand-in for Silverlight's System.Windows.Resources, a namespace the code imports: it holds the
-// type it is known for.
+// Stand-in for Silverlight's System.Windows.Resources: a resource stream, as
+// Application.GetResourceStream hands it out.
 using System.IO;
 
 namespace System.Windows.Resources
 {
     public class StreamResourceInfo
     {
-        public Stream Stream { get; set; }
+        public StreamResourceInfo(Stream stream, string contentType)
+        {
+            Stream = stream;
+            ContentType = contentType;
+        }
+
+        public Stream Stream { get; }
+        public string ContentType { get; }
     }
 }
