@@ -2,7 +2,6 @@ namespace ValmeTec.Phone.Common
 {
     using ValmeTec.Phone.Common.Models;
     using ValmeTec.Phone.Common.Utils;
-    using Microsoft.Practices.Mobile.Services;
     using Newtonsoft.Json.Linq;
     using ValmeTec.Phone.Controls;
     using ValmeTec.Phone.Common.Settings;

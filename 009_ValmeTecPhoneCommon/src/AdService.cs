@@ -7,7 +7,7 @@ using ValmeTec.Phone.Common.Utils;
 using ValmeTec.Phone.Controls;
 using Platform.Configuration;
 using Platform.Globalization;
-using AppEx.Client.Types.CommonJson;
+using ValmeTec.Client.Types.CommonJson;
 
 namespace ValmeTec.Phone.Common
 {

@@ -3,8 +3,6 @@ namespace ValmeTec.Phone.Common
     using ValmeTec.Phone.Common.Utils;
     using ValmeTec.Phone.Controls;
     using Microsoft.Phone.Shell;
-    using Microsoft.Practices.Mobile.Services;
-    using Microsoft.Practices.Mobile;
     using Platform.Instrumentation;
 
     /// <summary>

@@ -1,6 +1,4 @@
-using ValmeTec.Client;
 using ValmeTec.Client.Types.CommonJson;
-using ValmeTec.Phone.Common.Extensions;
 using ValmeTec.Phone.Common.Providers;
 using ValmeTec.Phone.Common.Utils;
 using ValmeTec.Phone.Controls;

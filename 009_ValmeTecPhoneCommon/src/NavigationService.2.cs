@@ -4,7 +4,6 @@ namespace ValmeTec.Phone.Common
     using PhoneToolkit = Microsoft.Phone.Controls.Toolkit;
     using ValmeTec.Phone.Common.Utils;
     using Microsoft.Phone.Controls;
-    using Microsoft.Practices.Mobile.Services;
     using Platform.Instrumentation;
 
     /// <summary>

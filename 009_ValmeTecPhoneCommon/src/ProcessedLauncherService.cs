@@ -65,8 +65,8 @@ namespace ValmeTec.Phone.Common
             };
 
             ApplicationService.InstrumentationService.LogUserActionWithAttributes(
-                categoryName: context,
-                actionName: "Video",
+                context: context,
+                element: "Video",
                 attributes: dict);
         }
     }

@@ -1,6 +1,5 @@
 namespace ValmeTec.Phone.Common.GenericListPanel
 {
-    using ValmeTec.Phone.Common.Entities;
     using ValmeTec.Phone.Common.GenericListPanel.Models;
     using ValmeTec.Phone.Common.GenericListPanel.Providers;
     using ValmeTec.Phone.Common.Utils;
@@ -47,7 +46,7 @@ namespace ValmeTec.Phone.Common.GenericListPanel
 
         #region Construstor
         public GenericListPanel(IGenericListPanelProvider provider, string panelTitle)
-            : base(loadOnce: true)
+            : base(bindStateToProgress: true)
         {
             IsVirtualized = true;
             Title = panelTitle;

@@ -1,7 +1,6 @@
 namespace ValmeTec.Phone.Common.Models
 {
     using ValmeTec.Phone.Common.Settings;
-    using ValmeTec.Phone.Common.Surface;
     using ValmeTec.Phone.Common.Utils;
 
     using Client.Types.CommonJson;

@@ -12,7 +12,8 @@ namespace ValmeTec.Phone.Common.Utils
     {
         None = 0,
         Regular = 768,
-        Thumbnail = 222
+        Thumbnail = 222,
+        Max = int.MaxValue
     }
 
     #endregion

@@ -7,7 +7,6 @@ using ValmeTec.Phone.Common.Models;
 using ValmeTec.Phone.Common.Providers;
 using ValmeTec.Phone.Common.Utils;
 using ValmeTec.Phone.Controls;
-using Microsoft.Practices.Unity;
 
 namespace ValmeTec.Phone.Common.ViewModels
 {

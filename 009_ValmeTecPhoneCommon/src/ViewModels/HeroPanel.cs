@@ -210,7 +210,7 @@ namespace ValmeTec.Phone.Common.ViewModels
         /// further call.
         /// </summary>
         internal HeroPanel(IModelProvider<HeroModel> provider, INavigationService navigation, IArticleProvider articleProvider)
-            : base(isMoreButtonVisible: true)
+            : base(bindStateToProgress: true)
         {
             this.provider = provider;
             this.navigation = navigation;

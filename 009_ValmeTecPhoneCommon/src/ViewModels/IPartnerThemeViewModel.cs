@@ -1,6 +1,5 @@
 namespace ValmeTec.Phone.Common.ViewModels
 {
-    using ValmeTec.Phone.Common.Navigation;
     using ValmeTec.Phone.Common.Providers;
     using ValmeTec.Phone.Common.Utils;
     using System.Collections.Generic;

@@ -1,15 +1,10 @@
 namespace ValmeTec.Phone.Common.ViewModels
 {
-    using ValmeTec.Phone.Common.DAL;
-    using ValmeTec.Phone.Common.Network;
     using ValmeTec.Phone.Common.Providers;
-    using ValmeTec.Phone.Common.SelectionProviders;
     using ValmeTec.Phone.Common.Settings;
     using ValmeTec.Phone.Common.Utils;
     using ValmeTec.Phone.Controls;
-    using CSS.Core.WP8.MemoryCache;
     using Microsoft.Phone.Shell;
-    using Microsoft.Practices.Mobile.Services;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using Platform.Instrumentation;
@@ -24,12 +19,12 @@ namespace ValmeTec.Phone.Common.ViewModels
         void SetPanel(IPanelViewModel panel);
     }
 
-    public interface IPageViewModel : IViewModel
+    public interface IPageViewModel : IViewModel, INavigationTarget
     {
         string Title { get; }
     }
 
-    public interface IPanelViewModel : IViewModel
+    public interface IPanelViewModel : IViewModel, INavigationTarget
     {
         string Title { get; }
     }

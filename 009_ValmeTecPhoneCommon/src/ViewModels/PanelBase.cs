@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using Microsoft.Phone.Controls;
-using Microsoft.Practices.Mobile.IocContainer;
 using Platform.Logging;
 using Platform.Networking;
 
@@ -209,7 +208,7 @@ namespace ValmeTec.Phone.Common.ViewModels
 			{
 				// Failure becomes NoConnection if the network is down when this is checked,
 				// otherwise Error. Either way OnResume and OnConnected will refresh.
-				this.State = NetworkManager.Instance.IsNetworkAvailable ? PanelState.Error : PanelState.NoConnection;
+				this.State = NetworkManager.Instance.IsNetworkAvailable ? PanelState.Error : PanelState.OfflineError;
 				this.panelLogger.LogInfo("Load fail");
 			}
 
@@ -269,7 +268,7 @@ namespace ValmeTec.Phone.Common.ViewModels
 			}
 			else
 			{
-				this.State = NetworkManager.Instance.IsNetworkAvailable ? PanelState.Error : PanelState.NoConnection;
+				this.State = NetworkManager.Instance.IsNetworkAvailable ? PanelState.Error : PanelState.OfflineError;
 				this.panelLogger.LogInfo("Refresh fail");
 			}
 

@@ -106,7 +106,7 @@ namespace ValmeTec.Phone.Common.ViewModels
             {
                 // The network check chooses between a plain error and a network error, letting the
                 // page tell a lost connection apart from other load failures.
-                this.State = Platform.Networking.NetworkManager.Instance.IsNetworkAvailable ? PageState.Error : PageState.NetworkError;
+                this.State = Platform.Networking.NetworkManager.Instance.IsNetworkAvailable ? PageState.Error : PageState.OfflineError;
                 this.pageLogger.LogException("Load exception", exception);
             }
 

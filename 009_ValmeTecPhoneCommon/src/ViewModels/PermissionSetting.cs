@@ -8,7 +8,6 @@ namespace ValmeTec.Phone.Common.ViewModels
     using Platform.Networking;
     using Platform.Notifications;
 
-    using Microsoft.Practices.Mobile.Services;
     using System.Threading.Tasks;
     using Microsoft.Phone.Shell;
     using System;

@@ -4,12 +4,8 @@ namespace ValmeTec.Phone.Common.ViewModels
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
-    using ValmeTec.Phone.Common.Commands;
-    using ValmeTec.Phone.Common.Extensions;
-    using ValmeTec.Phone.Common.Logger;
     using ValmeTec.Phone.Common.Providers;
     using ValmeTec.Phone.Common.SelectionManagers;
-    using ValmeTec.Phone.Common.UserPersonalization;
     using ValmeTec.Phone.Common.Utils;
     /// <summary>
     /// Save/cancel selection dialog: lists queryable items, marks those already saved as selected,
@@ -92,7 +88,7 @@ namespace ValmeTec.Phone.Common.ViewModels
         /// <param name="provider">Queryable item provider</param>
         /// <param name="selectionManager">SelectionManager for save/cancel selection</param>
         public SelectorItemsPanel(IQueryableItemsProvider provider, ISelectionManager selectionManager, IMessagingService messagingService)
-            : base(isNetworkPanel: true)
+            : base(bindStateToProgress: true)
         {
             this.queryableItemsProvider = provider;
             this.selectionManager = selectionManager;
@@ -129,7 +125,7 @@ namespace ValmeTec.Phone.Common.ViewModels
             this.SetSelectedItems();
             // Error set during GetItems is kept; otherwise an empty result shows NoData, for
             // example zero items after a filter.
-            this.State = this.State != PanelState.Error && this.Items.Count > 0 ? PanelState.Ready : PanelState.NoData;
+            this.State = this.State != PanelState.Error && this.Items.Count > 0 ? PanelState.Ready : PanelState.NoResults;
         }
 
         /// <summary>
@@ -142,7 +138,7 @@ namespace ValmeTec.Phone.Common.ViewModels
             // content is kept visible.
             this.GetItems(this.queryableItemsProvider.GetFilteredItems(this.FilterText).Result);
             this.SetSelectedItems();
-            this.State = this.State != PanelState.Error && this.Items.Count > 0 ? PanelState.Ready : PanelState.NoData;
+            this.State = this.State != PanelState.Error && this.Items.Count > 0 ? PanelState.Ready : PanelState.NoResults;
         }
 
         /// <summary>

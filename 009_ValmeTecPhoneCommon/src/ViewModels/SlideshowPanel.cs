@@ -3,7 +3,6 @@ namespace ValmeTec.Phone.Common.ViewModels
     using System;
     using System.Collections.Generic;
     using System.Threading.Tasks;
-    using ValmeTec.Phone.Common.Commands;
     using ValmeTec.Phone.Common.Models;
     using ValmeTec.Phone.Common.Providers;
     using ValmeTec.Phone.Common.Utils;
@@ -112,7 +111,7 @@ namespace ValmeTec.Phone.Common.ViewModels
         /// <param name="slideshowProvider">SlideShowProvider</param>
         /// <param name="contentId">ContentId</param>
         public SlideshowPanel(ISlideshowProvider slideshowProvider, string contentId, string sourceId, string market, INavigationService navigation, int startIdx)
-            : base(isNetworkPanel: true)
+            : base(bindStateToProgress: true)
         {
             this.slideshowProvider = slideshowProvider;
             this.contentId = contentId;

@@ -5,12 +5,10 @@ namespace ValmeTec.Phone.Common.ViewModels
     using System.Linq;
     using System.Threading.Tasks;
     using ValmeTec.Phone.Common.Models;
-    using ValmeTec.Phone.Common.Navigation;
     using ValmeTec.Phone.Common.Providers;
     using ValmeTec.Phone.Common.Settings;
     using ValmeTec.Phone.Common.Utils;
     using ValmeTec.Phone.Controls;
-    using Microsoft.Practices.Mobile.Services;
     using Microsoft.Phone.Shell;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;

@@ -1,7 +1,4 @@
-using ValmeTec.Phone.Common.Logging;
-using ValmeTec.Phone.Common.Serialization;
 using ValmeTec.Phone.Controls;
-using Microsoft.Practices.Mobile.IocContainer;
 using Platform.Logging;
 using System;
 using System.ComponentModel;

@@ -8,7 +8,7 @@ namespace ValmeTec.Phone.Common.GenericListPanel.Views
 
     public partial class GenericListPanelTemplate : ResourceDictionary
     {
-        private static readonly ILoggingService logger = ApplicationService.Container.Resolve<ILoggingService>(typeof(GenericListPanelTemplate));
+        private static readonly ILoggingService logger = ApplicationService.Container.Resolve<ILoggingService, System.Type>(typeof(GenericListPanelTemplate));
 
         public GenericListPanelTemplate()
         {

@@ -110,7 +110,7 @@ namespace ValmeTec.Phone.Common.Providers.BedrockProviders
                 {
                     // Only image blocks with InlineImageData attributes and an image produce
                     // slides; other blocks are skipped.
-                    if (block != null && block.Attributes != null && block.BlockType == BlockType.ImageBlock)
+                    if (block != null && block.Attributes != null && block.BlockType == ValmeTec.Client.Types.ArticleJson.BlockType.InlineImageData)
                     {
                         InlineImageData inline = block.Attributes as InlineImageData;
                         if (inline != null && inline.Image != null)

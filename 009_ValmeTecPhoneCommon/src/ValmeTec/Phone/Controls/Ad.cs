@@ -3,9 +3,9 @@ using System.Collections.Generic;
 namespace ValmeTec.Phone.Controls
 {
     /// <summary>
-    /// DieAd
+    /// Ad
     /// </summary>
-    public class DieAd
+    public class Ad
     {
         /// <summary>
         /// Gets or sets the ApplicationId
@@ -50,7 +50,7 @@ namespace ValmeTec.Phone.Controls
         /// <summary>
         /// Gets or sets the dictionary of Tags associated with the ad
         /// </summary>
-        public Dictionary<string, string> Tags { get; set; }
+        public Dictionary<string, string> Tags { get; set; } = new Dictionary<string, string>();
 
         /// <summary>
         /// Gets or sets the Provider of the ad
