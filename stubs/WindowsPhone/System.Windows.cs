@@ -46,7 +46,11 @@ namespace System.Windows
         public System.Windows.Threading.Dispatcher Dispatcher { get; } = new System.Windows.Threading.Dispatcher();
     }
 
-    public class UIElement
+    public class DependencyObject
+    {
+    }
+
+    public class UIElement : DependencyObject
     {
     }
 
