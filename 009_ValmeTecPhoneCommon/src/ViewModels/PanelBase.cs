@@ -206,7 +206,7 @@ namespace ValmeTec.Phone.Common.ViewModels
 			}
 			else
 			{
-				// Failure becomes NoConnection if the network is down when this is checked,
+				// Failure becomes OfflineError if the network is down when this is checked,
 				// otherwise Error. Either way OnResume and OnConnected will refresh.
 				this.State = NetworkManager.Instance.IsNetworkAvailable ? PanelState.Error : PanelState.OfflineError;
 				this.panelLogger.LogInfo("Load fail");
@@ -291,7 +291,7 @@ namespace ValmeTec.Phone.Common.ViewModels
 		}
 
 		/// <summary>
-		/// Called when view is Resumed, refreshes the view if it's in error state(Error/NoConnection)
+		/// Called when view is Resumed, refreshes the view if it's in error state(Error/OfflineError)
 		/// </summary>
 		public virtual void OnResume()
 		{
@@ -306,7 +306,7 @@ namespace ValmeTec.Phone.Common.ViewModels
 		}
 
 		/// <summary>
-		/// Called when network is available, refreshes the view if it's in error state(Error/NoConnection)
+		/// Called when network is available, refreshes the view if it's in error state(Error/OfflineError)
 		/// </summary>
 		public virtual void OnConnected()
 		{

@@ -123,7 +123,7 @@ namespace ValmeTec.Phone.Common.ViewModels
             this.GetItems(this.queryableItemsProvider.GetItems(networkOptions).Result);
             // Selection is reapplied after every reload because Items was cleared and rebuilt.
             this.SetSelectedItems();
-            // Error set during GetItems is kept; otherwise an empty result shows NoData, for
+            // Error set during GetItems is kept; otherwise an empty result shows NoResults, for
             // example zero items after a filter.
             this.State = this.State != PanelState.Error && this.Items.Count > 0 ? PanelState.Ready : PanelState.NoResults;
         }
