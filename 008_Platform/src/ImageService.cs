@@ -119,6 +119,15 @@ namespace Platform
         }
 
         /// <summary>
+        /// Prefetches an image with the default prefetch options.
+        /// </summary>
+        /// <param name="uri">URL of the image to be prefetched</param>
+        public void PrefetchImage(string uri)
+        {
+            PrefetchImage(uri, new PrefetchQueryServiceOptions());
+        }
+
+        /// <summary>
         /// Method to prefetches an image short version
         /// </summary>
         /// <param name="uri">URL of the image to be prefetched</param>

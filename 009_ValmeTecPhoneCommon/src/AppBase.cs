@@ -160,6 +160,12 @@ namespace ValmeTec.Phone.Common
             InstrumentationService.UploadNow();
         }
 
+        /// <summary>
+        /// Hooks the controls' instrumentation; implemented by the part of this class that ships
+        /// with the controls, and left out (no call) where that part is absent.
+        /// </summary>
+        partial void InitializeControlsInstrumentation();
+
         #region Platform Events
 
         protected virtual void Application_Launching(object sender, LaunchingEventArgs e)

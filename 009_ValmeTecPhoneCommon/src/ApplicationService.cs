@@ -1,3 +1,4 @@
+using ValmeTec.Phone.Common.Mock;
 using ValmeTec.Phone.Common.Models;
 using ValmeTec.Phone.Common.Providers;
 using ValmeTec.Phone.Common.Providers.BdiProviders;
@@ -8,6 +9,7 @@ using ValmeTec.Phone.Common.Utils;
 using ValmeTec.Phone.Common.ViewModels;
 using Microsoft.Phone.Controls;
 using Microsoft.Practices.Mobile.ContainerModel;
+using Container = Microsoft.Practices.Mobile.ContainerModel.Container;
 using Platform.Feedback;
 using Platform.Instrumentation;
 using Platform.Logging;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Platform.Services;
 using ValmeTec.Phone.Common.Settings;
 using ValmeTec.Phone.Common.Utils;
 

@@ -4,7 +4,6 @@ namespace ValmeTec.Phone.Common
     using System.Windows.Ink;
     using System.Windows.Media.Animation;
     using Microsoft.Phone.Tasks;
-    using PhoneToolkit = Microsoft.Phone.Controls.Toolkit;
     using ValmeTec.Phone.Common.Utils;
     using Platform.Instrumentation;
 

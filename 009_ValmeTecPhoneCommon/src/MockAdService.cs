@@ -3,9 +3,6 @@ using ValmeTec.Phone.Common.Providers;
 using ValmeTec.Phone.Common.Utils;
 using ValmeTec.Phone.Controls;
 using Platform.Logging;
-using Platform.Models;
-using Platform.Services.ValmeTec;
-using Platform.Utils;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

@@ -1,7 +1,6 @@
 namespace ValmeTec.Phone.Common
 {
     using System.Windows.Controls;
-    using PhoneToolkit = Microsoft.Phone.Controls.Toolkit;
     using ValmeTec.Phone.Common.Utils;
     using Microsoft.Phone.Controls;
     using Platform.Instrumentation;

@@ -25,6 +25,18 @@ namespace Microsoft.Phone.Shell
         public Uri WideBackBackgroundImage { get; set; }
     }
 
+    public class StandardTileData : ShellTileData
+    {
+        public Uri BackgroundImage { get; set; }
+    }
+
+    public class IconicTileData : ShellTileData
+    {
+        public Uri SmallIconImage { get; set; }
+        public Uri IconImage { get; set; }
+        public System.Windows.Media.Color BackgroundColor { get; set; }
+    }
+
     public class CycleTileData : ShellTileData
     {
         public int? Count { get; set; }
@@ -78,6 +90,23 @@ namespace Microsoft.Phone.Shell
             }
         }
 
+        public static void Create(Uri navigationUri, ShellTileData initialData, bool supportsWideTile)
+        {
+            Create(navigationUri, initialData);
+        }
+
+        /// <summary>Unpins a secondary tile; the primary tile cannot be unpinned, as on the phone.</summary>
+        public void Delete()
+        {
+            lock (Sync)
+            {
+                if (NavigationUri.ToString() == "/")
+                    throw new InvalidOperationException("The application tile cannot be deleted");
+                Tiles.RemoveAll(tile => tile.NavigationUri.ToString() == NavigationUri.ToString());
+                PhoneStore.Write(FileName, Tiles);
+            }
+        }
+
         /// <summary>Properties left null keep what the tile showed; a new template replaces it all.</summary>
         public void Update(ShellTileData data)
         {
@@ -102,5 +131,28 @@ namespace Microsoft.Phone.Shell
         {
             lock (Sync) tiles = null;
         }
+    }
+
+    public enum ApplicationBarMode
+    {
+        Default,
+        Minimized
+    }
+
+    public sealed class LaunchingEventArgs : EventArgs
+    {
+    }
+
+    public sealed class ActivatedEventArgs : EventArgs
+    {
+        public bool IsApplicationInstancePreserved { get; internal set; }
+    }
+
+    public sealed class DeactivatedEventArgs : EventArgs
+    {
+    }
+
+    public sealed class ClosingEventArgs : EventArgs
+    {
     }
 }

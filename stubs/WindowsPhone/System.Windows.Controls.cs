@@ -19,6 +19,29 @@ namespace System.Windows.Controls
     {
     }
 
+    /// <summary>An element that shows one piece of content through a template.</summary>
+    public class ContentControl : FrameworkElement
+    {
+        object content;
+
+        public object Content
+        {
+            get { return content; }
+            set
+            {
+                object old = content;
+                content = value;
+                OnContentChanged(old, value);
+            }
+        }
+
+        public DataTemplate ContentTemplate { get; set; }
+
+        protected virtual void OnContentChanged(object oldContent, object newContent)
+        {
+        }
+    }
+
     public class Image : FrameworkElement
     {
         public ImageSource Source { get; set; }

@@ -20,6 +20,21 @@ namespace System.Windows.Media
         public override string ToString() => string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", A, R, G, B);
     }
 
+    public class FontFamily
+    {
+        public FontFamily(string familyName)
+        {
+            Source = familyName;
+        }
+
+        public string Source { get; }
+    }
+
+    public static class VisualTreeHelper
+    {
+        public static DependencyObject GetParent(DependencyObject reference) => (reference as FrameworkElement)?.Parent;
+    }
+
     public static class Colors
     {
         public static Color White => Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF);

@@ -1,4 +1,5 @@
-// Stand-in for Silverlight's System.Windows.Navigation: what a frame tells about a navigation.
+// Stand-in for Silverlight's System.Windows.Navigation: what a frame tells about a navigation, and
+// its back-stack entries.
 namespace System.Windows.Navigation
 {
     public enum NavigationMode
@@ -37,5 +38,15 @@ namespace System.Windows.Navigation
         public Uri Uri { get; }
         public Exception Exception { get; }
         public bool Handled { get; set; }
+    }
+
+    public delegate void NavigatedEventHandler(object sender, NavigationEventArgs e);
+
+    public delegate void NavigationFailedEventHandler(object sender, NavigationFailedEventArgs e);
+
+    /// <summary>A page in the back stack.</summary>
+    public sealed class JournalEntry
+    {
+        public Uri Source { get; internal set; }
     }
 }

@@ -16,6 +16,12 @@ namespace System.Windows
             Current = this;
         }
 
+        public UIElement RootVisual { get; set; }
+
+        public ResourceDictionary Resources { get; } = new ResourceDictionary();
+
+        public System.Windows.Interop.SilverlightHost Host { get; } = new System.Windows.Interop.SilverlightHost();
+
         public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
 
         /// <summary>A file of the app's package (its output folder), or null when there is none.</summary>
@@ -72,6 +78,7 @@ namespace System.Windows
 
     public class DependencyObject
     {
+        public System.Windows.Threading.Dispatcher Dispatcher => Deployment.Current.Dispatcher;
     }
 
     public class UIElement : DependencyObject
@@ -82,6 +89,71 @@ namespace System.Windows
     {
         public double Width { get; set; } = double.NaN;
         public double Height { get; set; } = double.NaN;
+        public object DataContext { get; set; }
+        public ResourceDictionary Resources { get; } = new ResourceDictionary();
+        public FlowDirection FlowDirection { get; set; }
+        public System.Windows.Markup.XmlLanguage Language { get; set; }
+
+        /// <summary>The element that holds this one in the element tree (null at its root).</summary>
+        public DependencyObject Parent { get; internal set; }
+
+        public event RoutedEventHandler Loaded;
+    }
+
+    public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
+
+    public class RoutedEventArgs : EventArgs
+    {
+    }
+
+    public enum FlowDirection
+    {
+        LeftToRight,
+        RightToLeft
+    }
+
+    /// <summary>Resources by key; a key that is not there gives null.</summary>
+    public class ResourceDictionary
+    {
+        readonly Collections.Generic.Dictionary<object, object> items = new Collections.Generic.Dictionary<object, object>();
+
+        public object this[object key]
+        {
+            get { object value; return items.TryGetValue(key, out value) ? value : null; }
+            set { items[key] = value; }
+        }
+
+        public bool Contains(object key) => items.ContainsKey(key);
+
+        public void Add(object key, object value) => items.Add(key, value);
+    }
+
+    public class DataTemplate
+    {
+    }
+
+    public struct FontWeight
+    {
+        internal FontWeight(int weight)
+        {
+            Weight = weight;
+        }
+
+        internal int Weight { get; }
+    }
+
+    public static class FontWeights
+    {
+        public static FontWeight Thin => new FontWeight(100);
+        public static FontWeight ExtraLight => new FontWeight(200);
+        public static FontWeight Light => new FontWeight(300);
+        public static FontWeight Normal => new FontWeight(400);
+        public static FontWeight Medium => new FontWeight(500);
+        public static FontWeight SemiBold => new FontWeight(600);
+        public static FontWeight Bold => new FontWeight(700);
+        public static FontWeight ExtraBold => new FontWeight(800);
+        public static FontWeight Black => new FontWeight(900);
+        public static FontWeight ExtraBlack => new FontWeight(950);
     }
 }
 
@@ -143,6 +215,31 @@ namespace System.Windows.Threading
             }
 
             public override void Post(SendOrPostCallback d, object state) => dispatcher.BeginInvoke(() => d(state));
+        }
+    }
+
+    /// <summary>Raises Tick on the UI thread every Interval while it runs.</summary>
+    public class DispatcherTimer
+    {
+        Timer timer;
+
+        public TimeSpan Interval { get; set; }
+
+        public bool IsEnabled => timer != null;
+
+        public event EventHandler Tick;
+
+        public void Start()
+        {
+            Stop();
+            Dispatcher dispatcher = Deployment.Current.Dispatcher;
+            timer = new Timer(_ => dispatcher.BeginInvoke(() => { if (IsEnabled) Tick?.Invoke(this, EventArgs.Empty); }), null, Interval, Interval);
+        }
+
+        public void Stop()
+        {
+            timer?.Dispose();
+            timer = null;
         }
     }
 }

@@ -1,5 +1,6 @@
 using ValmeTec.Client.Types.ArticleJson;
 using ValmeTec.Phone.Common.Mock;
+using ValmeTec.Phone.Common.Providers;
 using ValmeTec.Phone.Common.Providers.BedrockProviders;
 using ValmeTec.Phone.Common.Utils;
 using ValmeTec.Phone.Common.ViewModels;

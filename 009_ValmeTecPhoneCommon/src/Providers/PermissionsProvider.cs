@@ -4,7 +4,6 @@ using System.IO.IsolatedStorage;
 using System.Xml.Linq;
 using Platform.Logging;
 using ValmeTec.Phone.Common.Models;
-using Platform.Models;
 using ValmeTec.Phone.Common.ViewModels;
 
 namespace ValmeTec.Phone.Common.Providers

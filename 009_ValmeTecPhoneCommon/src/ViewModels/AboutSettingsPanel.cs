@@ -4,6 +4,7 @@ using System.Globalization;
 using ValmeTec.Phone.Common.Resources;
 using ValmeTec.Phone.Common.Providers;
 using Microsoft.Practices.Mobile.ContainerModel;
+using Container = Microsoft.Practices.Mobile.ContainerModel.Container;
 using Microsoft.Phone.Tasks;
 using ValmeTec.Phone.Common.Utils;
 

@@ -5,6 +5,7 @@ using ValmeTec.Phone.Common.Utils;
 using ValmeTec.Phone.Common.Providers;
 using ValmeTec.Phone.Controls;
 using Microsoft.Practices.Mobile.ContainerModel;
+using Container = Microsoft.Practices.Mobile.ContainerModel.Container;
 
 namespace ValmeTec.Phone.Common.ViewModels
 {

@@ -8,7 +8,6 @@ namespace ValmeTec.Phone.Common.ViewModels
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using Platform.Instrumentation;
-    using Platform.Networking.Certificates;
     using System.Diagnostics.CodeAnalysis;
 
     /// <summary>

@@ -11,7 +11,6 @@ namespace ValmeTec.Phone.Common.ViewModels
     using System.Threading.Tasks;
     using Microsoft.Phone.Shell;
     using System;
-    using Platform.Geolocation;
     using ValmeTec.Phone.Common.Providers;
 
     /// <summary>

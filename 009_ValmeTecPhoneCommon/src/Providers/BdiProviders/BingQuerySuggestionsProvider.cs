@@ -6,7 +6,6 @@ using ValmeTec.Phone.Common.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Platform;
-using Platform.Services;
 
 namespace ValmeTec.Phone.Common.Providers.BdiProviders
 {

@@ -5,8 +5,6 @@ using ValmeTec.Client.Types.ClusterGroupJson;
 using ValmeTec.Phone.Common.Models;
 using ValmeTec.Phone.Common.Utils;
 using Platform;
-using Platform.Models;
-using Platform.Services;
 
 namespace ValmeTec.Phone.Common.Providers.BedrockProviders
 {

@@ -8,8 +8,6 @@ using ValmeTec.Phone.Common.Resources;
 using ValmeTec.Phone.Common.Utils;
 using ValmeTec.Phone.Controls;
 using Platform;
-using Platform.Models;
-using Platform.Services;
 using Platform.Utilities;
 
 namespace ValmeTec.Phone.Common.Providers.BedrockProviders

@@ -1,8 +1,6 @@
 using ValmeTec.Phone.Common.Models;
 using ValmeTec.Phone.Common.Utils;
 using Platform;
-using Platform.Models;
-using Platform.Services;
 using Platform.Utilities;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using ValmeTec.Phone.Common.Utils;
 using Newtonsoft.Json;
 using Platform;
 using Platform.Utilities;
-using Platform.Web;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
