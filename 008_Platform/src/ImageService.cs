@@ -119,7 +119,7 @@ namespace Platform
         }
 
         /// <summary>
-        /// Prefetches an image with the default prefetch options.
+        /// Method to prefetches an image with the default prefetch options
         /// </summary>
         /// <param name="uri">URL of the image to be prefetched</param>
         public void PrefetchImage(string uri)
