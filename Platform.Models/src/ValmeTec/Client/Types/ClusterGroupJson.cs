@@ -38,9 +38,15 @@ namespace ValmeTec.Client.Types.ClusterGroupJson
 
         public IList<ClusterView> Clusters { get; set; }
 
+        /// <summary>
+        /// Adds a cluster; a cluster of a kind this client does not read (null) is left out.
+        /// </summary>
         public void AddCluster(ClusterView cluster)
         {
-            Clusters.Add(cluster);
+            if (cluster != null)
+            {
+                Clusters.Add(cluster);
+            }
         }
     }
 

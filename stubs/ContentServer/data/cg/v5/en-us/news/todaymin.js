@@ -18,7 +18,7 @@
         "content": {
           "headline": "<p>Harbour reopens after the storm &amp; ferries run again</p>",
           "source": { "name": "Sample Wire", "favicon": "{server}/images/hero-rectangle.jpg" },
-          "publicationDate": { "published": { "utctime": "2026-12-13T06:30:00Z" } }
+          "publicationDate": { "published": { "utctime": "134416170000000000" } }
         },
         "destination": "cms/api/amp/article/sample-harbour",
         "template": "Hero"
