@@ -46,9 +46,14 @@ namespace PhoneTests
             app.Register<IItemsProvider<RegionSourceInfoModel>>(c => new RegionListProvider(new NetworkInfo("Regions")));
             app.Register<IItemsProvider<SourceModel>, string>((c, mkt) => new MergedSourceListProvider(new NetworkInfo("RSS"),
                 c.ResolveNamed<IItemsProvider<SourceModel>, string>("PartnerList", mkt), new SourcesUrlProvider(new NetworkInfo("SourcesUrl"), mkt), mkt));
-            ApplicationService.InstrumentationService = app.Resolve<IInstrumentationService, PhoneApplicationFrame>(new PhoneApplicationFrame());
+            PhoneApplicationFrame frame = new PhoneApplicationFrame();
+            ApplicationService.InstrumentationService = app.Resolve<IInstrumentationService, PhoneApplicationFrame>(frame);
+            Application.Current.RootVisual = frame;
             return app;
         }
+
+        /// <summary>The page the app's frame shows.</summary>
+        public static string CurrentPage => ((PhoneApplicationFrame)Application.Current.RootVisual).Source.OriginalString;
 
         /// <summary>Waits until the panel has left Loading (its loads run without being awaited).</summary>
         public static PanelState Settled(PanelBase panel)
