@@ -58,9 +58,21 @@ namespace PhoneTests
         /// <summary>Waits until the panel has left Loading (its loads run without being awaited).</summary>
         public static PanelState Settled(PanelBase panel)
         {
-            for (int waited = 0; panel.State == PanelState.Loading && waited < 200; waited++)
-                Thread.Sleep(50);
+            WaitFor(() => panel.State != PanelState.Loading);
             return panel.State;
+        }
+
+        /// <summary>Waits until the page has left Loading.</summary>
+        public static PageState Settled(PageBase page)
+        {
+            WaitFor(() => page.State != PageState.Loading);
+            return page.State;
+        }
+
+        public static void WaitFor(Func<bool> done)
+        {
+            for (int waited = 0; !done() && waited < 200; waited++)
+                Thread.Sleep(50);
         }
     }
 }
