@@ -13,6 +13,7 @@ using ValmeTec.Phone.Common;
 using ValmeTec.Phone.Common.Models;
 using ValmeTec.Phone.Common.Providers;
 using ValmeTec.Phone.Common.Providers.BedrockProviders;
+using ValmeTec.Phone.Common.Providers.Decorators;
 using ValmeTec.Phone.Common.ViewModels;
 using Xunit;
 
@@ -46,6 +47,11 @@ namespace PhoneTests
             app.Register<IItemsProvider<RegionSourceInfoModel>>(c => new RegionListProvider(new NetworkInfo("Regions")));
             app.Register<IItemsProvider<SourceModel>, string>((c, mkt) => new MergedSourceListProvider(new NetworkInfo("RSS"),
                 c.ResolveNamed<IItemsProvider<SourceModel>, string>("PartnerList", mkt), new SourcesUrlProvider(new NetworkInfo("SourcesUrl"), mkt), mkt));
+            app.Register<IItemsProvider<EntityListPanel>, string>("NewsClusterAllEntities", (c, mkt) => new NewsClusterDefinitionsPanelsProvider(
+                new EntityListPanelsProvider(new NetworkInfo("MarketCMSTodayFeed3"), mkt), new NewsClusterDefinitionsProvider(new NetworkInfo("NewsClusters"), mkt)));
+            app.Register<IItemsProvider<EntityListPanel>, string>("NewsCluster", (c, mkt) => new NewsClusterPersistedOrderProvider(c.ResolveNamed<IItemsProvider<EntityListPanel>, string>("NewsClusterAllEntities", mkt)));
+            app.Register<ICompositePageMetadataProvider, string>("MultiNews", (c, mkt) => new EntityPanelsToCompositePageProvider(c.ResolveNamed<IItemsProvider<EntityListPanel>, string>("NewsCluster", mkt)));
+            app.Register<ITileManager, string, Uri>("PartnerPano", (c, title, uri) => new TileManager(title, uri, new Uri("/Assets/Tiles/Partner.png", UriKind.Relative)));
             PhoneApplicationFrame frame = new PhoneApplicationFrame();
             ApplicationService.InstrumentationService = app.Resolve<IInstrumentationService, PhoneApplicationFrame>(frame);
             Application.Current.RootVisual = frame;
@@ -68,6 +74,10 @@ namespace PhoneTests
             WaitFor(() => page.State != PageState.Loading);
             return page.State;
         }
+
+        /// <summary>A setting as the phone keeps it (null when there is none).</summary>
+        public static object Setting(string key) =>
+            System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings.Contains(key) ? System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings[key] : null;
 
         public static void WaitFor(Func<bool> done)
         {
