@@ -33,14 +33,19 @@ namespace Platform
             {
                 classLogger.Write(DiagnosticLogLevel.Verbose, "Beginning hash computation. ");
 
-                if (shaManaged == null)
-                {
-                    // as per remark from http://msdn.microsoft.com/en-us/library/system.security.cryptography.sha256managed.aspx?cs-save-lang=1&cs-lang=csharp#code-snippet-3
-                    shaManaged = new SHA256Managed();
-                }
-
                 byte[] encoded = Encoding.UTF8.GetBytes(input);
-                byte[] hashBytes = shaManaged.ComputeHash(encoded);
+                byte[] hashBytes;
+                // One hash object serves every thread, one call at a time (it keeps state while hashing).
+                lock (locObj)
+                {
+                    if (shaManaged == null)
+                    {
+                        // as per remark from http://msdn.microsoft.com/en-us/library/system.security.cryptography.sha256managed.aspx?cs-save-lang=1&cs-lang=csharp#code-snippet-3
+                        shaManaged = new SHA256Managed();
+                    }
+
+                    hashBytes = shaManaged.ComputeHash(encoded);
+                }
 
                 // BitConverter gives uppercase hex pairs joined by dashes, e.g. bytes {0x0A, 0xFF}
                 // become "0A-FF"; a 32-byte SHA-256 digest becomes 95 characters.

@@ -64,6 +64,8 @@ namespace ValmeTec.Phone.Common.ViewModels
         {
             this.partnerPageMetadataProvider = provider;
             this.selectedId = sectionId;
+            // As in MultiNewsPage: the panels may already be present from the base constructor.
+            UpdateSelectedPanelIndex();
 
             // The theme load is started before the app bar is built and does not wait for it, so
             // PartnerTheme may still be null while the commands are created.

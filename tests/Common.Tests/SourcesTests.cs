@@ -1,0 +1,65 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using ValmeTec.Phone.Common.Models;
+using ValmeTec.Phone.Common.Settings;
+using ValmeTec.Phone.Common.Utils;
+using ValmeTec.Phone.Common.ViewModels;
+using Xunit;
+
+namespace PhoneTests
+{
+    /// <summary>Sources search: the market's sources merged with its partners, grouped by category; regions; choosing and saving sources.</summary>
+    public class SourcesTests
+    {
+        static GroupedSourceListPanels SourcesPanel()
+        {
+            CommonApp.Container.Resolve<ISettingsManager>().SetEntityValue(EntityTypes.source, "", null);
+            var page = (PanelPage)CommonApp.Container.ResolveNamed<IPageViewModel, string, string>("SourcesSearch", "Sources", "en-us");
+            var panel = (GroupedSourceListPanels)page.Panel;
+            Assert.Equal(PanelState.Ready, CommonApp.Settled(panel));
+            return panel;
+        }
+
+        [Fact]
+        public void SourcesSearchGroupsTheSourcesFeaturedFirst()
+        {
+            GroupedSourceListPanels panel = SourcesPanel();
+
+            Assert.Equal(new[] { "featured", "World", "Local" }, panel.FilteredSources.Select(group => group.Title));
+            // The partner's source takes the partner's identity; a hidden source is left out.
+            SourceViewModel featured = panel.FilteredSources[0].Single();
+            Assert.Equal(("Coast Daily", "testwire", SourceType.Featured), (featured.DisplayName, featured.Source.Id, featured.Source.Type));
+            Assert.Equal(TestPhone.Url("/images/sources/coast.png"), featured.Source.Logo);
+            SourceViewModel metro = panel.FilteredSources[2].Last();
+            Assert.Equal(("Metro News", "site:metro.example", SourceType.BDI), (metro.DisplayName, metro.Source.Id, metro.Source.Type));
+            Assert.Equal(new[] { "United States", "United Kingdom" }, panel.RegionList.Select(region => region.RegionName));
+            Assert.Equal(0, panel.CurrentRegionIndex);
+        }
+
+        [Fact]
+        public void ChosenSourcesAreSavedWithTheirDescription()
+        {
+            GroupedSourceListPanels panel = SourcesPanel();
+
+            panel.UpdateFilteredResults("METRO");
+            Assert.Equal(new[] { "Local" }, panel.FilteredSources.Select(group => group.Title));
+            panel.SelectedSources.Add(panel.FilteredSources[0].Single());
+            panel.UpdateFilteredResults("nothing like it");
+            Assert.True(panel.IsEmptySearchResultsSet);
+            panel.SaveSelectedSources();
+
+            Assert.Equal("site:metro.example", CommonApp.Setting("sourceList"));
+            Assert.Equal("Metro News", (string)JObject.Parse((string)CommonApp.Setting("sourceEntityMetaDatasite:metro.example"))["Name"]);
+            // A new search page starts from the saved sources.
+            Assert.Equal("Metro News", SourcesPanelKeepingSettings().SelectedSources.Single().DisplayName);
+        }
+
+        static GroupedSourceListPanels SourcesPanelKeepingSettings()
+        {
+            var panel = (GroupedSourceListPanels)((PanelPage)CommonApp.Container.ResolveNamed<IPageViewModel, string, string>("SourcesSearch", "Sources", "en-us")).Panel;
+            CommonApp.Settled(panel);
+            return panel;
+        }
+    }
+}
