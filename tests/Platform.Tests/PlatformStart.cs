@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Platform;
 using Platform.Configuration;
 
@@ -16,23 +17,36 @@ namespace PhoneTests
     /// </summary>
     public static class PlatformStart
     {
-        static readonly Lazy<string> inProcess = new Lazy<string>(() => Start("en-US", TestPhone.Url("")));
+        static readonly Lazy<string> inProcess = new Lazy<string>(() =>
+        {
+            Package(TestData("configuration"));
+            string configuration = Start("en-US", TestPhone.Url(""));
+            // The work Platform does a few seconds after its start ends with the version check's
+            // prompt; waiting for it keeps a test's network switch out of that work.
+            updatePrompt.Task.Wait(TimeSpan.FromSeconds(30));
+            return configuration;
+        });
+
+        static readonly TaskCompletionSource<PlatformUIEvent> updatePrompt = new TaskCompletionSource<PlatformUIEvent>();
+
+        /// <summary>The update prompt Platform asked the app to show, as the app's handler sees it.</summary>
+        public static Task<PlatformUIEvent> UpdatePrompt => updatePrompt.Task;
 
         /// <summary>Platform in the tests' own process, with the test configuration, in market en-us.</summary>
         public static string InProcess => inProcess.Value;
 
-        /// <summary>The test configuration, packaged as the app's Configuration/Configuration.zip.</summary>
-        public static void Package(string server, string sourceFolder = null)
+        /// <summary>A configuration source, packaged as the app's Configuration/Configuration.zip.</summary>
+        public static void Package(string sourceFolder)
         {
-            MakeConfiguration.MakeZip(sourceFolder ?? TestData("configuration"), Path.Combine(AppContext.BaseDirectory, "Configuration", "Configuration.zip"), server);
+            MakeConfiguration.MakeZip(sourceFolder, Path.Combine(AppContext.BaseDirectory, "Configuration", "Configuration.zip"), TestPhone.Url(""));
         }
 
         public static string TestData(string path) => Path.Combine(AppContext.BaseDirectory, "data", "platform", path);
 
         static string Start(string culture, string server)
         {
+            Process.RegisterPlatformUIEventHandler("show_version_update_UI", (name, value) => updatePrompt.TrySetResult(value));
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo(culture);
-            Package(server);
             Process.Instance.OnInitialize().AsTask().Wait();
             return ConfigurationManager.Custom.GetString("ConfigurationName");
         }
