@@ -1,0 +1,75 @@
+using System;
+using System.Linq;
+using ValmeTec.Phone.Common;
+using ValmeTec.Phone.Common.Utils;
+using ValmeTec.Phone.Common.ViewModels;
+using Xunit;
+
+namespace PhoneTests
+{
+    /// <summary>Page and panel states: loading, ready, no results, error and offline, and what brings them back.</summary>
+    public class StateTests
+    {
+        static EntityListPanel TopicPanel(string topic, out PanelPage page)
+        {
+            page = (PanelPage)CommonApp.Container.ResolveNamed<IPageViewModel, string, string, NewsType, string>("News", topic, topic, NewsType.BDITopic, "en-us");
+            return (EntityListPanel)page.Panel;
+        }
+
+        [Fact]
+        public void TopicWithoutHeadlinesShowsNoResults()
+        {
+            Assert.Equal(PanelState.NoResults, CommonApp.Settled(TopicPanel("quiet day", out _)));
+        }
+
+        [Fact]
+        public void ListThatFailsShowsAnError()
+        {
+            Assert.Equal(PanelState.Error, CommonApp.Settled(TopicPanel("no such topic", out _)));
+        }
+
+        [Fact]
+        public void OfflineListReloadsWhenTheNetworkComesBack()
+        {
+            CommonApp.Container.Resolve<INavigationService>().Navigate("/ValmeTec.Phone.Pages;component/Views/News.xaml?name=harbour");
+            PanelPage page;
+            TestPhone.Host(new[] { "network", "off" });
+            try
+            {
+                EntityListPanel panel = TopicPanel("harbour", out page);
+                Assert.Equal(PanelState.OfflineError, CommonApp.Settled(panel));
+                // The navigation service passes the connection on to the page it shows, and the page to its panel.
+                CommonApp.Container.Resolve<INavigationService>().SetCurrent(page);
+            }
+            finally
+            {
+                TestPhone.Host(new[] { "network", "on" });
+            }
+
+            var reloaded = (EntityListPanel)page.Panel;
+            CommonApp.WaitFor(() => reloaded.State == PanelState.Ready);
+            Assert.Equal(PanelState.Ready, reloaded.State);
+            Assert.Equal(2, reloaded.Items.Count);
+        }
+
+        [Fact]
+        public void PageThatFailsOfflineLoadsAgainOnResume()
+        {
+            MultiNewsPage page;
+            TestPhone.Host(new[] { "network", "off" });
+            try
+            {
+                page = (MultiNewsPage)CommonApp.Container.ResolveNamed<IPageViewModel, string, NewsType, string>("MultiNews", null, NewsType.Bedrock, "en-us");
+                Assert.Equal(PageState.OfflineError, CommonApp.Settled(page));
+            }
+            finally
+            {
+                TestPhone.Host(new[] { "network", "on" });
+            }
+
+            ((INavigationTarget)page).OnResume();
+            Assert.Equal(PageState.Ready, CommonApp.Settled(page));
+            Assert.NotEmpty(page.Panels);
+        }
+    }
+}
