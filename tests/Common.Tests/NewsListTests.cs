@@ -8,7 +8,7 @@ using Xunit;
 
 namespace PhoneTests
 {
-    /// <summary>News lists: a topic or source from the news search service, and RSS or Atom feeds.</summary>
+    /// <summary>News lists: a topic or source from the news search service, RSS or Atom feeds, and videos.</summary>
     public class NewsListTests
     {
         [Fact]
@@ -72,6 +72,26 @@ namespace PhoneTests
 
             Assert.Equal(50, panel.Items.Count);
             Assert.Equal("Item 50", panel.Items.Last().Headline);
+        }
+
+        [Fact]
+        public void VideoOpensItsBestFileInTheMediaPlayer()
+        {
+            var shown = new System.IO.StringWriter();
+            System.IO.TextWriter console = Console.Out;
+            Console.SetOut(shown);
+            try
+            {
+                CommonApp.Container.Resolve<ValmeTec.Phone.Common.ILauncherService>().LaunchVideo("V1", "RT_Video");
+                CommonApp.WaitFor(() => shown.ToString().Contains("media player"));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            // Of the formats on offer, 103 comes before 101.
+            Assert.Contains("media player: " + TestPhone.Url("/videos/storm-103.mp4"), shown.ToString());
         }
     }
 }
