@@ -52,6 +52,9 @@ namespace PhoneTests
             app.Register<IItemsProvider<EntityListPanel>, string>("NewsCluster", (c, mkt) => new NewsClusterPersistedOrderProvider(c.ResolveNamed<IItemsProvider<EntityListPanel>, string>("NewsClusterAllEntities", mkt)));
             app.Register<ICompositePageMetadataProvider, string>("MultiNews", (c, mkt) => new EntityPanelsToCompositePageProvider(c.ResolveNamed<IItemsProvider<EntityListPanel>, string>("NewsCluster", mkt)));
             app.Register<ITileManager, string, Uri>("PartnerPano", (c, title, uri) => new TileManager(title, uri, new Uri("/Assets/Tiles/Partner.png", UriKind.Relative)));
+            app.Register<ISettingsPanelsProvider>(c => new CommonSettingsPanelsProvider());
+            app.Register<IPermissionsProvider>(c => new PermissionsProvider());
+            app.Register<IAboutProvider>(c => new AboutProvider("News"));
             PhoneApplicationFrame frame = new PhoneApplicationFrame();
             ApplicationService.InstrumentationService = app.Resolve<IInstrumentationService, PhoneApplicationFrame>(frame);
             Application.Current.RootVisual = frame;
