@@ -36,6 +36,8 @@ namespace PhoneTests
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
             if (Application.Current == null)
                 new Application();
+            // The app's own resources (its App.xaml).
+            Application.Current.Resources["PrimaryColor"] = System.Windows.Media.Color.FromArgb(0xFF, 0x1B, 0x5E, 0x9F);
             MakeConfiguration.MakeZip(Path.Combine(AppContext.BaseDirectory, "data", "common", "configuration"),
                 Path.Combine(AppContext.BaseDirectory, "Configuration", "Configuration.zip"), TestPhone.Url(""));
             Platform.Process.Instance.OnInitialize().AsTask().Wait();

@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using Microsoft.Phone.Shell;
 using Newtonsoft.Json.Linq;
+using ValmeTec.Phone.Common;
 using ValmeTec.Phone.Common.Models;
 using ValmeTec.Phone.Common.Settings;
 using ValmeTec.Phone.Common.Utils;
@@ -9,7 +11,7 @@ using Xunit;
 
 namespace PhoneTests
 {
-    /// <summary>Sources search: the market's sources merged with its partners, grouped by category; regions; choosing and saving sources.</summary>
+    /// <summary>Sources search: the market's sources merged with its partners, grouped by category; regions; choosing and saving sources, and unpinning those left out.</summary>
     public class SourcesTests
     {
         static GroupedSourceListPanels SourcesPanel()
@@ -31,7 +33,7 @@ namespace PhoneTests
             SourceViewModel featured = panel.FilteredSources[0].Single();
             Assert.Equal(("Coast Daily", "testwire", SourceType.Featured), (featured.DisplayName, featured.Source.Id, featured.Source.Type));
             Assert.Equal(TestPhone.Url("/images/sources/coast.png"), featured.Source.Logo);
-            SourceViewModel metro = panel.FilteredSources[2].Last();
+            SourceViewModel metro = panel.FilteredSources[2].Single(source => source.DisplayName == "Metro News");
             Assert.Equal(("Metro News", "site:metro.example", SourceType.BDI), (metro.DisplayName, metro.Source.Id, metro.Source.Type));
             Assert.Equal(new[] { "United States", "United Kingdom" }, panel.RegionList.Select(region => region.RegionName));
             Assert.Equal(0, panel.CurrentRegionIndex);
@@ -53,6 +55,26 @@ namespace PhoneTests
             Assert.Equal("Metro News", (string)JObject.Parse((string)CommonApp.Setting("sourceEntityMetaDatasite:metro.example"))["Name"]);
             // A new search page starts from the saved sources.
             Assert.Equal("Metro News", SourcesPanelKeepingSettings().SelectedSources.Single().DisplayName);
+        }
+
+        [Fact]
+        public void SourceLeftOutOnSavingLosesItsStartTile()
+        {
+            GroupedSourceListPanels panel = SourcesPanel();
+            SourceViewModel radio = panel.FilteredSources[2].Single(source => source.DisplayName == "Harbour Radio");
+            Assert.Equal(SourceType.RSS, radio.Type);
+            panel.SelectedSources.Add(radio);
+            panel.SaveSelectedSources();
+            // Pinned as the sources list pins a source.
+            new TileManager(radio.DisplayName, new Uri(radio.QueryString, UriKind.RelativeOrAbsolute), new Uri("Assets/Logos/Source_110.png", UriKind.Relative), new Uri("Assets/Logos/Source_202.png", UriKind.Relative)).PinPage();
+            Assert.Contains(ShellTile.ActiveTiles, tile => tile.NavigationUri.OriginalString == radio.QueryString);
+
+            panel = SourcesPanelKeepingSettings();
+            panel.SelectedSources.Remove(panel.SelectedSources.Single());
+            panel.SaveSelectedSources();
+
+            Assert.Equal("", CommonApp.Setting("sourceList"));
+            Assert.DoesNotContain(ShellTile.ActiveTiles, tile => tile.NavigationUri.OriginalString == radio.QueryString);
         }
 
         static GroupedSourceListPanels SourcesPanelKeepingSettings()

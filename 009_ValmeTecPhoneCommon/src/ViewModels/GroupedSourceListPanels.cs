@@ -459,7 +459,7 @@ namespace ValmeTec.Phone.Common.ViewModels
                     break;
 
                 case SourceType.RSS:
-                    queryString = string.Format(System.Globalization.CultureInfo.InvariantCulture, UrlUtils.MultiNewsPageUrl, WebUtility.UrlEncode(source.Name), WebUtility.UrlEncode(source.RssFeeds), NewsType.RSSSource, EntityTypes.source, WebUtility.UrlEncode(source.RssNames), source.Region, source.RssFeeds);
+                    queryString = string.Format(System.Globalization.CultureInfo.InvariantCulture, UrlUtils.MultiNewsPageUrl, WebUtility.UrlEncode(source.Name), WebUtility.UrlEncode(source.Id), NewsType.RSSSource, EntityTypes.source, WebUtility.UrlEncode(source.RssNames), source.Region, WebUtility.UrlEncode(source.RssFeeds));
                     break;
 
                 default:
