@@ -1,11 +1,12 @@
 namespace ValmeTec.Phone.Common
 {
     /// <summary>
-    /// Whether the app launched fresh or resumed.
+    /// Whether the app launched fresh, resumed, or came back to a page it had shown.
     /// </summary>
     public enum ApplicationStartMode
     {
         Start,
-        Resume
+        Resume,
+        Return
     }
 }

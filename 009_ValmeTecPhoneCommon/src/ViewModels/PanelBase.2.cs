@@ -37,6 +37,7 @@ namespace ValmeTec.Phone.Common.ViewModels
         Loading,
         Error,
         OfflineError,
+        Uninitialized,
     }
 
     /// <summary>
