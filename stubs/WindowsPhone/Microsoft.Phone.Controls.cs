@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media;
 using System.Windows.Navigation;
 
 namespace Microsoft.Phone.Controls
@@ -21,11 +20,7 @@ namespace Microsoft.Phone.Controls
         public event NavigatedEventHandler Navigated;
         public event NavigationFailedEventHandler NavigationFailed;
 
-        public Brush Background { get; set; }
-
         public bool CanGoBack => backStack.Count > 0;
-
-        public IEnumerable<JournalEntry> BackStack => backStack;
 
         public Uri Source
         {

@@ -1,15 +1,9 @@
-// Stand-in for Silverlight's System.Windows.Markup: the language tag an element is shown in.
+// Stand-in for Silverlight's System.Windows.Markup: the language an element is shown in (text is not
+// drawn here, so it holds nothing more).
 namespace System.Windows.Markup
 {
     public sealed class XmlLanguage
     {
-        XmlLanguage(string ietfLanguageTag)
-        {
-            IetfLanguageTag = ietfLanguageTag;
-        }
-
-        public string IetfLanguageTag { get; }
-
-        public static XmlLanguage GetLanguage(string ietfLanguageTag) => new XmlLanguage(ietfLanguageTag);
+        public static XmlLanguage GetLanguage(string ietfLanguageTag) => new XmlLanguage();
     }
 }

@@ -225,15 +225,13 @@ namespace System.Windows.Threading
 
         public TimeSpan Interval { get; set; }
 
-        public bool IsEnabled => timer != null;
-
         public event EventHandler Tick;
 
         public void Start()
         {
             Stop();
             Dispatcher dispatcher = Deployment.Current.Dispatcher;
-            timer = new Timer(_ => dispatcher.BeginInvoke(() => { if (IsEnabled) Tick?.Invoke(this, EventArgs.Empty); }), null, Interval, Interval);
+            timer = new Timer(_ => dispatcher.BeginInvoke(() => { if (timer != null) Tick?.Invoke(this, EventArgs.Empty); }), null, Interval, Interval);
         }
 
         public void Stop()

@@ -38,7 +38,6 @@ namespace PhoneTests
             HeroView hero = group.Clusters[0].Hero;
             Assert.Equal("<p>Bridge <b>opens</b> &amp; traffic flows</p>", hero.Content.Headline);
             Assert.Equal(AnchorPoint.Top, hero.HeroImage.AnchorPoint);
-            Assert.Equal(HeaderFont.Bold, hero.HeroImage.HeaderFont);
             Assert.Equal("BreakingNews", hero.Template);
             ImageView rectangle = BedrockUtils.GetImageSize(hero.HeroImage.Image, ImageTypeView.HeroComponentRectangle);
             Assert.Equal(10, rectangle.FocalPointX);

@@ -63,20 +63,17 @@ namespace ValmeTec.Client.Types.ClusterGroupJson
         {
             ClusterType = ClusterTypeView.EntityList;
             EntityList = entityList;
-            Timestamp = timestamp;
         }
 
         public ClusterView(HeroView hero, DateTime timestamp)
         {
             ClusterType = ClusterTypeView.Hero;
             Hero = hero;
-            Timestamp = timestamp;
         }
 
         public ClusterTypeView ClusterType { get; set; }
         public EntityListView EntityList { get; set; }
         public HeroView Hero { get; set; }
-        public DateTime Timestamp { get; set; }
     }
 
     public class EntityListView
@@ -134,12 +131,10 @@ namespace ValmeTec.Client.Types.ClusterGroupJson
         {
             Image = image;
             AnchorPoint = anchorPoint;
-            HeaderFont = headerFont;
         }
 
         public ImageDescriptorView Image { get; private set; }
         public AnchorPoint AnchorPoint { get; private set; }
-        public HeaderFont HeaderFont { get; private set; }
     }
 
     public class ContentDescriptorView
@@ -161,11 +156,9 @@ namespace ValmeTec.Client.Types.ClusterGroupJson
         public SourceView(string sourceName, Uri favicon)
         {
             SourceName = sourceName;
-            Favicon = favicon;
         }
 
         public string SourceName { get; private set; }
-        public Uri Favicon { get; private set; }
     }
 
     public class PublicationDateView

@@ -65,13 +65,11 @@ namespace ValmeTec.Client.Types.CommonJson
         public ImageDescriptorView(Uri url, int width, int height, string attribution, string altText, string caption, ImageView[] images)
         {
             Attribution = attribution;
-            AltText = altText;
             Caption = caption;
             Images = images;
         }
 
         public string Attribution { get; private set; }
-        public string AltText { get; private set; }
         public string Caption { get; private set; }
         public ImageView[] Images { get; private set; }
     }
