@@ -17,9 +17,12 @@ namespace PhoneTests
         }
 
         [Fact]
-        public void TopicWithoutHeadlinesShowsNoResults()
+        public void TopicWithoutHeadlinesShowsLoadingThenNoResults()
         {
-            Assert.Equal(PanelState.NoResults, CommonApp.Settled(TopicPanel("quiet day", out _)));
+            EntityListPanel panel = TopicPanel("quiet day", out _);
+
+            Assert.Equal(PanelState.Loading, panel.State);
+            Assert.Equal(PanelState.NoResults, CommonApp.Settled(panel));
         }
 
         [Fact]
