@@ -1,13 +1,8 @@
-using ValmeTec.Client;
 using ValmeTec.Client.Types.CommonJson;
-using ValmeTec.Phone.Common.Extensions;
 using ValmeTec.Phone.Common.Providers;
 using ValmeTec.Phone.Common.Utils;
 using ValmeTec.Phone.Controls;
 using Platform.Logging;
-using Platform.Models;
-using Platform.Services.ValmeTec;
-using Platform.Utils;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

@@ -1,19 +1,13 @@
 namespace ValmeTec.Phone.Common.ViewModels
 {
-    using ValmeTec.Phone.Common.DAL;
-    using ValmeTec.Phone.Common.Network;
     using ValmeTec.Phone.Common.Providers;
-    using ValmeTec.Phone.Common.SelectionProviders;
     using ValmeTec.Phone.Common.Settings;
     using ValmeTec.Phone.Common.Utils;
     using ValmeTec.Phone.Controls;
-    using CSS.Core.WP8.MemoryCache;
     using Microsoft.Phone.Shell;
-    using Microsoft.Practices.Mobile.Services;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using Platform.Instrumentation;
-    using Platform.Networking.Certificates;
     using System.Diagnostics.CodeAnalysis;
 
     /// <summary>
@@ -24,12 +18,12 @@ namespace ValmeTec.Phone.Common.ViewModels
         void SetPanel(IPanelViewModel panel);
     }
 
-    public interface IPageViewModel : IViewModel
+    public interface IPageViewModel : IViewModel, INavigationTarget
     {
         string Title { get; }
     }
 
-    public interface IPanelViewModel : IViewModel
+    public interface IPanelViewModel : IViewModel, INavigationTarget
     {
         string Title { get; }
     }
@@ -43,6 +37,7 @@ namespace ValmeTec.Phone.Common.ViewModels
         Loading,
         Error,
         OfflineError,
+        Uninitialized,
     }
 
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using Microsoft.Phone.Controls;
-using Microsoft.Practices.Mobile.IocContainer;
 using Platform.Logging;
 using Platform.Networking;
 
@@ -207,9 +206,9 @@ namespace ValmeTec.Phone.Common.ViewModels
 			}
 			else
 			{
-				// Failure becomes NoConnection if the network is down when this is checked,
+				// Failure becomes OfflineError if the network is down when this is checked,
 				// otherwise Error. Either way OnResume and OnConnected will refresh.
-				this.State = NetworkManager.Instance.IsNetworkAvailable ? PanelState.Error : PanelState.NoConnection;
+				this.State = NetworkManager.Instance.IsNetworkAvailable ? PanelState.Error : PanelState.OfflineError;
 				this.panelLogger.LogInfo("Load fail");
 			}
 
@@ -269,7 +268,7 @@ namespace ValmeTec.Phone.Common.ViewModels
 			}
 			else
 			{
-				this.State = NetworkManager.Instance.IsNetworkAvailable ? PanelState.Error : PanelState.NoConnection;
+				this.State = NetworkManager.Instance.IsNetworkAvailable ? PanelState.Error : PanelState.OfflineError;
 				this.panelLogger.LogInfo("Refresh fail");
 			}
 
@@ -292,7 +291,7 @@ namespace ValmeTec.Phone.Common.ViewModels
 		}
 
 		/// <summary>
-		/// Called when view is Resumed, refreshes the view if it's in error state(Error/NoConnection)
+		/// Called when view is Resumed, refreshes the view if it's in error state(Error/OfflineError)
 		/// </summary>
 		public virtual void OnResume()
 		{
@@ -307,7 +306,7 @@ namespace ValmeTec.Phone.Common.ViewModels
 		}
 
 		/// <summary>
-		/// Called when network is available, refreshes the view if it's in error state(Error/NoConnection)
+		/// Called when network is available, refreshes the view if it's in error state(Error/OfflineError)
 		/// </summary>
 		public virtual void OnConnected()
 		{

@@ -8,11 +8,9 @@ namespace ValmeTec.Phone.Common.ViewModels
     using Platform.Networking;
     using Platform.Notifications;
 
-    using Microsoft.Practices.Mobile.Services;
     using System.Threading.Tasks;
     using Microsoft.Phone.Shell;
     using System;
-    using Platform.Geolocation;
     using ValmeTec.Phone.Common.Providers;
 
     /// <summary>
