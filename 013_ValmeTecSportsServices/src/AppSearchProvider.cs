@@ -12,6 +12,7 @@ namespace ValmeTec.Sports.Services
     using ValmeTec.Sports.Services.SportsSearch.SearchableEntities;
     using ValmeTec.Sports.Services.TypeDefs.Request;
     using ValmeTec.Sports.Services.Utilities;
+    using Platform.Utilities;
     using Microsoft.AppEx.Sports.Schemas.League;
     using Microsoft.AppEx.Sports.Schemas.Sdi;
     using Microsoft.AppEx.Sports.Schemas.TypeDefs;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.InteropServices.WindowsRuntime;
 using System.Threading.Tasks;
 using ValmeTec.Phone.Common;
-using ValmeTec.Sports.Services.DataModels;
 using ValmeTec.Sports.Services.Models;
 using ValmeTec.Sports.Services.Storage;
 using ValmeTec.Sports.Services.TypeDefs.Request;

@@ -1,8 +1,9 @@
 using Microsoft.AppEx.Sports.SportsEnums;
 using ValmeTec.Sports.Services.TypeDefs.Request;
 using ValmeTec.Sports.Services.Utilities;
+using Platform.Utilities;
 using Platform;
-using Schemas = Microsoft.AppEx.Sports.Schemas;
+using SportsSchemas = Microsoft.AppEx.Sports.Schemas;
 
 namespace ValmeTec.Sports.Services
 {
@@ -36,7 +37,7 @@ namespace ValmeTec.Sports.Services
             {
                 ResponseFailed = true
             };
-            var sdiResponse = Json.Deserialize<Schemas.Sdi.SdiResponse>(data);
+            var sdiResponse = Json.Deserialize<SportsSchemas.Sdi.SdiResponse>(data);
             // A null parse, null results or an empty result list all leave the response failed.
             if (sdiResponse != null && sdiResponse.Results != null && sdiResponse.Results.Count > 0)
             {
@@ -87,7 +88,7 @@ namespace ValmeTec.Sports.Services
         {
             // Here only the first result is checked, which is stricter than TransformData, where
             // any non-null result is enough.
-            Schemas.Sdi.SdiResponse sdiResponse = string.IsNullOrEmpty(data) ? null : Json.Deserialize<Schemas.Sdi.SdiResponse>(data);
+            SportsSchemas.Sdi.SdiResponse sdiResponse = string.IsNullOrEmpty(data) ? null : Json.Deserialize<SportsSchemas.Sdi.SdiResponse>(data);
 
             if (sdiResponse != null && sdiResponse.Results != null &&
                 sdiResponse.Results.Count > 0 && sdiResponse.Results[0] != null)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ValmeTec.Sports.Services.TypeDefs;
 using ValmeTec.Sports.Services.Storage;
-using ValmeTec.Sports.Helpers;
 
 namespace ValmeTec.Sports.Services
 {

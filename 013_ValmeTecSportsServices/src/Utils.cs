@@ -4,6 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using Microsoft.AppEx.Sports.SportsEnums;
 using System.Text.RegularExpressions;
 using ValmeTec.Sports.Services.Utilities;
+using Platform.Utilities;
 using ValmeTec.Sports.Services.TypeDefs;
 
 namespace ValmeTec.Sports.Services

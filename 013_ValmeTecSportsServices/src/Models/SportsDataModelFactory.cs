@@ -1,5 +1,4 @@
 using ValmeTec.Sports.Services.TypeDefs.Request;
-using ValmeTec.Sports.Services.Contracts;
 using ValmeTec.Sports.Services.Models.Common;
 using System.Windows;
 using Platform;

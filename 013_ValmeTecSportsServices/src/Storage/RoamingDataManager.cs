@@ -9,6 +9,7 @@ namespace ValmeTec.Sports.Services.Storage
     using System.Runtime.Serialization.Json;
     using ValmeTec.Sports.Services.TypeDefs;
     using ValmeTec.Sports.Services.Utilities;
+    using Platform.Utilities;
 
     /// <summary>
     /// Singleton over IsolatedStorageSettings.ApplicationSettings. Each supported collection is one

@@ -1,6 +1,3 @@
-using ValmeTec.Phone.Common.ConstantsAndEnums;
-using ValmeTec.Phone.Common.DirectoryManager;
-using ValmeTec.Phone.Common.PersistenceStorageManager;
 using Microsoft.AppEx.Sports.Schemas.TypeDefs;
 using Microsoft.Phone.Info;
 using Platform.Configuration;

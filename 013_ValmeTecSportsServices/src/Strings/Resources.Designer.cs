@@ -223,7 +223,7 @@ namespace ValmeTec.Sports.Services.Strings {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to {0} - {1}.
+        ///   Looks up a localized string similar to {0}{1} - {2}.
         /// </summary>
         public static string RankStringFormat {
             get {

@@ -2,6 +2,7 @@ namespace ValmeTec.Sports.Services.TypeDefs
 {
     using System;
     using ValmeTec.Sports.Services.Utilities;
+    using Platform.Utilities;
     using System.Collections.Generic;
 
     /// <summary>

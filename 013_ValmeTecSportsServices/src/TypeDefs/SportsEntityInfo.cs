@@ -1,11 +1,11 @@
 using System;
 using Microsoft.AppEx.Sports.SportsEnums;
 using ValmeTec.Sports.Services.Utilities;
-using Schemas = Microsoft.AppEx.Sports.Schemas;
+using SportsSchemas = Microsoft.AppEx.Sports.Schemas;
 
 namespace ValmeTec.Sports.Services.TypeDefs
 {
-    public class SportsEntityInfo : ISportsEntityInfo, Schemas.IBaseSchema
+    public class SportsEntityInfo : ISportsEntityInfo, SportsSchemas.IBaseSchema
     {
         public SportsEntityInfo()
         {

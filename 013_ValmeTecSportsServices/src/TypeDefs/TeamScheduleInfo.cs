@@ -1,4 +1,5 @@
 using ValmeTec.Sports.Services.Utilities;
+using Platform.Utilities;
 
 namespace ValmeTec.Sports.Services.TypeDefs
 {

@@ -14,6 +14,7 @@ namespace ValmeTec.Sports.Services.Utilities
     using ValmeTec.Sports.Services.Storage;
     using System.Text;
     using ValmeTec.Sports.Services.TypeDefs.Request;
+    using ValmeTec.Sports.Services.TypeDefs;
 
     /// <summary>
     /// Static helpers shared by the sports services: dictionary lookups that never return null,
@@ -26,7 +27,7 @@ namespace ValmeTec.Sports.Services.Utilities
         /// </summary>
         /// <param name="league">League to check for</param>
         /// <returns>Value indicating the type of league.</returns>
-        public static bool IsSoccerLeague(League league)
+        public static bool IsSoccerLeague(this League league)
         {
             // Any league that Utils maps to Sport.Soccer counts, so a new soccer league needs only
             // that mapping, not a change here.

@@ -5,6 +5,7 @@ using ValmeTec.Sports.Services.Storage;
 using ValmeTec.Sports.Services.TypeDefs.Request;
 
 using ValmeTec.Sports.Services.Utilities;
+using Platform.Utilities;
 
 using Microsoft.AppEx.Sports.Schemas.League;
 using Microsoft.AppEx.Sports.Schemas.TypeDefs;

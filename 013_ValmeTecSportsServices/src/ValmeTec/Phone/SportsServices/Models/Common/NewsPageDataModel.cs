@@ -1,10 +1,10 @@
 using ValmeTec.Phone.Common.Models;
 using ValmeTec.Phone.Common.Utils;
 using Microsoft.AppEx.Sports.Schemas.News;
-using ValmeTec.Sports.Services.FrontendSchemas.ResponsePBDM;
 using ValmeTec.Sports.Services.Models;
 using ValmeTec.Sports.Services.TypeDefs.Request;
 using ValmeTec.Sports.Services.Utilities;
+using Platform.Utilities;
 using System;
 using System.Collections.Generic;
 
