@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.AppEx.Sports.Schemas.App;
 using Microsoft.AppEx.Sports.SportsEnums;
 using Platform.Configuration;
-using Platform.Services;
 using Platform.Globalization;
 using Microsoft.AppEx.Sports.Schemas.Sports;
 using ValmeTec.Sports.Services.Storage;

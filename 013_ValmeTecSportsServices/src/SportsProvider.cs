@@ -119,11 +119,11 @@ namespace ValmeTec.Sports.Services
                 operation = queryService.DownloadDataAsync(queryString, optionalQueryString, transformer, queryOptions);
                 var url = queryService.GetUrl(queryString);
 
-                // Only sub-result-available reports reach the caller; all other status codes are
-                // dropped.
+                // Only cached-entry reports, which carry the cached response as a sub-result, reach
+                // the caller; all other status codes are dropped.
                 operation.Progress = (_, opProgress) =>
                 {
-                    if (opProgress.StatusCode == QueryServiceStatusCode.SCENARIO_API_QUERY_COMPLETE_SUB_RESULT_AVAILABLE)
+                    if (opProgress.StatusCode == QueryServiceStatusCode.CachedEntryFound)
                     {
                         progress.Report(opProgress);
                     }

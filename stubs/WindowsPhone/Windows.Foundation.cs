@@ -146,10 +146,20 @@ namespace Windows.Foundation.Metadata
         {
         }
     }
+
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class DefaultOverloadAttribute : Attribute
+    {
+    }
 }
 
 namespace System.Runtime.InteropServices.WindowsRuntime
 {
+    [AttributeUsage(AttributeTargets.Parameter)]
+    public sealed class ReadOnlyArrayAttribute : Attribute
+    {
+    }
+
     public static class AsyncInfo
     {
         public static IAsyncAction Run(Func<CancellationToken, Task> taskProvider) =>

@@ -1,5 +1,4 @@
 using Microsoft.AppEx.Sports.Schemas.TypeDefs;
-using Microsoft.Phone.Info;
 using Platform.Configuration;
 using Platform.Utilities;
 using System;

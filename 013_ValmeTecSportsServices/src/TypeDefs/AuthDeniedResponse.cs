@@ -10,7 +10,7 @@ namespace ValmeTec.Sports.Services.TypeDefs
         /// <summary>
         /// This sports app is whitelisted to send audit data if this returns PlatformExceptionCode.OK
         /// 
-        /// If the requesting app is not on the whitelist, this returns the PlatformExceptionCode.AuthDenied.
+        /// If the requesting app is not on the whitelist, this returns PlatformExceptionCode.NetworkFailure403HttpStatusCode (access denied).
         /// </summary>
         public PlatformExceptionCode ResponseCode
         {
@@ -18,7 +18,7 @@ namespace ValmeTec.Sports.Services.TypeDefs
             get
             {
                 // Hard-coded to auth-denied (don't want accidental whitelisting)
-                return PlatformExceptionCode.AuthDenied;
+                return PlatformExceptionCode.NetworkFailure403HttpStatusCode;
             }
         }
 
