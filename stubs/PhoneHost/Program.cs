@@ -25,6 +25,7 @@ namespace PhoneHost
   pin URI [TITLE]     pin a secondary tile that opens URI
   set KEY VALUE       lay a setting: true/false as a bool, a JSON object as a string map, else a string
   run-agent ASSEMBLY  run the scheduled agent in ASSEMBLY until it calls NotifyComplete, then print
+  run-example ASSEMBLY [ARGS]  run the program in ASSEMBLY as the app, then print the settings
   tiles               print every tile
   settings            print every setting";
 
@@ -61,6 +62,10 @@ namespace PhoneHost
                     PrintTiles(output);
                     PrintSettings(output);
                     return result;
+                case "run-example" when args.Length >= 2:
+                    int exitCode = RunExample(args[1], args.Skip(2).ToArray(), output);
+                    PrintSettings(output);
+                    return exitCode;
                 case "tiles" when args.Length == 1:
                     PrintTiles(output);
                     return 0;
@@ -101,6 +106,24 @@ namespace PhoneHost
             else
                 output.WriteLine("agent {0}: did not call NotifyComplete within {1} s", agentType.FullName, AgentTimeLimit.TotalSeconds);
             return completed ? 0 : 1;
+        }
+
+        /// <summary>A library's example program, run in this process as the app whose store it uses.</summary>
+        static int RunExample(string assemblyName, string[] arguments, TextWriter output)
+        {
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                object exitCode = Assembly.Load(new AssemblyName(assemblyName)).EntryPoint.Invoke(null, new object[] { arguments });
+                return exitCode is int code ? code : 0;
+            }
+            finally
+            {
+                // The phone keeps the settings when the app's process ends.
+                IsolatedStorageSettings.ApplicationSettings.Save();
+                Console.SetOut(console);
+            }
         }
 
         static void PrintTiles(TextWriter output)
