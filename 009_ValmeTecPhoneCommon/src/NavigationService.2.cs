@@ -1,10 +1,8 @@
 namespace ValmeTec.Phone.Common
 {
     using System.Windows.Controls;
-    using PhoneToolkit = Microsoft.Phone.Controls.Toolkit;
     using ValmeTec.Phone.Common.Utils;
     using Microsoft.Phone.Controls;
-    using Microsoft.Practices.Mobile.Services;
     using Platform.Instrumentation;
 
     /// <summary>

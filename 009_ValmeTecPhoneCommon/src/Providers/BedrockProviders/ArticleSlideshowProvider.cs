@@ -8,8 +8,6 @@ using ValmeTec.Phone.Common.Resources;
 using ValmeTec.Phone.Common.Utils;
 using ValmeTec.Phone.Controls;
 using Platform;
-using Platform.Models;
-using Platform.Services;
 using Platform.Utilities;
 
 namespace ValmeTec.Phone.Common.Providers.BedrockProviders
@@ -110,7 +108,7 @@ namespace ValmeTec.Phone.Common.Providers.BedrockProviders
                 {
                     // Only image blocks with InlineImageData attributes and an image produce
                     // slides; other blocks are skipped.
-                    if (block != null && block.Attributes != null && block.BlockType == BlockType.ImageBlock)
+                    if (block != null && block.Attributes != null && block.BlockType == ValmeTec.Client.Types.ArticleJson.BlockType.InlineImageData)
                     {
                         InlineImageData inline = block.Attributes as InlineImageData;
                         if (inline != null && inline.Image != null)

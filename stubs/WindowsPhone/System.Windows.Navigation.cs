@@ -1,0 +1,52 @@
+// Stand-in for Silverlight's System.Windows.Navigation: what a frame tells about a navigation, and
+// its back-stack entries.
+namespace System.Windows.Navigation
+{
+    public enum NavigationMode
+    {
+        New,
+        Back,
+        Forward,
+        Refresh,
+        Reset
+    }
+
+    public class NavigationEventArgs : EventArgs
+    {
+        public NavigationEventArgs(object content, Uri uri, NavigationMode navigationMode, bool isNavigationInitiator)
+        {
+            Content = content;
+            Uri = uri;
+            NavigationMode = navigationMode;
+            IsNavigationInitiator = isNavigationInitiator;
+        }
+
+        public object Content { get; }
+        public Uri Uri { get; }
+        public NavigationMode NavigationMode { get; }
+        public bool IsNavigationInitiator { get; }
+    }
+
+    public class NavigationFailedEventArgs : EventArgs
+    {
+        public NavigationFailedEventArgs(Uri uri, Exception exception)
+        {
+            Uri = uri;
+            Exception = exception;
+        }
+
+        public Uri Uri { get; }
+        public Exception Exception { get; }
+        public bool Handled { get; set; }
+    }
+
+    public delegate void NavigatedEventHandler(object sender, NavigationEventArgs e);
+
+    public delegate void NavigationFailedEventHandler(object sender, NavigationFailedEventArgs e);
+
+    /// <summary>A page in the back stack.</summary>
+    public sealed class JournalEntry
+    {
+        public Uri Source { get; internal set; }
+    }
+}
