@@ -43,7 +43,7 @@ namespace SportsExample
             await ShowAsync(controller, "team page", new PageQuery("entity", "null", new Dictionary<string, string> { { "entityId", "1" }, { "entityType", "Team" }, { "leagueType", "NFL_US" } }));
             await ShowAsync(controller, "scoreboard", new PageQuery("scoreboard", "top", new Dictionary<string, string>()));
             await ShowAsync(controller, "league schedule", new EndpointQuery(new Dictionary<string, string> { { "endpoint", "LeagueV1.svc/Schedule/NFL_US" }, { "league", "NFL_US" }, { "scenario", "LeagueSchedule" }, { "date", "{ms-client:today}" } }));
-            await ShowAsync(controller, "league news", new EndpointQuery(new Dictionary<string, string> { { "endpoint", "LeagueV1.svc/News/NFL_US" }, { "league", "NFL_US" }, { "scenario", "LeagueNews" }, { "refreshFrequency", "Daily" } }));
+            await ShowAsync(controller, "league news", new EndpointQuery(new Dictionary<string, string> { { "endpoint", "LeagueV1.svc/News/NFL_US" }, { "league", "NFL_US" }, { "scenario", "LeagueNews" }, { "refreshFrequency", "Daily" }, { "requestParams", "&count=10" } }));
 
             // Search: the grammar, then the league rosters in batches.
             AppSearchProvider search = new AppSearchProvider();

@@ -3,6 +3,7 @@
 // what the phone would show. Each run is one process, as each app or agent run is on the phone.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
@@ -38,6 +39,9 @@ namespace PhoneHost
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(data, "PhoneHost", args[1]));
                 args = args.Skip(2).ToArray();
             }
+            // A phone always has a region and language; en-US where this machine names none.
+            if (CultureInfo.CurrentCulture.Name.Length == 0)
+                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
             return Run(args, Console.Out);
         }
 
@@ -111,6 +115,8 @@ namespace PhoneHost
         /// <summary>A library's example program, run in this process as the app whose store it uses.</summary>
         static int RunExample(string assemblyName, string[] arguments, TextWriter output)
         {
+            if (Application.Current == null)
+                new Application();
             TextWriter console = Console.Out;
             Console.SetOut(output);
             try
