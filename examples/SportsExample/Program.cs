@@ -83,7 +83,7 @@ namespace SportsExample
         {
             SportsResponseData response = (SportsResponseData)await controller.RequestV2(query);
             Console.WriteLine("{0}: {1} (valid: {2})", title, response.RequestUrl, response.IsValid);
-            switch (response.DataObject)
+            switch (response.IsValid ? response.DataObject : null)
             {
                 case EntityPageDataModel page:
                     foreach (var cluster in page.pageData.Clusters)

@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.AppEx.Sports.Schemas.Common;
+using Microsoft.SpeechService.Client.AppSearch;
+using ValmeTec.Sports.Services;
+using ValmeTec.Sports.Services.Models.Common;
+using ValmeTec.Sports.Services.TypeDefs.Request;
+using Xunit;
+using static PhoneTests.SportsApp;
+
+namespace PhoneTests
+{
+    /// <summary>L1: the sports services as the example calls them, against the test content server.</summary>
+    public class SportsServicesTests
+    {
+        public SportsServicesTests() => Start();
+
+        [Fact]
+        public void ConfigurationThenALeaguePageOfThatLeague()
+        {
+            Assert.Equal(new object[] { "NFL_US", "NBA_US", "Soccer_EnglandPremierLeague" }, SportsConfigurationManager.GetAllLeagueNames());
+
+            SportsResponseData page = Request(new PageQuery("entity", "null", new Dictionary<string, string> { { "entityType", "League" }, { "leagueType", "NFL_US" } }));
+
+            Assert.True(page.IsValid);
+            Assert.StartsWith(TestPhone.Url("/sports/api/LeagueV1.svc/PageData/NFL_US/index.json?appid=sports&entityType=League&leagueType=NFL_US"), page.RequestUrl);
+            PageSchema schema = ((EntityPageDataModel)page.DataObject).pageData;
+            Assert.Equal(new[] { "Scores", "Standings" }, schema.Clusters.Select(cluster => cluster.Id));
+            Assert.All(schema.Clusters, cluster => Assert.Equal("", cluster.Name));
+        }
+
+        [Fact]
+        public void SearchFindsATeamsScheduleAndSuggestsTheLeague()
+        {
+            AppSearchProvider search = SearchReady();
+
+            SearchResult result = (SearchResult)search.QueryAsync("seahawks schedule").AsTask().Result;
+            List<SearchSuggestion> suggestions = (List<SearchSuggestion>)search.AutoCompleteQueryAsync("ep").AsTask().Result;
+
+            Assert.Equal("TeamSchedule", result.GrammarMatch.MatchingEntity.Id);
+            Assert.Equal("Seattle Seahawks", Assert.Single(result.EntityMatches).MatchingEntity.Name);
+            Assert.Equal(new[] { "Premier League", "Premier League table" }, suggestions.Select(suggestion => suggestion.SuggestionText));
+        }
+
+        /// <summary>A provider whose grammar and team rosters are loaded.</summary>
+        internal static AppSearchProvider SearchReady()
+        {
+            AppSearchProvider search = new AppSearchProvider();
+            Assert.True(search.InitializeAsync(0).AsTask().Result);
+            for (int wait = 0; wait < 100 && (search.AutoCompleteEntitiesAsync("arsenal", AppSearchProvider.EntityTypeTeam).AsTask().Result as List<LookupResult>)?.Count != 1; wait++)
+                System.Threading.Thread.Sleep(100);
+            return search;
+        }
+    }
+}
