@@ -43,14 +43,19 @@ namespace PhoneTests
             Assert.Equal(new[] { "Premier League", "Premier League table" }, suggestions.Select(suggestion => suggestion.SuggestionText));
         }
 
-        /// <summary>A provider whose grammar and team rosters are loaded.</summary>
-        internal static AppSearchProvider SearchReady()
+        static readonly Lazy<AppSearchProvider> searchReady = new Lazy<AppSearchProvider>(() =>
         {
             AppSearchProvider search = new AppSearchProvider();
             Assert.True(search.InitializeAsync(0).AsTask().Result);
-            for (int wait = 0; wait < 100 && (search.AutoCompleteEntitiesAsync("arsenal", AppSearchProvider.EntityTypeTeam).AsTask().Result as List<LookupResult>)?.Count != 1; wait++)
+            for (int wait = 0; wait < 100 && (search.AutoCompleteEntitiesAsync("bournemouth", AppSearchProvider.EntityTypeTeam).AsTask().Result as List<LookupResult>)?.Count != 1; wait++)
                 System.Threading.Thread.Sleep(100);
             return search;
-        }
+        });
+
+        /// <summary>
+        /// The tests' one provider, with its grammar and all team rosters loaded (every provider
+        /// fills the same search dataset).
+        /// </summary>
+        internal static AppSearchProvider SearchReady() => searchReady.Value;
     }
 }

@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.SpeechService.Client.AppSearch;
+using ValmeTec.Sports.Services;
+using Xunit;
+using static PhoneTests.SportsApp;
+
+namespace PhoneTests
+{
+    /// <summary>App search (012 through 013): normalisation, the entity index, suggestions and grammar rules.</summary>
+    public class SearchTests
+    {
+        readonly AppSearchProvider search;
+
+        public SearchTests()
+        {
+            Start();
+            search = SportsServicesTests.SearchReady();
+        }
+
+        SearchResult Query(string text) => (SearchResult)search.QueryAsync(text).AsTask().Result;
+
+        IEnumerable<string> Suggest(string text) => ((IEnumerable<SearchSuggestion>)search.AutoCompleteQueryAsync(text).AsTask().Result).Select(suggestion => suggestion.SuggestionText);
+
+        IEnumerable<string> Teams(string text) => ((List<LookupResult>)search.AutoCompleteEntitiesAsync(text, AppSearchProvider.EntityTypeTeam).AsTask().Result).Select(result => result.MatchingEntity.Name);
+
+        [Fact]
+        public void QueriesAreNormalisedBeforeMatching()
+        {
+            SearchResult result = Query("  The SEAHAWKS   fixtures please ");
+
+            Assert.Equal("TeamSchedule", result.GrammarMatch.MatchingEntity.Id);
+            Assert.Equal("Seattle Seahawks", result.EntityMatches.Single().MatchingEntity.Name);
+        }
+
+        [Fact]
+        public void TeamsAreFoundByAnyOfTheirNamesAndOnceAcrossLeagues()
+        {
+            Assert.Equal(new[] { "Seattle Seahawks" }, Teams("seattle"));
+            Assert.Equal(new[] { "Denver Broncos" }, Teams("bron"));
+            Assert.Equal(new[] { "A.F.C. Bournemouth" }, Teams("afc bournemouth"));
+            Assert.Equal(new[] { "Málaga CF" }, Teams("malaga"));
+        }
+
+        [Fact]
+        public void SuggestionsKeepToTheGrammarsRules()
+        {
+            Assert.Equal(new[] { "NFL" }, Suggest("pro foot"));
+            Assert.Equal(new[] { "Seattle Seahawks schedule" }, Suggest("seahawks sch"));
+        }
+
+        [Fact]
+        public void GrammarItemsMatchOnlyTheirSportAndMarket()
+        {
+            Assert.Equal("Premier League", Query("epl table").EntityMatches.Single().MatchingEntity.Name);
+            Assert.Null(Query("pro football table"));
+            Assert.Null(Query("fantasy draft"));
+        }
+    }
+}
