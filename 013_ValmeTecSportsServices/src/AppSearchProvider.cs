@@ -363,7 +363,7 @@ namespace ValmeTec.Sports.Services
         /// upon the completion of a stage. 
         ///  1) Initialize Grammar - Gets the grammar from either the web service or the app package depending
         ///     on the availability of a valid grammar.
-        ///  2) Initialize Batches - Runs the team jobs of every batch of leagues.
+        ///  2) Initialize Batches - Runs the team jobs, then the player jobs, of every batch of leagues.
         /// </summary>
         /// <param name="delayInMilliseconds">The delay in milliseconds.</param>
         /// <returns>
@@ -1281,7 +1281,19 @@ namespace ValmeTec.Sports.Services
                             }
                         }
 
-                        // After the teams step, the batch is marked done.
+                        // initialize players, which are linked to the teams loaded above
+                        if (this.TaskList[i].BatchState == BatchExecutionState.TeamsInitialized)
+                        {
+                            bool playersSuccess = await this.TaskList[i].AsyncOpPlayers(this.TaskList[i].BatchId, this.TaskList[i].LeagueList);
+                            if (!playersSuccess)
+                            {
+                                // The batch keeps its teams; only the players step is retried.
+                                success = false;
+                                continue;
+                            }
+                        }
+
+                        // After the players step, the batch is marked done.
                         this.TaskList[i].BatchState = BatchExecutionState.Initialized;
                     }
                     catch (Exception)

@@ -44,6 +44,16 @@ namespace PhoneTests
         }
 
         [Fact]
+        public void PlayersAreIndexedWithTheirTeams()
+        {
+            SearchResult result = Query("russell wilson stats");
+
+            Assert.Equal("PlayerStats", result.GrammarMatch.MatchingEntity.Id);
+            Assert.Equal("Russell Wilson", result.EntityMatches.Single().MatchingEntity.Name);
+            Assert.Empty((List<LookupResult>)search.AutoCompleteEntitiesAsync("nobody", AppSearchProvider.EntityTypePlayer).AsTask().Result);
+        }
+
+        [Fact]
         public void SuggestionsKeepToTheGrammarsRules()
         {
             Assert.Equal(new[] { "NFL" }, Suggest("pro foot"));

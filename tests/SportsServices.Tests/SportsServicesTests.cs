@@ -47,13 +47,14 @@ namespace PhoneTests
         {
             AppSearchProvider search = new AppSearchProvider();
             Assert.True(search.InitializeAsync(0).AsTask().Result);
-            for (int wait = 0; wait < 100 && (search.AutoCompleteEntitiesAsync("bournemouth", AppSearchProvider.EntityTypeTeam).AsTask().Result as List<LookupResult>)?.Count != 1; wait++)
+            Func<string, string, bool> found = (text, type) => (search.AutoCompleteEntitiesAsync(text, type).AsTask().Result as List<LookupResult>)?.Count == 1;
+            for (int wait = 0; wait < 100 && !(found("bournemouth", AppSearchProvider.EntityTypeTeam) && found("wilson", AppSearchProvider.EntityTypePlayer)); wait++)
                 System.Threading.Thread.Sleep(100);
             return search;
         });
 
         /// <summary>
-        /// The tests' one provider, with its grammar and all team rosters loaded (every provider
+        /// The tests' one provider, with its grammar and all team and player rosters loaded (every provider
         /// fills the same search dataset).
         /// </summary>
         internal static AppSearchProvider SearchReady() => searchReady.Value;
