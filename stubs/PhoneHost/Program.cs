@@ -35,6 +35,7 @@ namespace PhoneHost
   lock-screen         make the app the lock screen's provider, and print the lock screen
   network on|off      turn the phone's network on or off (kept for the app, as airplane mode is)
   run-agent ASSEMBLY  run the scheduled agent in ASSEMBLY until it calls NotifyComplete, then print
+  run-example ASSEMBLY [ARGS]  run the program in ASSEMBLY as the app, then print the settings
   tiles               print every tile
   settings            print every setting";
 
@@ -47,6 +48,9 @@ namespace PhoneHost
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(data, "PhoneHost", args[1]));
                 args = args.Skip(2).ToArray();
             }
+            // A phone always has a region and language; en-US where this machine names none.
+            if (CultureInfo.CurrentCulture.Name.Length == 0)
+                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
             return Run(args, Console.Out);
         }
 
@@ -97,6 +101,10 @@ namespace PhoneHost
                     PrintLockScreen(output);
                     PrintSettings(output);
                     return result;
+                case "run-example" when args.Length >= 2:
+                    int exitCode = RunExample(args[1], args.Skip(2).ToArray(), output);
+                    PrintSettings(output);
+                    return exitCode;
                 case "tiles" when args.Length == 1:
                     PrintTiles(output);
                     return 0;
@@ -140,6 +148,26 @@ namespace PhoneHost
             else
                 output.WriteLine("agent {0}: did not call NotifyComplete within {1} s", agentType.FullName, AgentTimeLimit.TotalSeconds);
             return completed ? 0 : 1;
+        }
+
+        /// <summary>A library's example program, run in this process as the app whose store it uses.</summary>
+        static int RunExample(string assemblyName, string[] arguments, TextWriter output)
+        {
+            if (Application.Current == null)
+                new Application();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                object exitCode = Assembly.Load(new AssemblyName(assemblyName)).EntryPoint.Invoke(null, new object[] { arguments });
+                return exitCode is int code ? code : 0;
+            }
+            finally
+            {
+                // The phone keeps the settings when the app's process ends.
+                IsolatedStorageSettings.ApplicationSettings.Save();
+                Console.SetOut(console);
+            }
         }
 
         static void PrintTiles(TextWriter output)
