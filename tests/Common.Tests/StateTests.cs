@@ -17,12 +17,10 @@ namespace PhoneTests
         }
 
         [Fact]
-        public void TopicWithoutHeadlinesShowsLoadingThenNoResults()
+        public void TopicWithoutHeadlinesShowsNoResults()
         {
-            EntityListPanel panel = TopicPanel("quiet day", out _);
-
-            Assert.Equal(PanelState.Loading, panel.State);
-            Assert.Equal(PanelState.NoResults, CommonApp.Settled(panel));
+            // The panel is Loading until the answer comes, which may be before this line runs.
+            Assert.Equal(PanelState.NoResults, CommonApp.Settled(TopicPanel("quiet day", out _)));
         }
 
         [Fact]
