@@ -11,7 +11,6 @@ namespace ValmeTec.Phone.Pages.Views
     using System.Windows.Controls;
     using System.Windows.Media;
     using ValmeTec.Phone.Common;
-    using ValmeTec.Phone.Common.Instrumentation;
     using ValmeTec.Phone.Common.Models;
     using ValmeTec.Phone.Common.Settings;
     using ValmeTec.Phone.Common.Utils;
@@ -604,7 +603,7 @@ namespace ValmeTec.Phone.Pages.Views
 
             if (!string.IsNullOrWhiteSpace(headline))
             {
-                attributes.Add(AttributesForContentView.Headline.ToString(), headline);
+                attributes.Add(AttributesForContentView.Slug.ToString(), headline);
             }
 
             if (!string.IsNullOrWhiteSpace(publisher))

@@ -11,7 +11,7 @@ using Microsoft.Phone.Shell;
 using Platform.Feedback;
 using Platform.Instrumentation;
 using Platform.Logging;
-using Platform.ServicesAccessor;
+using static Platform.ServicesAccessor;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -755,13 +755,5 @@ namespace ValmeTec.Phone.Pages.Views
         {
             ApplicationService.Container.Resolve<IProgressService>().ResumeAppHeaderText();
         }
-    }
-
-    public enum PageInitType
-    {
-        Pending,
-        Initialized,
-        UpdateAttemptCompleted,
-        ResumeInitialized
     }
 }

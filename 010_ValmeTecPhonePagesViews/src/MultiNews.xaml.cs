@@ -116,10 +116,10 @@ namespace ValmeTec.Phone.Pages.Views
             NewsType typeOfPage;
             if (!Enum.TryParse<NewsType>(typeOfPageString, out typeOfPage))
             {
-                typeOfPage = NewsType.HotNews;
+                typeOfPage = NewsType.Bedrock;
             }
 
-            if (typeOfPage == NewsType.HotNews && string.IsNullOrEmpty(source))
+            if (typeOfPage == NewsType.Bedrock && string.IsNullOrEmpty(source))
             {
                 // If no market was included in the query string, default to the market override
                 source = GlobalizationUtils.GetCMSMarketOverride();
@@ -134,10 +134,10 @@ namespace ValmeTec.Phone.Pages.Views
                 this.isAppBarVisible = true;
                 // Pinning is only set up for ContentParentDisplayGroup; for any other type
                 // this.pinning stays null.
-                if (entityTypeParsed == EntityTypes.ContentParentDisplayGroup)
+                if (entityTypeParsed == EntityTypes.source)
                 {
                     Uri multinewsPageUri =
-                        entityTypeParsed == EntityTypes.Channel
+                        entityTypeParsed == EntityTypes.unknown
                             ? new Uri(
                                 string.Format(
                                     CultureInfo.InvariantCulture,
@@ -159,7 +159,7 @@ namespace ValmeTec.Phone.Pages.Views
                 }
             }
 
-            this.DataContext = typeOfPage == NewsType.RSS ?
+            this.DataContext = typeOfPage == NewsType.RSSSource ?
                 ApplicationService.Container.ResolveNamed<IPageViewModel, string, NewsType, string, string>("MultiNews", pageName, typeOfPage, subtitles, feedNames) :
                 ApplicationService.Container.ResolveNamed<IPageViewModel, string, NewsType, string>("MultiNews", pageName, typeOfPage, source);
             this.name = pageName;
@@ -238,7 +238,7 @@ namespace ValmeTec.Phone.Pages.Views
             bool isEdtionAdded = this.settings.IsEntityAdded(this.id, this.entityType);
 
             // Fetching markets as we can't get extra data with crawled model.
-            if (this.entityType == EntityTypes.ContentParentDisplayGroup)
+            if (this.entityType == EntityTypes.source)
             {
                 var marketProvider = ApplicationService.Container.Resolve<IItemsProvider<SourceModel>, string>(this.market);
                 IEnumerable<SourceModel> markets = await marketProvider.GetItems();
@@ -251,7 +251,7 @@ namespace ValmeTec.Phone.Pages.Views
 
             if (this.isAppBarVisible)
             {
-                if (this.entityType == EntityTypes.ContentParentDisplayGroup)
+                if (this.entityType == EntityTypes.source)
                 {
                     // The add button is enabled only when the item is not already saved, and
                     // remove is the reverse.
@@ -268,7 +268,7 @@ namespace ValmeTec.Phone.Pages.Views
             {
                 this.AddCommand.CanExecuteValue = false;
                 this.DeleteCommand.CanExecuteValue = false;
-                if (this.entityType == EntityTypes.Channel)
+                if (this.entityType == EntityTypes.unknown)
                 {
                     this.appBar.Visibility = Visibility.Collapsed;
                 }
@@ -298,8 +298,8 @@ namespace ValmeTec.Phone.Pages.Views
         /// </summary>
         private void Delete_Click()
         {
-            if (this.entityType == EntityTypes.ContentParentDisplayGroup &&
-                this.newsType == NewsType.RSS)
+            if (this.entityType == EntityTypes.source &&
+                this.newsType == NewsType.RSSSource)
             {
                 this.settings.RemoveItemFromEntity(this.id, this.entityType);
             }

@@ -13,7 +13,6 @@ using ValmeTec.Phone.Common.ViewModels;
 using ValmeTec.Phone.Controls;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using Microsoft.Practices.Mobile.CompositeUI.Utility;
 using Newtonsoft.Json;
 
 namespace ValmeTec.Phone.Pages.Views
@@ -64,7 +63,7 @@ namespace ValmeTec.Phone.Pages.Views
             // failing the page load.
             if (!Enum.TryParse(uriStringNewsType, out type))
             {
-                type = NewsType.Category;
+                type = NewsType.Bedrock;
             }
 
             this.isAppBarVisible = false;
@@ -74,13 +73,13 @@ namespace ValmeTec.Phone.Pages.Views
             // any other or unparsed entity type, pinning stays null.
             if (Enum.TryParse(uriStringEntityType, out entityType))
             {
-                if (entityType == EntityTypes.TopStories || entityType == EntityTypes.Source)
+                if (entityType == EntityTypes.newsCluster || entityType == EntityTypes.source)
                 {
                     this.isAppBarVisible = true;
 
                     // TopStories pins a rebuilt multi-news URL with the name encoded into two
                     // slots and empty placeholders, while Source pins this page's own URI.
-                    var multinewsUri = entityType == EntityTypes.TopStories ? new Uri(string.Format(CultureInfo.InvariantCulture, UrlUtils.MultiNewsPageUrl, WebUtility.UrlEncode(name), WebUtility.UrlEncode(name), uriStringNewsType, entityType, string.Empty, mkt, string.Empty), UriKind.Relative) : new Uri(this.getAbsoluteUri(), UriKind.Relative);
+                    var multinewsUri = entityType == EntityTypes.newsCluster ? new Uri(string.Format(CultureInfo.InvariantCulture, UrlUtils.MultiNewsPageUrl, WebUtility.UrlEncode(name), WebUtility.UrlEncode(name), uriStringNewsType, entityType, string.Empty, mkt, string.Empty), UriKind.Relative) : new Uri(this.getAbsoluteUri(), UriKind.Relative);
 
                     this.pinning = ApplicationService.Container.TryResolveNamed<ITileManager, string, Uri, EntityTypes>(
                         "News",
@@ -121,7 +120,7 @@ namespace ValmeTec.Phone.Pages.Views
         private async void initializeAppbar()
         {
             bool isAdded = this.settings.IsEntityAdded(this.id, this.entityType);
-            if (this.entityType == EntityTypes.Source)
+            if (this.entityType == EntityTypes.source)
             {
                 var provider = ApplicationService.Container.Resolve<IItemsProvider<SourceModel>, string>(this.market);
                 // A null provider result is replaced by an empty list, so a missing source gives

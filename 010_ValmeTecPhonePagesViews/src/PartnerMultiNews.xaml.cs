@@ -6,8 +6,6 @@ using System.Windows.Media;
 using System.Windows.Navigation;
 using System.Windows.Controls.Primitives;
 
-using ValmeTec.Phone.Common.Telemetry;
-using ValmeTec.Phone.Common.Telemetry.BonsaiEvents;
 using ValmeTec.Phone.Common.Utils;
 using ValmeTec.Phone.Common.ViewModels;
 using ValmeTec.Phone.Controls;
@@ -15,7 +13,6 @@ using ValmeTec.Phone.Controls.Utils;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Controls.Primitives;
 using Microsoft.Phone.Shell;
-using Microsoft.Practices.ServiceLocation;
 using ValmeTec.Phone.Common;
 
 namespace ValmeTec.Phone.Pages.Views

@@ -3,14 +3,11 @@ using System.Globalization;
 using Windows.System;
 using ValmeTec.Phone.Common;
 using ValmeTec.Phone.Common.Models;
-using ValmeTec.Phone.Common.Telemetry;
 using ValmeTec.Phone.Common.Utils;
-using ValmeTec.Phone.Common.Utils.Extensions;
 using ValmeTec.Phone.Common.ViewModels;
 using ValmeTec.Phone.Controls;
 using ValmeTec.Phone.Controls.Utils;
 using Microsoft.Phone.Shell;
-using Microsoft.Practices.ServiceLocation;
 using System.Windows;
 
 namespace ValmeTec.Phone.Pages.Views

@@ -6,17 +6,11 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 
 using ValmeTec.Phone.Common;
-using ValmeTec.Phone.Common.HttpUtilities;
-using ValmeTec.Phone.Common.Telemetry.BonsaiEvents;
-using ValmeTec.Phone.Common.Telemetry.BonsaiEvents.Personalization;
 using ValmeTec.Phone.Common.Utils;
 using ValmeTec.Phone.Common.ViewModels;
 using ValmeTec.Phone.Controls;
 using ValmeTec.Phone.Controls.Utils;
 using Microsoft.Phone.Controls;
-using Microsoft.Practices.ServiceLocation;
-using Windows.Data.Json;
-using ValmeTec.Phone.Common.Telemetry;
 
 using Microsoft.Phone.Shell;
 using System.Windows.Media;

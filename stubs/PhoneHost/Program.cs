@@ -37,7 +37,14 @@ namespace PhoneHost
   run-agent ASSEMBLY  run the scheduled agent in ASSEMBLY until it calls NotifyComplete, then print
   run-example ASSEMBLY [ARGS]  run the program in ASSEMBLY as the app, then print the settings
   tiles               print every tile
-  settings            print every setting";
+  settings            print every setting
+  launch [URI]        start the app at its start page (or at URI, as its tile or toast does), print
+                      the screen, then run commands read one a line, printing the screen after each:
+                        tap TEXT    tap the app-bar button or menu item of that text
+                        select N    swipe to item N of the page's pivot (its panel N)
+                        open N      tap item N of the list shown
+                        back        press Back (at the first page it closes the app)
+                        deactivate, activate, close, show";
 
         public static int Main(string[] args)
         {
@@ -46,6 +53,13 @@ namespace PhoneHost
                 // Each app has an isolated store of its own on the phone.
                 string data = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(data, "PhoneHost", args[1]));
+                // And its own package: the files installed with it, beside the host under apps/NAME.
+                string package = Path.Combine(AppContext.BaseDirectory, "apps", args[1]);
+                if (Directory.Exists(package))
+                {
+                    Microsoft.Phone.PhoneStore.PackageFolder = package;
+                    Directory.SetCurrentDirectory(package);
+                }
                 args = args.Skip(2).ToArray();
             }
             // A phone always has a region and language; en-US where this machine names none.
@@ -54,7 +68,7 @@ namespace PhoneHost
             return Run(args, Console.Out);
         }
 
-        public static int Run(string[] args, TextWriter output)
+        public static int Run(string[] args, TextWriter output, TextReader input = null)
         {
             switch (args.FirstOrDefault())
             {
@@ -105,6 +119,8 @@ namespace PhoneHost
                     int exitCode = RunExample(args[1], args.Skip(2).ToArray(), output);
                     PrintSettings(output);
                     return exitCode;
+                case "launch" when args.Length <= 2:
+                    return AppSession.Run(args.ElementAtOrDefault(1), input ?? Console.In, output);
                 case "tiles" when args.Length == 1:
                     PrintTiles(output);
                     return 0;

@@ -1,6 +1,9 @@
-// Stand-in for the phone's Microsoft.Phone.Shell tiles: the app's pinned tiles and what they show,
-// kept in its isolated store. The primary tile (navigation URI "/") always exists and comes first.
+// Stand-in for the phone's Microsoft.Phone.Shell: the app's pinned tiles and what they show, kept in
+// its isolated store (the primary tile, navigation URI "/", always exists and comes first); the
+// application bar, whose buttons and menu items the host taps; the system tray; and the lifetime
+// events of the app (PhoneApplicationService), which the host raises.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -137,6 +140,113 @@ namespace Microsoft.Phone.Shell
     {
         Default,
         Minimized
+    }
+
+    public interface IApplicationBar
+    {
+        IList Buttons { get; }
+        IList MenuItems { get; }
+        ApplicationBarMode Mode { get; set; }
+        bool IsVisible { get; set; }
+        System.Windows.Media.Color BackgroundColor { get; set; }
+
+        event EventHandler<ApplicationBarStateChangedEventArgs> StateChanged;
+    }
+
+    public class ApplicationBar : IApplicationBar
+    {
+        public IList Buttons { get; } = new List<object>();
+        public IList MenuItems { get; } = new List<object>();
+        public ApplicationBarMode Mode { get; set; }
+        public bool IsVisible { get; set; } = true;
+        public System.Windows.Media.Color BackgroundColor { get; set; }
+
+        public event EventHandler<ApplicationBarStateChangedEventArgs> StateChanged;
+    }
+
+    public class ApplicationBarStateChangedEventArgs : EventArgs
+    {
+        public ApplicationBarStateChangedEventArgs(bool isMenuVisible)
+        {
+            IsMenuVisible = isMenuVisible;
+        }
+
+        public bool IsMenuVisible { get; }
+    }
+
+    public interface IApplicationBarMenuItem
+    {
+        string Text { get; set; }
+        bool IsEnabled { get; set; }
+
+        event EventHandler Click;
+    }
+
+    public interface IApplicationBarIconButton : IApplicationBarMenuItem
+    {
+        Uri IconUri { get; set; }
+    }
+
+    public class ApplicationBarMenuItem : IApplicationBarMenuItem
+    {
+        public string Text { get; set; }
+        public bool IsEnabled { get; set; } = true;
+
+        public event EventHandler Click;
+
+        /// <summary>The user taps the item (the host's tap); a disabled item does nothing.</summary>
+        internal void Tap()
+        {
+            if (IsEnabled)
+                Click?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    public class ApplicationBarIconButton : ApplicationBarMenuItem, IApplicationBarIconButton
+    {
+        public Uri IconUri { get; set; }
+    }
+
+    public static class SystemTray
+    {
+        public static bool IsVisible { get; set; } = true;
+
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<System.Windows.DependencyObject, ProgressIndicator> indicators = new System.Runtime.CompilerServices.ConditionalWeakTable<System.Windows.DependencyObject, ProgressIndicator>();
+
+        public static void SetProgressIndicator(System.Windows.DependencyObject element, ProgressIndicator progressIndicator) => indicators.AddOrUpdate(element, progressIndicator);
+
+        public static ProgressIndicator GetProgressIndicator(System.Windows.DependencyObject element) => indicators.TryGetValue(element, out ProgressIndicator indicator) ? indicator : null;
+    }
+
+    public class ProgressIndicator : System.Windows.DependencyObject
+    {
+        public string Text { get; set; }
+        public bool IsVisible { get; set; }
+        public bool IsIndeterminate { get; set; }
+    }
+
+    /// <summary>The app's lifetime events, raised by the phone (the host).</summary>
+    public class PhoneApplicationService
+    {
+        public PhoneApplicationService()
+        {
+            Current = this;
+        }
+
+        public static PhoneApplicationService Current { get; private set; }
+
+        public event EventHandler<LaunchingEventArgs> Launching;
+        public event EventHandler<ActivatedEventArgs> Activated;
+        public event EventHandler<DeactivatedEventArgs> Deactivated;
+        public event EventHandler<ClosingEventArgs> Closing;
+
+        internal void Launch() => Launching?.Invoke(this, new LaunchingEventArgs());
+
+        internal void Activate(bool preserved) => Activated?.Invoke(this, new ActivatedEventArgs { IsApplicationInstancePreserved = preserved });
+
+        internal void Deactivate() => Deactivated?.Invoke(this, new DeactivatedEventArgs());
+
+        internal void Close() => Closing?.Invoke(this, new ClosingEventArgs());
     }
 
     public sealed class LaunchingEventArgs : EventArgs

@@ -14,6 +14,9 @@ namespace Microsoft.Phone
 {
     internal static class PhoneStore
     {
+        /// <summary>The app's package (its installed files): the program's own folder, or the app's folder the host names.</summary>
+        internal static string PackageFolder { get; set; } = AppContext.BaseDirectory;
+
         static readonly JsonSerializer Serializer = JsonSerializer.Create(new JsonSerializerSettings
         {
             TypeNameHandling = TypeNameHandling.Auto,

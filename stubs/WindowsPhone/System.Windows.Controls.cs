@@ -66,8 +66,19 @@ namespace System.Windows.Controls
         public Brush Foreground { get; set; }
     }
 
+    public class Control : FrameworkElement
+    {
+        public FontFamily FontFamily { get; set; }
+        public Brush Background { get; set; }
+    }
+
+    public class UserControl : Control
+    {
+        public UIElement Content { get; set; }
+    }
+
     /// <summary>An element that shows one piece of content through a template.</summary>
-    public class ContentControl : FrameworkElement
+    public class ContentControl : Control
     {
         object content;
 
@@ -87,6 +98,81 @@ namespace System.Windows.Controls
         protected virtual void OnContentChanged(object oldContent, object newContent)
         {
         }
+    }
+
+    /// <summary>
+    /// Items with one selected. A change of selection raises SelectionChanged with the item left
+    /// and the item selected (null where there is none).
+    /// </summary>
+    public class Selector : Control
+    {
+        System.Collections.IEnumerable items;
+        int selectedIndex = -1;
+
+        public event SelectionChangedEventHandler SelectionChanged;
+
+        public System.Collections.IEnumerable ItemsSource
+        {
+            get { return items; }
+            set
+            {
+                if (items is System.Collections.Specialized.INotifyCollectionChanged oldItems)
+                    oldItems.CollectionChanged -= OnItemsChanged;
+                items = value;
+                if (items is System.Collections.Specialized.INotifyCollectionChanged newItems)
+                    newItems.CollectionChanged += OnItemsChanged;
+                selectedIndex = -1;
+                OnItemsChanged(this, null);
+            }
+        }
+
+        public int SelectedIndex
+        {
+            get { return selectedIndex; }
+            set
+            {
+                object removed = SelectedItem;
+                selectedIndex = value;
+                OnSelectionChanged(new SelectionChangedEventArgs(new System.Collections.Generic.List<object> { removed }, new System.Collections.Generic.List<object> { SelectedItem }));
+            }
+        }
+
+        public object SelectedItem => selectedIndex >= 0 ? System.Linq.Enumerable.ElementAtOrDefault(System.Linq.Enumerable.Cast<object>(items ?? new object[0]), selectedIndex) : null;
+
+        protected virtual void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            SelectionChanged?.Invoke(this, e);
+        }
+
+        /// <summary>The items were set or changed; a selector that always shows an item selects the first here.</summary>
+        protected virtual void OnItemsChanged()
+        {
+        }
+
+        void OnItemsChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) => OnItemsChanged();
+    }
+
+    public class ListBox : Selector
+    {
+    }
+
+    public class TextBox : Control
+    {
+        public string Text { get; set; }
+    }
+
+    public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
+
+    public class SelectionChangedEventArgs : RoutedEventArgs
+    {
+        public SelectionChangedEventArgs(System.Collections.IList removedItems, System.Collections.IList addedItems)
+        {
+            RemovedItems = removedItems;
+            AddedItems = addedItems;
+        }
+
+        public System.Collections.IList RemovedItems { get; }
+        public System.Collections.IList AddedItems { get; }
     }
 
     public class Image : FrameworkElement

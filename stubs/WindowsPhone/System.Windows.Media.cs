@@ -38,6 +38,7 @@ namespace System.Windows.Media
 
     public static class Colors
     {
+        public static Color Black => Color.FromArgb(0xFF, 0x00, 0x00, 0x00);
         public static Color White => Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF);
         public static Color Red => Color.FromArgb(0xFF, 0xFF, 0x00, 0x00);
     }

@@ -44,9 +44,29 @@ namespace System.Windows.Navigation
 
     public delegate void NavigationFailedEventHandler(object sender, NavigationFailedEventArgs e);
 
-    /// <summary>A page in the back stack.</summary>
+    /// <summary>A page in the back stack, kept to be shown again.</summary>
     public sealed class JournalEntry
     {
         public Uri Source { get; internal set; }
+        internal object Content { get; set; }
+    }
+
+    /// <summary>The query of the URI a page was navigated to, its values decoded.</summary>
+    public sealed class NavigationContext
+    {
+        internal NavigationContext(Uri uri)
+        {
+            string text = uri.OriginalString;
+            int query = text.IndexOf('?');
+            if (query < 0)
+                return;
+            foreach (string pair in text.Substring(query + 1).Split('&', StringSplitOptions.RemoveEmptyEntries))
+            {
+                int equals = pair.IndexOf('=');
+                QueryString[Net.WebUtility.UrlDecode(equals < 0 ? pair : pair.Substring(0, equals))] = equals < 0 ? string.Empty : Net.WebUtility.UrlDecode(pair.Substring(equals + 1));
+            }
+        }
+
+        public Collections.Generic.IDictionary<string, string> QueryString { get; } = new Collections.Generic.Dictionary<string, string>();
     }
 }

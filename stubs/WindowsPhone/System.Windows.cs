@@ -14,11 +14,17 @@ namespace System.Windows
         public Application()
         {
             Current = this;
+            // The phone's theme (dark, with its accent colour) is in every app's resources.
+            Resources["PhoneAccentColor"] = Media.Color.FromArgb(0xFF, 0x1B, 0xA1, 0xE2);
+            Resources["PhoneForegroundColor"] = Media.Colors.White;
         }
 
         public UIElement RootVisual { get; set; }
 
         public ResourceDictionary Resources { get; } = new ResourceDictionary();
+
+        /// <summary>The services the app's XAML hands its lifetime to (PhoneApplicationService).</summary>
+        public Collections.IList ApplicationLifetimeObjects { get; } = new Collections.Generic.List<object>();
 
         public System.Windows.Interop.SilverlightHost Host { get; } = new System.Windows.Interop.SilverlightHost();
 
@@ -27,7 +33,7 @@ namespace System.Windows
         /// <summary>A file of the app's package (its output folder), or null when there is none.</summary>
         public static System.Windows.Resources.StreamResourceInfo GetResourceStream(Uri uriResource)
         {
-            string path = IO.Path.Combine(AppContext.BaseDirectory, Uri.UnescapeDataString(uriResource.OriginalString).TrimStart('/'));
+            string path = IO.Path.Combine(Microsoft.Phone.PhoneStore.PackageFolder, Uri.UnescapeDataString(uriResource.OriginalString).TrimStart('/'));
             return IO.File.Exists(path) ? new System.Windows.Resources.StreamResourceInfo(IO.File.OpenRead(path), null) : null;
         }
 
@@ -46,6 +52,12 @@ namespace System.Windows
                 content.Position = 0;
                 return new System.Windows.Resources.StreamResourceInfo(content, null);
             }
+        }
+
+        /// <summary>Builds the element tree of the XAML at resourceLocator onto component (XamlLoader).</summary>
+        public static void LoadComponent(object component, Uri resourceLocator)
+        {
+            System.Windows.Markup.XamlLoader.Load(component, resourceLocator);
         }
 
         internal static void RaiseUnhandledException(Exception exception)
@@ -78,13 +90,55 @@ namespace System.Windows
 
     public class DependencyObject
     {
+        readonly Collections.Generic.Dictionary<DependencyProperty, object> values = new Collections.Generic.Dictionary<DependencyProperty, object>();
+
         public System.Windows.Threading.Dispatcher Dispatcher => Deployment.Current.Dispatcher;
+
+        public object GetValue(DependencyProperty dp) => values.TryGetValue(dp, out object value) ? value : dp.Metadata?.DefaultValue;
+
+        public void SetValue(DependencyProperty dp, object value) => values[dp] = value;
+    }
+
+    /// <summary>A property whose value an element keeps for it (no change callbacks, no animation).</summary>
+    public sealed class DependencyProperty
+    {
+        DependencyProperty(PropertyMetadata metadata)
+        {
+            Metadata = metadata;
+        }
+
+        internal PropertyMetadata Metadata { get; }
+
+        public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata) => new DependencyProperty(typeMetadata);
+    }
+
+    public class PropertyMetadata
+    {
+        public PropertyMetadata(object defaultValue)
+        {
+            DefaultValue = defaultValue;
+        }
+
+        internal object DefaultValue { get; }
+    }
+
+    public enum Visibility
+    {
+        Visible,
+        Collapsed
     }
 
     /// <summary>Layout is not rebuilt: measuring and arranging change nothing.</summary>
     public class UIElement : DependencyObject
     {
         public double Opacity { get; set; } = 1.0;
+        public Visibility Visibility { get; set; }
+
+        public event EventHandler<System.Windows.Input.GestureEventArgs> Hold;
+
+        public void InvalidateMeasure()
+        {
+        }
 
         public void Measure(Size availableSize)
         {
@@ -107,14 +161,61 @@ namespace System.Windows
         public HorizontalAlignment HorizontalAlignment { get; set; } = HorizontalAlignment.Stretch;
         public VerticalAlignment VerticalAlignment { get; set; } = VerticalAlignment.Stretch;
         public FlowDirection FlowDirection { get; set; }
-        public object DataContext { get; set; }
         public ResourceDictionary Resources { get; } = new ResourceDictionary();
         public System.Windows.Markup.XmlLanguage Language { get; set; }
+        public string Name { get; set; }
+        public double ActualWidth { get; internal set; }
+        public double ActualHeight { get; internal set; }
 
         /// <summary>The element that holds this one in the element tree (null at its root).</summary>
         public DependencyObject Parent { get; internal set; }
 
         public event RoutedEventHandler Loaded;
+
+        object dataContext;
+        internal readonly Collections.Generic.List<FrameworkElement> Children = new Collections.Generic.List<FrameworkElement>();
+        internal readonly Collections.Generic.List<Markup.XamlBinding> Bindings = new Collections.Generic.List<Markup.XamlBinding>();
+        internal Collections.Generic.Dictionary<string, object> NameScope;
+
+        /// <summary>The element's own data context, or else the one it inherits from its parent; setting it evaluates the bindings below.</summary>
+        public object DataContext
+        {
+            get { return dataContext ?? (Parent as FrameworkElement)?.DataContext; }
+            set
+            {
+                dataContext = value;
+                UpdateBindings();
+            }
+        }
+
+        internal void UpdateBindings()
+        {
+            foreach (Markup.XamlBinding binding in Bindings)
+                binding.Update(DataContext);
+            foreach (FrameworkElement child in Children)
+                child.UpdateBindings();
+        }
+
+        /// <summary>An element named with x:Name in the XAML this element was loaded from.</summary>
+        public object FindName(string name)
+        {
+            for (FrameworkElement element = this; element != null; element = element.Parent as FrameworkElement)
+                if (element.NameScope != null && element.NameScope.TryGetValue(name, out object found))
+                    return found;
+            return null;
+        }
+
+        /// <summary>Raised by the frame when the element enters the shown page, from the page down.</summary>
+        internal void RaiseLoaded()
+        {
+            Loaded?.Invoke(this, new RoutedEventArgs());
+            foreach (FrameworkElement child in Children.ToArray())
+                child.RaiseLoaded();
+        }
+    }
+
+    public class Style
+    {
     }
 
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
@@ -197,6 +298,10 @@ namespace System.Windows
 
     public struct Thickness
     {
+        public Thickness(double uniformLength) : this(uniformLength, uniformLength, uniformLength, uniformLength)
+        {
+        }
+
         public Thickness(double left, double top, double right, double bottom)
         {
             Left = left;
@@ -267,6 +372,13 @@ namespace System.Windows
     {
         Wrap,
         NoWrap
+    }
+}
+
+namespace System.Windows.Input
+{
+    public class GestureEventArgs : RoutedEventArgs
+    {
     }
 }
 

@@ -1,6 +1,6 @@
 // Stand-in for WinRT's Windows.Storage (files, folders, streams) and Windows.ApplicationModel.Package
 // on the phone, over the real file system. ApplicationData.Current.LocalFolder is the app's isolated
-// store (one folder, as on the phone); Package.Current.InstalledLocation is the app's output folder.
+// store (one folder, as on the phone); Package.Current.InstalledLocation is the app's package folder.
 // Phone paths name sub-folders with '\', which is read as the separator here.
 using System;
 using System.Collections.Generic;
@@ -329,7 +329,7 @@ namespace Windows.ApplicationModel
     {
         public static Package Current { get; } = new Package();
 
-        public StorageFolder InstalledLocation { get; } = new StorageFolder(AppContext.BaseDirectory);
+        public StorageFolder InstalledLocation => new StorageFolder(Microsoft.Phone.PhoneStore.PackageFolder);
     }
 }
 

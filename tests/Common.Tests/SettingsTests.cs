@@ -26,7 +26,7 @@ namespace PhoneTests
             Assert.Equal("Update only on Wi-Fi", permissions.DataPermissions.Single().HeaderText);
             Assert.Equal("Send usage data to help improve the app", permissions.PrivacyPermissions.Single().HeaderText);
             var about = (AboutSettingsPanel)page.Panels[1];
-            Assert.Equal(("about", "News", "Version 1.2.0.0"), (about.Title, about.AppName, about.Version));
+            Assert.Equal(("about", "News", "Version 1.0.0.0"), (about.Title, about.AppName, about.Version));
             Assert.Equal(TestPhone.Url("/legal/terms.html"), about.TermsOfUseUrl);
         }
 

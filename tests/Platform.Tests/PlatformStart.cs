@@ -20,6 +20,7 @@ namespace PhoneTests
         static readonly Lazy<string> inProcess = new Lazy<string>(() =>
         {
             Package(TestData("configuration"));
+            TestPhone.LayFoundLocation();
             string configuration = Start("en-US", TestPhone.Url(""));
             // The work Platform does a few seconds after its start ends with the version check's
             // prompt; waiting for it keeps a test's network switch out of that work.

@@ -42,9 +42,28 @@ namespace PhoneTests
             return output.ToString();
         }
 
+        /// <summary>Launches the app in this process as the host does and gives it the commands; returns what the host printed.</summary>
+        public static string Launch(params string[] commands)
+        {
+            StringWriter output = new StringWriter();
+            PhoneHost.Program.Run(new[] { "launch" }, output, new StringReader(string.Join("\n", commands)));
+            return output.ToString();
+        }
+
+        /// <summary>
+        /// Lays the location Platform looked up earlier today, as on a phone that has run the app,
+        /// so that a network change in a test does not send Platform to the outside lookup service.
+        /// </summary>
+        public static void LayFoundLocation()
+        {
+            System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings["Platform_LocationLookup"] = "us";
+            System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings["Platform_LastLocationLookup"] = DateTime.UtcNow.ToString();
+        }
+
         /// <summary>
         /// Runs host commands each in a process of its own, as the phone runs an app or an agent;
-        /// offline ones in a network namespace that has no network.
+        /// offline ones in a network namespace that has no network. What follows "--" in a command
+        /// is its standard input, a line each (the commands of a launch).
         /// </summary>
         public static string HostProcesses(params string[][] commands)
         {
@@ -52,13 +71,17 @@ namespace PhoneTests
             foreach (string[] command in commands)
             {
                 bool offline = command[0] == "offline";
-                ProcessStartInfo start = new ProcessStartInfo(offline ? "unshare" : "dotnet") { RedirectStandardOutput = true };
+                int input = Array.IndexOf(command, "--");
+                string[] arguments = command[(offline ? 1 : 0)..(input < 0 ? command.Length : input)];
+                ProcessStartInfo start = new ProcessStartInfo(offline ? "unshare" : "dotnet") { RedirectStandardOutput = true, RedirectStandardInput = true };
                 string[] launcher = offline ? new[] { "-n", "dotnet" } : new string[0];
-                foreach (string argument in launcher.Append(Path.Combine(AppContext.BaseDirectory, "PhoneHost.dll")).Concat(offline ? command[1..] : command))
+                foreach (string argument in launcher.Append(Path.Combine(AppContext.BaseDirectory, "PhoneHost.dll")).Concat(arguments))
                     start.ArgumentList.Add(argument);
                 start.Environment["XDG_DATA_HOME"] = store;
                 using (Process process = Process.Start(start))
                 {
+                    process.StandardInput.Write(input < 0 ? "" : string.Join("\n", command[(input + 1)..]));
+                    process.StandardInput.Close();
                     output += process.StandardOutput.ReadToEnd();
                     process.WaitForExit();
                 }

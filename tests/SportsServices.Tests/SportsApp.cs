@@ -44,6 +44,7 @@ namespace PhoneTests
         {
             string source = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "sports-configuration.json")).Replace("{server}/sports/tiles/", "{server}/sports/");
             string zipFile = Path.Combine(AppContext.BaseDirectory, "Configuration", "Configuration.zip");
+            Directory.CreateDirectory(Path.GetDirectoryName(zipFile));
             File.Delete(zipFile);
             using (ZipArchive zip = ZipFile.Open(zipFile, ZipArchiveMode.Create))
             using (Stream entry = zip.CreateEntry("row.abc").Open())

@@ -132,6 +132,7 @@ namespace Platform.Configuration
         /// </summary>
         private ConfigurationManager()
         {
+            DeviceNetworkInformation.NetworkAvailabilityChanged += this.OnNetworkStatusChanged;
         }
 
         #region Public Properties

@@ -89,8 +89,7 @@ namespace ValmeTec.Phone.Common.ViewModels
                 {
                     this.Title = metadata.Title;
                 }
-                // Panels are appended, not replaced, so a repeated load (reload or retry) adds the
-                // new panels after any already present.
+                // Panels are appended; a reload clears the collection first.
                 foreach (IPanelViewModel panel in metadata.Panels)
                 {
                     this.Panels.Add(panel);
@@ -117,7 +116,8 @@ namespace ValmeTec.Phone.Common.ViewModels
         public override void PageReload()
         {
             base.PageReload();
-            // Starts a new load after the base reload; the panel collection is not cleared first.
+            // Starts a new load after the base reload, with the panels loaded before cleared.
+            this.Panels.Clear();
             this.InitializeAsync();
         }
 

@@ -8,7 +8,6 @@ using ValmeTec.Phone.Common.ViewModels;
 using ValmeTec.Phone.Controls.Utils;
 using ValmeTec.Phone.Pages.Views;
 using Microsoft.Phone.Shell;
-using Microsoft.Practices.ServiceLocation;
 using System.Windows;
 
 namespace ValmeTec.Phone.NewsApp.Pages
@@ -46,7 +45,7 @@ namespace ValmeTec.Phone.NewsApp.Pages
             // SearchMode.
             if (Enum.TryParse(uriStringMode, out mode))
             {
-                SourceListViewModel.IsAddMode = mode == SearchMode.AddNew;
+                SourceListViewModel.IsAddMode = mode == SearchMode.add;
             }
             else
             {

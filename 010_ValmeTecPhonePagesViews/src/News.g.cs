@@ -1,0 +1,23 @@
+// The part of the page that the XAML build generates from News.xaml: its named elements and
+// InitializeComponent, which loads the view.
+namespace ValmeTec.Phone.Pages.Views
+{
+    public partial class News
+    {
+        internal ValmeTec.Phone.Controls.ApplicationBarWrapper appBar;
+
+        private bool _contentLoaded;
+
+        public void InitializeComponent()
+        {
+            if (_contentLoaded)
+            {
+                return;
+            }
+
+            _contentLoaded = true;
+            System.Windows.Application.LoadComponent(this, new System.Uri("/ValmeTec.Phone.Pages;component/Views/News.xaml", System.UriKind.Relative));
+            this.appBar = (ValmeTec.Phone.Controls.ApplicationBarWrapper)this.FindName("appBar");
+        }
+    }
+}

@@ -1,0 +1,26 @@
+// The part of the page that the XAML build generates from NewsClusterEdit.xaml: its named elements and
+// InitializeComponent, which loads the view.
+namespace ValmeTec.Phone.Pages.Views
+{
+    public partial class NewsClusterEdit
+    {
+        internal System.Windows.Controls.Grid LayoutRoot;
+
+        internal System.Windows.Controls.Grid PageLayoutRoot;
+
+        private bool _contentLoaded;
+
+        public void InitializeComponent()
+        {
+            if (_contentLoaded)
+            {
+                return;
+            }
+
+            _contentLoaded = true;
+            System.Windows.Application.LoadComponent(this, new System.Uri("/ValmeTec.Phone.Pages;component/Views/NewsClusterEdit.xaml", System.UriKind.Relative));
+            this.LayoutRoot = (System.Windows.Controls.Grid)this.FindName("LayoutRoot");
+            this.PageLayoutRoot = (System.Windows.Controls.Grid)this.FindName("PageLayoutRoot");
+        }
+    }
+}

@@ -1,0 +1,20 @@
+// The part of the page that the XAML build generates from PartnerPano.xaml: its named elements and
+// InitializeComponent, which loads the view.
+namespace ValmeTec.Phone.Pages.Views
+{
+    public partial class PartnerPano
+    {
+        private bool _contentLoaded;
+
+        public void InitializeComponent()
+        {
+            if (_contentLoaded)
+            {
+                return;
+            }
+
+            _contentLoaded = true;
+            System.Windows.Application.LoadComponent(this, new System.Uri("/ValmeTec.Phone.Pages;component/Views/PartnerPano.xaml", System.UriKind.Relative));
+        }
+    }
+}

@@ -1,0 +1,286 @@
+// The phone's part for a foreground app: it starts the app as the phone does (the Application, its
+// Launching event, the root frame navigated to the manifest's start page or to a tile's or toast's
+// URI), then passes on the user's taps and keys, and prints what the screen shows: the page, the
+// back stack, the app bar and the page's view model.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Xml.Linq;
+using Microsoft.Phone;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
+
+namespace PhoneHost
+{
+    static class AppSession
+    {
+        /// <summary>How long the host waits for a page to leave its loading state.</summary>
+        static readonly TimeSpan SettleTime = TimeSpan.FromSeconds(20);
+
+        static PhoneApplicationFrame frame;
+
+        /// <summary>Launches the app and runs the commands read from input, one a line, until its end or the app closes.</summary>
+        public static int Run(string uri, TextReader input, TextWriter output)
+        {
+            OnUIThread(() =>
+            {
+                // The app's deployment manifest names its Application class.
+                XElement deployment = XDocument.Load(Path.Combine(PhoneStore.PackageFolder, "AppManifest.xaml")).Root;
+                Assembly.Load(new AssemblyName((string)deployment.Attribute("EntryPointAssembly"))).CreateInstance((string)deployment.Attribute("EntryPointType"));
+                frame = PhoneApplicationFrame.Created;
+                PhoneApplicationService.Current.Launch();
+                frame.Navigate(new Uri(uri ?? StartPage(), UriKind.Relative));
+            });
+            Print(output);
+            for (string line; (line = input.ReadLine()) != null;)
+            {
+                string command = line.Trim(), argument = "";
+                int space = command.IndexOf(' ');
+                if (space > 0)
+                {
+                    argument = command.Substring(space + 1).Trim();
+                    command = command.Substring(0, space);
+                }
+                output.WriteLine("> " + line.Trim());
+                switch (command)
+                {
+                    case "tap":
+                        OnUIThread(() => Tap(argument, output));
+                        break;
+                    case "select":
+                        OnUIThread(() => Select(int.Parse(argument)));
+                        break;
+                    case "open":
+                        OnUIThread(() => Open(int.Parse(argument), output));
+                        break;
+                    case "back":
+                        if (!frame.CanGoBack)
+                            return Close(output);
+                        OnUIThread(frame.GoBack);
+                        break;
+                    case "deactivate":
+                        OnUIThread(() =>
+                        {
+                            frame.Suspend();
+                            PhoneApplicationService.Current.Deactivate();
+                        });
+                        IsolatedStorageSettings.ApplicationSettings.Save();
+                        break;
+                    case "activate":
+                        OnUIThread(() =>
+                        {
+                            PhoneApplicationService.Current.Activate(true);
+                            frame.Resume();
+                        });
+                        break;
+                    case "close":
+                        return Close(output);
+                    case "show":
+                        break;
+                    default:
+                        output.WriteLine("commands: tap TEXT, select N, open N, back, deactivate, activate, close, show");
+                        continue;
+                }
+                Print(output);
+            }
+            IsolatedStorageSettings.ApplicationSettings.Save();
+            return 0;
+        }
+
+        /// <summary>The Back key at the first page, or the user closing the app: the page is left and the app gets Closing.</summary>
+        static int Close(TextWriter output)
+        {
+            OnUIThread(() =>
+            {
+                frame.Suspend();
+                PhoneApplicationService.Current.Close();
+            });
+            // The phone keeps the settings when the app's process ends.
+            IsolatedStorageSettings.ApplicationSettings.Save();
+            output.WriteLine("app closed");
+            return 0;
+        }
+
+        /// <summary>The start page the app's manifest names.</summary>
+        static string StartPage()
+        {
+            XDocument manifest = XDocument.Load(Path.Combine(PhoneStore.PackageFolder, "WMAppManifest.xml"));
+            return (string)manifest.Descendants("DefaultTask").First().Attribute("NavigationPage");
+        }
+
+        /// <summary>Runs the action on the UI thread and waits for it, and then for the UI work it started.</summary>
+        static void OnUIThread(Action action)
+        {
+            OnUIThreadOnly(action);
+            Settle();
+        }
+
+        static void OnUIThreadOnly(Action action)
+        {
+            Exception failure = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
+                {
+                    try { action(); }
+                    catch (Exception ex) { failure = ex; }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
+            if (failure != null)
+                Console.Error.WriteLine("The app failed: " + failure);
+        }
+
+        /// <summary>Waits until the UI thread is idle and the page and its panels have left their loading state.</summary>
+        static void Settle()
+        {
+            DateTime end = DateTime.UtcNow + SettleTime;
+            do
+            {
+                for (int round = 0; round < 3; round++)
+                    using (ManualResetEventSlim idle = new ManualResetEventSlim())
+                    {
+                        Deployment.Current.Dispatcher.BeginInvoke(idle.Set);
+                        idle.Wait();
+                    }
+                object page = (frame?.Content as FrameworkElement)?.DataContext, panel = SelectedPanel(page);
+                // Templates are not built: the panel a page shows is realized here, as its
+                // template does when it comes on screen.
+                if (panel?.GetType().GetProperty("IsVirtualized")?.GetValue(panel) is true)
+                    OnUIThreadOnly(() => panel.GetType().GetMethod("Realize", Type.EmptyTypes).Invoke(panel, null));
+                else if (!IsLoading(page) && !IsLoading(panel))
+                    return;
+                Thread.Sleep(100);
+            }
+            while (DateTime.UtcNow < end);
+        }
+
+        static bool IsLoading(object model) => model?.GetType().GetProperty("State")?.GetValue(model)?.ToString() == "Loading";
+
+        /// <summary>The panel a page shows: its one panel, or the selected one of its panels.</summary>
+        static object SelectedPanel(object page)
+        {
+            if (page == null)
+                return null;
+            object panel = page.GetType().GetProperty("Panel")?.GetValue(page);
+            if (panel != null)
+                return panel;
+            IList panels = page.GetType().GetProperty("Panels")?.GetValue(page) as IList;
+            object index = page.GetType().GetProperty("SelectedPanelIndex")?.GetValue(page);
+            return panels != null && index is int selected && selected >= 0 && selected < panels.Count ? panels[selected] : null;
+        }
+
+        static void Tap(string text, TextWriter output)
+        {
+            IApplicationBar bar = (frame.Content as PhoneApplicationPage)?.ApplicationBar;
+            ApplicationBarMenuItem item = bar?.Buttons.Cast<ApplicationBarMenuItem>().Concat(bar.MenuItems.Cast<ApplicationBarMenuItem>())
+                .FirstOrDefault(candidate => string.Equals(candidate.Text, text, StringComparison.OrdinalIgnoreCase));
+            if (item == null)
+                output.WriteLine("no app-bar item \"{0}\"", text);
+            else
+                item.Tap();
+        }
+
+        /// <summary>The user swipes to item N of the page's pivot, or to its panel N.</summary>
+        static void Select(int index)
+        {
+            FrameworkElement page = (FrameworkElement)frame.Content;
+            PropertyInfo selectedPanel = page.DataContext?.GetType().GetProperty("SelectedPanelIndex");
+            if (selectedPanel != null && selectedPanel.CanWrite)
+                selectedPanel.SetValue(page.DataContext, index);
+            Selector selector = Elements(page).OfType<Selector>().FirstOrDefault();
+            if (selector != null)
+                selector.SelectedIndex = index;
+        }
+
+        /// <summary>The user taps item N of the list shown: its command runs.</summary>
+        static void Open(int index, TextWriter output)
+        {
+            object item = Items(SelectedPanel(((FrameworkElement)frame.Content).DataContext)).ElementAtOrDefault(index);
+            ICommand command = item?.GetType().GetProperties().Where(property => typeof(ICommand).IsAssignableFrom(property.PropertyType))
+                .OrderBy(property => property.Name == "Navigate" ? 0 : 1).Select(property => property.GetValue(item) as ICommand).FirstOrDefault(candidate => candidate != null);
+            if (command == null)
+                output.WriteLine("no item {0} to open", index);
+            else
+                command.Execute(null);
+        }
+
+        /// <summary>The items a panel lists: those of its first collection that has any.</summary>
+        static IEnumerable<object> Items(object panel)
+        {
+            if (panel == null)
+                return Enumerable.Empty<object>();
+            return panel.GetType().GetProperties()
+                .Where(property => typeof(IEnumerable).IsAssignableFrom(property.PropertyType) && property.PropertyType != typeof(string) && property.GetIndexParameters().Length == 0)
+                .Select(property => (property.GetValue(panel) as IEnumerable)?.Cast<object>().ToList())
+                .FirstOrDefault(items => items != null && items.Count > 0) ?? Enumerable.Empty<object>();
+        }
+
+        static IEnumerable<FrameworkElement> Elements(FrameworkElement element) =>
+            new[] { element }.Concat(element.Children.SelectMany(Elements));
+
+        static void Print(TextWriter output)
+        {
+            PhoneApplicationPage page = frame.Content as PhoneApplicationPage;
+            output.WriteLine("page: {0}", frame.CurrentSource);
+            output.WriteLine("back stack: {0}", string.Join(" | ", frame.BackStack.Select(entry => entry.Source)));
+            IApplicationBar bar = page?.ApplicationBar;
+            if (bar != null)
+                output.WriteLine("app bar{0}: {1}", bar.IsVisible ? "" : " (hidden)", string.Join(", ",
+                    bar.Buttons.Cast<ApplicationBarMenuItem>().Concat(bar.MenuItems.Cast<ApplicationBarMenuItem>()).Select(item => item.Text + (item.IsEnabled ? "" : " (disabled)"))));
+            if (page?.DataContext != null)
+                Dump(page.DataContext, output, "", "", 4, new HashSet<object>());
+        }
+
+        /// <summary>A view model's public state: its plain values on one line, then its collections and models, item by item.</summary>
+        static void Dump(object model, TextWriter output, string indent, string label, int depth, HashSet<object> seen)
+        {
+            if (!seen.Add(model))
+            {
+                output.WriteLine("{0}{1}{2} (above)", indent, label, model.GetType().Name);
+                return;
+            }
+            List<string> values = new List<string>();
+            List<KeyValuePair<string, object>> nested = new List<KeyValuePair<string, object>>();
+            foreach (PropertyInfo property in model.GetType().GetProperties().Where(property => property.GetIndexParameters().Length == 0))
+            {
+                object value;
+                try { value = property.GetValue(model); }
+                catch (Exception) { continue; }
+                if (value == null || value is ICommand || value is Delegate || value is string text && text.Length == 0)
+                    continue;
+                Type type = value.GetType();
+                if (type.IsPrimitive || type.IsEnum || value is string || value is Uri || value is DateTime)
+                    values.Add(property.Name + "=" + value);
+                else if (value is IEnumerable || type.Namespace != null && type.Namespace.StartsWith("ValmeTec", StringComparison.Ordinal))
+                    nested.Add(new KeyValuePair<string, object>(property.Name, value));
+            }
+            output.WriteLine("{0}{1}{2}: {3}", indent, label, model.GetType().Name, string.Join(", ", values));
+            if (depth == 0)
+                return;
+            foreach (KeyValuePair<string, object> property in nested)
+            {
+                if (property.Value is IEnumerable items)
+                {
+                    List<object> list = items.Cast<object>().Where(item => item != null).ToList();
+                    if (list.Count == 0 || list.All(item => item is string || item.GetType().IsPrimitive))
+                        continue;
+                    output.WriteLine("{0}  {1}:", indent, property.Key);
+                    for (int i = 0; i < list.Count; i++)
+                        Dump(list[i], output, indent + "    ", "[" + i + "] ", depth - 1, seen);
+                }
+                else
+                    Dump(property.Value, output, indent + "  ", property.Key + ": ", depth - 1, seen);
+            }
+        }
+    }
+}
