@@ -79,11 +79,6 @@ namespace Platform
         /// <summary>
         /// AppPackageManifestApi value not loaded when setting MarketMappingsConfigKey.
         /// </summary>
-        AppPacakgeManifestNotLoaded = 203,
-
-        /// <summary>
-        /// The service denied the app access.
-        /// </summary>
-        AuthDenied = 300
+        AppPacakgeManifestNotLoaded = 203
     }
 }

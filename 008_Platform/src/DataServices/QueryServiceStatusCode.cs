@@ -58,11 +58,6 @@ namespace Platform.DataServices
         /// <summary>
         /// A query has completed.
         /// </summary>
-        OperationComplete,
-
-        /// <summary>
-        /// A part of the result is available before the whole is complete.
-        /// </summary>
-        SCENARIO_API_QUERY_COMPLETE_SUB_RESULT_AVAILABLE
+        OperationComplete
     }    
 }
