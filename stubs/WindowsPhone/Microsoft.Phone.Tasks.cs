@@ -10,7 +10,6 @@ namespace Microsoft.Phone.Tasks
         public string Body { get; set; }
         public string To { get; set; }
         public string Cc { get; set; }
-        public string Bcc { get; set; }
 
         public void Show()
         {

@@ -22,8 +22,6 @@ namespace Windows.Foundation
     public delegate void AsyncOperationCompletedHandler<TResult>(IAsyncOperation<TResult> asyncInfo, AsyncStatus asyncStatus);
     public delegate void AsyncOperationProgressHandler<TResult, TProgress>(IAsyncOperationWithProgress<TResult, TProgress> asyncInfo, TProgress progressInfo);
     public delegate void AsyncOperationWithProgressCompletedHandler<TResult, TProgress>(IAsyncOperationWithProgress<TResult, TProgress> asyncInfo, AsyncStatus asyncStatus);
-    public delegate void AsyncActionProgressHandler<TProgress>(IAsyncActionWithProgress<TProgress> asyncInfo, TProgress progressInfo);
-    public delegate void AsyncActionWithProgressCompletedHandler<TProgress>(IAsyncActionWithProgress<TProgress> asyncInfo, AsyncStatus asyncStatus);
 
     public interface IAsyncInfo
     {
@@ -37,13 +35,6 @@ namespace Windows.Foundation
     public interface IAsyncAction : IAsyncInfo
     {
         AsyncActionCompletedHandler Completed { get; set; }
-        void GetResults();
-    }
-
-    public interface IAsyncActionWithProgress<TProgress> : IAsyncInfo
-    {
-        AsyncActionProgressHandler<TProgress> Progress { get; set; }
-        AsyncActionWithProgressCompletedHandler<TProgress> Completed { get; set; }
         void GetResults();
     }
 
@@ -66,7 +57,7 @@ namespace Windows.Foundation
     }
 
     /// <summary>One adapter for every kind of WinRT async operation, around a Task.</summary>
-    internal sealed class TaskAsyncInfo<TResult, TProgress> : ITaskAsyncInfo, IAsyncAction, IAsyncActionWithProgress<TProgress>, IAsyncOperation<TResult>,
+    internal sealed class TaskAsyncInfo<TResult, TProgress> : ITaskAsyncInfo, IAsyncAction, IAsyncOperation<TResult>,
         IAsyncOperationWithProgress<TResult, TProgress>, IProgress<TProgress>
     {
         static int lastId;
@@ -99,15 +90,12 @@ namespace Windows.Foundation
         TResult GetResults() => Task.GetAwaiter().GetResult();
 
         void IAsyncAction.GetResults() => GetResults();
-        void IAsyncActionWithProgress<TProgress>.GetResults() => GetResults();
         TResult IAsyncOperation<TResult>.GetResults() => GetResults();
         TResult IAsyncOperationWithProgress<TResult, TProgress>.GetResults() => GetResults();
 
         AsyncActionCompletedHandler IAsyncAction.Completed { get => completed as AsyncActionCompletedHandler; set => SetCompleted(value); }
-        AsyncActionWithProgressCompletedHandler<TProgress> IAsyncActionWithProgress<TProgress>.Completed { get => completed as AsyncActionWithProgressCompletedHandler<TProgress>; set => SetCompleted(value); }
         AsyncOperationCompletedHandler<TResult> IAsyncOperation<TResult>.Completed { get => completed as AsyncOperationCompletedHandler<TResult>; set => SetCompleted(value); }
         AsyncOperationWithProgressCompletedHandler<TResult, TProgress> IAsyncOperationWithProgress<TResult, TProgress>.Completed { get => completed as AsyncOperationWithProgressCompletedHandler<TResult, TProgress>; set => SetCompleted(value); }
-        AsyncActionProgressHandler<TProgress> IAsyncActionWithProgress<TProgress>.Progress { get => progress as AsyncActionProgressHandler<TProgress>; set => progress = value; }
         AsyncOperationProgressHandler<TResult, TProgress> IAsyncOperationWithProgress<TResult, TProgress>.Progress { get => progress as AsyncOperationProgressHandler<TResult, TProgress>; set => progress = value; }
 
         /// <summary>A handler set after the operation has ended is called at once, as in WinRT.</summary>
@@ -168,9 +156,6 @@ namespace System.Runtime.InteropServices.WindowsRuntime
         public static IAsyncOperation<TResult> Run<TResult>(Func<CancellationToken, Task<TResult>> taskProvider) =>
             new TaskAsyncInfo<TResult, object>((token, progress) => taskProvider(token));
 
-        public static IAsyncActionWithProgress<TProgress> Run<TProgress>(Func<CancellationToken, IProgress<TProgress>, Task> taskProvider) =>
-            new TaskAsyncInfo<object, TProgress>((token, progress) => AsObjectTask(taskProvider(token, progress)));
-
         public static IAsyncOperationWithProgress<TResult, TProgress> Run<TResult, TProgress>(Func<CancellationToken, IProgress<TProgress>, Task<TResult>> taskProvider) =>
             new TaskAsyncInfo<TResult, TProgress>(taskProvider);
 
@@ -188,8 +173,6 @@ namespace System
     {
         public static Task AsTask(this IAsyncAction source) => AsTask(source, CancellationToken.None);
         public static Task AsTask(this IAsyncAction source, CancellationToken cancellationToken) => AsTask<object>(source, cancellationToken, null);
-        public static Task AsTask<TProgress>(this IAsyncActionWithProgress<TProgress> source) => AsTask(source, CancellationToken.None);
-        public static Task AsTask<TProgress>(this IAsyncActionWithProgress<TProgress> source, CancellationToken cancellationToken) => AsTask<object>(source, cancellationToken, null);
         public static Task<TResult> AsTask<TResult>(this IAsyncOperation<TResult> source) => AsTask(source, CancellationToken.None);
         public static Task<TResult> AsTask<TResult>(this IAsyncOperation<TResult> source, CancellationToken cancellationToken) => AsTask<TResult>(source, cancellationToken, null);
         public static Task<TResult> AsTask<TResult, TProgress>(this IAsyncOperationWithProgress<TResult, TProgress> source) => AsTask(source, CancellationToken.None);
@@ -199,7 +182,6 @@ namespace System
             AsTask<TResult>(source, cancellationToken, () => source.Progress = (info, value) => progress.Report(value));
 
         public static TaskAwaiter GetAwaiter(this IAsyncAction source) => source.AsTask().GetAwaiter();
-        public static TaskAwaiter GetAwaiter<TProgress>(this IAsyncActionWithProgress<TProgress> source) => source.AsTask().GetAwaiter();
         public static TaskAwaiter<TResult> GetAwaiter<TResult>(this IAsyncOperation<TResult> source) => source.AsTask().GetAwaiter();
         public static TaskAwaiter<TResult> GetAwaiter<TResult, TProgress>(this IAsyncOperationWithProgress<TResult, TProgress> source) => source.AsTask().GetAwaiter();
 

@@ -99,8 +99,6 @@ namespace Windows.Storage
 
         public IAsyncOperation<StorageFolder> GetFolderAsync(string name) => GetFolderFromPathAsync(PathOf(name));
 
-        public IAsyncOperation<StorageFolder> CreateFolderAsync(string desiredName) => CreateFolderAsync(desiredName, CreationCollisionOption.FailIfExists);
-
         public IAsyncOperation<StorageFolder> CreateFolderAsync(string desiredName, CreationCollisionOption options) => Run(() =>
         {
             string path = Unique(PathOf(desiredName), options, Directory.Exists(PathOf(desiredName)) || File.Exists(PathOf(desiredName)));
@@ -113,8 +111,6 @@ namespace Windows.Storage
             Run(() => (IReadOnlyList<StorageFolder>)Directory.GetDirectories(Path).OrderBy(path => path, StringComparer.Ordinal).Select(path => new StorageFolder(path)).ToList());
 
         public IAsyncOperation<StorageFile> GetFileAsync(string name) => StorageFile.GetFileFromPathAsync(PathOf(name));
-
-        public IAsyncOperation<StorageFile> CreateFileAsync(string desiredName) => CreateFileAsync(desiredName, CreationCollisionOption.FailIfExists);
 
         public IAsyncOperation<StorageFile> CreateFileAsync(string desiredName, CreationCollisionOption options) => Run(() =>
         {
@@ -201,19 +197,11 @@ namespace Windows.Storage
             File.Delete(Path);
         }, token));
 
-        public IAsyncAction MoveAsync(StorageFolder destinationFolder) => MoveAsync(destinationFolder, Name, NameCollisionOption.FailIfExists);
-
-        public IAsyncAction MoveAsync(StorageFolder destinationFolder, string desiredNewName) => MoveAsync(destinationFolder, desiredNewName, NameCollisionOption.FailIfExists);
-
-        public IAsyncAction MoveAsync(StorageFolder destinationFolder, string desiredNewName, NameCollisionOption option) => AsyncInfo.Run(token => Task.Run(() =>
+        public IAsyncAction MoveAsync(StorageFolder destinationFolder) => AsyncInfo.Run(token => Task.Run(() =>
         {
-            string target = Target(destinationFolder, desiredNewName, option);
+            string target = Target(destinationFolder, Name, NameCollisionOption.FailIfExists);
             File.Move(Path, target, true);
         }, token));
-
-        public IAsyncOperation<StorageFile> CopyAsync(StorageFolder destinationFolder) => CopyAsync(destinationFolder, Name, NameCollisionOption.FailIfExists);
-
-        public IAsyncOperation<StorageFile> CopyAsync(StorageFolder destinationFolder, string desiredNewName) => CopyAsync(destinationFolder, desiredNewName, NameCollisionOption.FailIfExists);
 
         public IAsyncOperation<StorageFile> CopyAsync(StorageFolder destinationFolder, string desiredNewName, NameCollisionOption option) => StorageFolder.Run(() =>
         {
@@ -346,12 +334,8 @@ namespace System.IO
 
     public static class WindowsRuntimeStreamExtensions
     {
-        public static Stream AsStreamForRead(this IInputStream windowsRuntimeStream) => AsStreamForRead(windowsRuntimeStream, 0);
-
         public static Stream AsStreamForRead(this IInputStream windowsRuntimeStream, int bufferSize) => ((RandomAccessStream)windowsRuntimeStream).Stream;
 
         public static Stream AsStreamForWrite(this IOutputStream windowsRuntimeStream) => ((RandomAccessStream)windowsRuntimeStream).Stream;
-
-        public static Stream AsStreamForWrite(this IOutputStream windowsRuntimeStream, int bufferSize) => ((RandomAccessStream)windowsRuntimeStream).Stream;
     }
 }

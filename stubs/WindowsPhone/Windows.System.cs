@@ -33,15 +33,9 @@ namespace Windows.System.Threading
 
         ThreadPoolTimer(TimerElapsedHandler handler, TimeSpan delay, TimeSpan period)
         {
-            Delay = delay;
-            Period = period;
             timer = new Timer(state => handler(this), null, Timeout.Infinite, Timeout.Infinite);
             timer.Change(delay, period == TimeSpan.Zero ? Timeout.InfiniteTimeSpan : period);
         }
-
-        public TimeSpan Delay { get; }
-
-        public TimeSpan Period { get; }
 
         public static ThreadPoolTimer CreateTimer(TimerElapsedHandler handler, TimeSpan delay) => new ThreadPoolTimer(handler, delay, TimeSpan.Zero);
 
@@ -65,8 +59,6 @@ namespace Windows.UI.Core
     /// <summary>The phone's one UI thread (Deployment.Current.Dispatcher), seen from WinRT.</summary>
     public sealed class CoreDispatcher
     {
-        public bool HasThreadAccess => global::System.Windows.Deployment.Current.Dispatcher.CheckAccess();
-
         public IAsyncAction RunAsync(CoreDispatcherPriority priority, DispatchedHandler agileCallback)
         {
             TaskCompletionSource<object> done = new TaskCompletionSource<object>();
@@ -121,8 +113,6 @@ namespace Windows.Networking
 
     public sealed class EndpointPair
     {
-        public HostName RemoteHostName { get; set; }
-        public string RemoteServiceName { get; set; }
     }
 }
 
@@ -133,7 +123,7 @@ namespace Windows.Networking.Sockets
         /// <summary>Resolves the host name; one endpoint pair per address.</summary>
         public static IAsyncOperation<IReadOnlyList<EndpointPair>> GetEndpointPairsAsync(HostName remoteHostName, string remoteServiceName) =>
             AsyncInfo.Run(async token => (IReadOnlyList<EndpointPair>)(await Dns.GetHostAddressesAsync(remoteHostName.DisplayName, token))
-                .Select(address => new EndpointPair { RemoteHostName = new HostName(address.ToString()), RemoteServiceName = remoteServiceName }).ToList());
+                .Select(address => new EndpointPair()).ToList());
 
         public void Dispose()
         {
