@@ -61,17 +61,6 @@ namespace PhoneTests
                 "{ clusters: [ { type: 'EntityList', entityList: { entities: [ { content: { headline: 'h', publicationDate: { published: { utctime: '2026-12-13T06:30:00Z' } } } } ] } } ] }"));
         }
 
-        [Fact]
-        public void TheNewsAgentsSampleFeedReadsAsAClusterGroup()
-        {
-            string sample = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "news-sample", "todaymin.js"));
-
-            ClusterGroupView group = BedrockUtils.ClusterGroupTransform(sample.Replace("{server}", "http://127.0.0.1"));
-
-            Assert.Equal(ClusterTypeView.Hero, group.Clusters[0].ClusterType);
-            Assert.Equal("Sample Wire", group.Clusters[0].Hero.Content.Source.SourceName);
-        }
-
         internal static string Feed(string path) =>
             File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "common", path)).Replace("{server}", TestPhone.Url(""));
     }

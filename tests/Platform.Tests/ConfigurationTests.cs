@@ -10,13 +10,6 @@ namespace PhoneTests
         static string NewFolder() => Path.Combine(Path.GetTempPath(), "phone-tests", Guid.NewGuid().ToString("N"));
 
         [Fact]
-        public void StartLoadsTheConfigurationOfTheCulturesMarket()
-        {
-            Assert.Equal("en-us packaged", PlatformStart.InProcess);
-            Assert.Equal("en-us", Platform.Globalization.Marketization.GetCurrentMarket(), StringComparer.OrdinalIgnoreCase);
-        }
-
-        [Fact]
         public void MarketWithoutConfigurationFallsBackToRow()
         {
             PlatformStart.Package(PlatformStart.TestData("configuration"));

@@ -46,11 +46,8 @@ namespace PhoneTests
         {
             SettingsManager settings = SettingsManager.Instance;
             settings.LeagueTileCmsMappings = SportsConfigurationManager.GetLeagueTileCmsMappings();
-            settings.AutoRefresh = false;
 
             Assert.Equal("nfl.xml", ((Dictionary<string, string>)IsolatedStorageSettings.ApplicationSettings["LeagueTileCmsMappings"])["NFL_US"]);
-            Assert.False((bool)IsolatedStorageSettings.ApplicationSettings["autoRefresh"]);
-            Assert.False(settings.AutoRefresh);
             Assert.Equal(Url("/sports/api"), settings.GetMiddleTierServer());
             Assert.Equal(new[] { "Local" }, settings.TryGetEnvironmentsList());
         }

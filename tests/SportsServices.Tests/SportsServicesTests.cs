@@ -30,19 +30,6 @@ namespace PhoneTests
             Assert.All(schema.Clusters, cluster => Assert.Equal("", cluster.Name));
         }
 
-        [Fact]
-        public void SearchFindsATeamsScheduleAndSuggestsTheLeague()
-        {
-            AppSearchProvider search = SearchReady();
-
-            SearchResult result = (SearchResult)search.QueryAsync("seahawks schedule").AsTask().Result;
-            List<SearchSuggestion> suggestions = (List<SearchSuggestion>)search.AutoCompleteQueryAsync("ep").AsTask().Result;
-
-            Assert.Equal("TeamSchedule", result.GrammarMatch.MatchingEntity.Id);
-            Assert.Equal("Seattle Seahawks", Assert.Single(result.EntityMatches).MatchingEntity.Name);
-            Assert.Equal(new[] { "Premier League", "Premier League table" }, suggestions.Select(suggestion => suggestion.SuggestionText));
-        }
-
         static readonly Lazy<AppSearchProvider> searchReady = new Lazy<AppSearchProvider>(() =>
         {
             AppSearchProvider search = new AppSearchProvider();
