@@ -4,10 +4,6 @@ using System.Xml.Serialization;
 namespace ValmeTec.Phone.WeatherSharedServices.Models.VE
 {
     /// <summary>
-    /// Member names are matched through the DataMember names, which follow the reply's
-    /// lower-camel-case JSON keys.
-    /// </summary>
-    /// <summary>
     /// The root of the reply: its resource sets.
     /// </summary>
     [DataContract]
@@ -17,6 +13,10 @@ namespace ValmeTec.Phone.WeatherSharedServices.Models.VE
         public ResourceSet[] ResourceSets { get; set; }
     }
 
+    /// <summary>
+    /// Member names are matched through the DataMember names, which follow the reply's
+    /// lower-camel-case JSON keys.
+    /// </summary>
     [DataContract]
     public class ResourceSet
     {
