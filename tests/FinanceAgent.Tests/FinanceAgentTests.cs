@@ -10,12 +10,12 @@ namespace PhoneTests
     public class FinanceAgentTests
     {
         const string Agent = "ValmeTec.Phone.FinanceBackgroundAgent";
-        const string Index = "/Views/IndexDetails.xaml?name=FTSE%20100&entity=199.10.UKX&dest=IndexDetails&panel=Overview&decodedentity=199.10.UKX&indexShortName=FTSE";
-        const string Stock = "/Views/StockDetails.xaml?name=MICROSOFT%20CORP&entity=126.1.MSFT.NAS&dest=StockDetails&panel=Overview&decodedentity=126.1.MSFT.NAS";
-        const string Fund = "/Views/MfDetails.xaml?name=VANGUARD%20500%20INDEX%20ADMIRAL&entity=F00000VFIAX&dest=MfDetails&panel=Overview&decodedentity=F00000VFIAX";
+        const string Index = "/Views/IndexDetails.xaml?name=HARBOUR%20100&entity=199.10.HBX&dest=IndexDetails&panel=Overview&decodedentity=199.10.HBX&indexShortName=HARBOUR";
+        const string Stock = "/Views/StockDetails.xaml?name=FERNHILL%20CORP&entity=126.1.FNHL.NAS&dest=StockDetails&panel=Overview&decodedentity=126.1.FNHL.NAS";
+        const string Fund = "/Views/MfDetails.xaml?name=LAKESIDE%20500%20INDEX%20FUND&entity=F00000LKSFX&dest=MfDetails&panel=Overview&decodedentity=F00000LKSFX";
         const string GlobSettings = @"{""currentMarket"":""en-GB"",""HomePageIndices"":[
             {""symbol"":""DJI"",""fullInstrument"":""126.10.!DJI.126.$INDU"",""LocalizedShortName"":""DOW""},
-            {""symbol"":""UKX"",""fullInstrument"":""199.10.UKX"",""LocalizedShortName"":""FTSE""}]}";
+            {""symbol"":""HBX"",""fullInstrument"":""199.10.HBX"",""LocalizedShortName"":""HARBOUR""}]}";
 
         static string[] Set(string key, string value) => new[] { "set", key, value };
         static string[] Pin(string uri) => new[] { "pin", uri };
@@ -54,12 +54,12 @@ namespace PhoneTests
             Assert.Matches(Image("WideBackBackgroundImage", "PRIMARY_TILE", "Primary_Wideback", "691x336"), primary);
             Assert.Matches(Image("BackBackgroundImage", "PRIMARY_TILE", "Primary_Mediumback", "336x336"), primary);
 
-            Assert.Contains("  Title: FTSE 100", Tile(shown, 2));
-            Assert.Matches(Image("BackgroundImage", "199.10.UKX", "Secondary_Mediumback", "336x336"), Tile(shown, 2));
-            Assert.Contains("  Title: Microsoft Corp", Tile(shown, 3));
-            Assert.Matches(Image("BackgroundImage", "126.1.MSFT.NAS", "Secondary_Mediumback", "336x336"), Tile(shown, 3));
-            Assert.Contains("  Title: Vanguard 500 I...", Tile(shown, 4));
-            Assert.Matches(Image("BackgroundImage", "F00000VFIAX", "Secondary_Mediumback", "336x336"), Tile(shown, 4));
+            Assert.Contains("  Title: HARBOUR 100", Tile(shown, 2));
+            Assert.Matches(Image("BackgroundImage", "199.10.HBX", "Secondary_Mediumback", "336x336"), Tile(shown, 2));
+            Assert.Contains("  Title: Fernhill Corp", Tile(shown, 3));
+            Assert.Matches(Image("BackgroundImage", "126.1.FNHL.NAS", "Secondary_Mediumback", "336x336"), Tile(shown, 3));
+            Assert.Contains("  Title: Lakeside 500 I...", Tile(shown, 4));
+            Assert.Matches(Image("BackgroundImage", "F00000LKSFX", "Secondary_Mediumback", "336x336"), Tile(shown, 4));
         }
 
         [Fact]
@@ -72,7 +72,7 @@ namespace PhoneTests
             Assert.Contains("  Title: Markets", Tile(shown, 1));
             Assert.Contains("  WideBackgroundImage: /Assets/Logos/Finance_FlipCycle_Large.png", Tile(shown, 1));
             Assert.Contains("  BackgroundImage: /Assets/Logos/Index_Stock_FlipCycle_Medium.png", Tile(shown, 2));
-            Assert.Contains("  Title: FTSE 100", Tile(shown, 2));
+            Assert.Contains("  Title: HARBOUR 100", Tile(shown, 2));
             Assert.Contains("  BackgroundImage: /Assets/Logos/Fund_FlipCycle_Medium.png", Tile(shown, 3));
         }
 
@@ -81,7 +81,7 @@ namespace PhoneTests
         {
             // The default title and indices replace the app's; the default back index (CCO) and
             // the pinned stock have no quote on the server.
-            const string missing = "/Views/StockDetails.xaml?name=APPLE&entity=126.1.AAPL.NAS&dest=StockDetails&panel=Overview&decodedentity=126.1.AAPL.NAS";
+            const string missing = "/Views/StockDetails.xaml?name=KESTREL&entity=126.1.KSTR.NAS&dest=StockDetails&panel=Overview&decodedentity=126.1.KSTR.NAS";
             string shown = Host(FinanceApp(true, Pin(missing), RunAgent));
 
             Assert.Contains("completed", shown);

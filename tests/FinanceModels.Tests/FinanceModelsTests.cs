@@ -27,14 +27,14 @@ namespace PhoneTests
 
             Assert.Equal(new[]
             {
-                "stock AAPL: Apple (Deutschland), 250.5 (+1.50%), instrument 126.1.AAPL.NAS",
-                "stock AAPL: APPLE INC, 250.5 (+1.50%), instrument 126.1.AAPL.NAS",
-                "stock !UKX: FTSE 100, 9703.16 (-0.18%), instrument 199.10.!UKX.199.UKX",
+                "stock KSTR: Kestrel (Deutschland), 250.5 (+1.50%), instrument 126.1.KSTR.NAS",
+                "stock KSTR: KESTREL INC, 250.5 (+1.50%), instrument 126.1.KSTR.NAS",
+                "stock !HBX: HARBOUR 100, 9703.16 (-0.18%), instrument 199.10.!HBX.199.HBX",
                 "fund F0000AAA: Weltfonds, NAV 10.5",
-                "instruments (2): 126.1.AAPL,199.10.!UKX",
-                "  126.1.AAPL.NAS: exchange 126, type 1, symbol AAPL, equity NAS AAPL",
-                "  199.10.!UKX.199.UKX: exchange 199, type 10, symbol !UKX, equity 199 UKX",
-                "chart !UKX (3 points, close 9720): last 9703.16 at 15:00, change -16.84 (-0.17%), market closed",
+                "instruments (2): 126.1.KSTR,199.10.!HBX",
+                "  126.1.KSTR.NAS: exchange 126, type 1, symbol KSTR, equity NAS KSTR",
+                "  199.10.!HBX.199.HBX: exchange 199, type 10, symbol !HBX, equity 199 HBX",
+                "chart !HBX (3 points, close 9720): last 9703.16 at 15:00, change -16.84 (-0.17%), market closed",
             }, output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
         }
 
@@ -42,24 +42,24 @@ namespace PhoneTests
         public void InstrumentStringsSplitIntoExchangeTypeAndSymbols()
         {
             InstrumentItem full = new InstrumentItem("MCO.FUT.A.NYQ.US$$LY6.CE");
-            InstrumentItem shortForm = new InstrumentItem("NCM.EQT.AAPL.NCM.AAPL");
+            InstrumentItem shortForm = new InstrumentItem("NCM.EQT.KSTR.NCM.KSTR");
             shortForm.RefreshInputInstrument();
 
             Assert.Equal(new[] { "MCO", "FUT", "A", "NYQ", "US$$LY6.CE", "MCO.FUT.A" },
                 new[] { full.RTExchangeId, full.SecurityType, full.RTSymbol, full.EquityExchangeId, full.EquitySymbol, full.RTInstrument });
-            Assert.Equal("NCM.EQT.AAPL.NCM", shortForm.InputInstrument);
-            Assert.Null(new InstrumentItem("IND.DJI").SecurityType);
+            Assert.Equal("NCM.EQT.KSTR.NCM", shortForm.InputInstrument);
+            Assert.Null(new InstrumentItem("IND.VLI").SecurityType);
         }
 
         [Fact]
         public void InstrumentListsDropRepeatsAndUnreadableEntries()
         {
-            InstrumentItemList fromText = new InstrumentItemList("IND.IND.DJI,,IND.IND.DJI,bad,NYQ.EQT.MSFT");
-            InstrumentItemList fromList = new InstrumentItemList(new List<string> { "NYQ.EQT.MSFT", "x", "NYQ.EQT.MSFT" });
+            InstrumentItemList fromText = new InstrumentItemList("IND.IND.VLI,,IND.IND.VLI,bad,NYQ.EQT.FNHL");
+            InstrumentItemList fromList = new InstrumentItemList(new List<string> { "NYQ.EQT.FNHL", "x", "NYQ.EQT.FNHL" });
 
             Assert.Equal(2, fromText.Count);
-            Assert.Equal(new[] { "IND.IND.DJI", "NYQ.EQT.MSFT" }, fromText.GetAllRealTimeInstruments().Split(',').OrderBy(s => s));
-            Assert.Equal((1, 0), (fromList.Count, fromList.IndexOf("NYQ.EQT.MSFT")));
+            Assert.Equal(new[] { "IND.IND.VLI", "NYQ.EQT.FNHL" }, fromText.GetAllRealTimeInstruments().Split(',').OrderBy(s => s));
+            Assert.Equal((1, 0), (fromList.Count, fromList.IndexOf("NYQ.EQT.FNHL")));
             Assert.Equal(0, new InstrumentItemList("").Count);
         }
 
@@ -89,10 +89,10 @@ namespace PhoneTests
                 EndTime = new DateTime(2000, 1, 1, 2, 0, 0),
                 Series = new List<DataPoint> { new DataPoint(60, 190), new DataPoint(30, 210) },
             };
-            AppTileChartData open = new AppTileChartData("DJI", chart, ChartGenerationStatus.Created);
+            AppTileChartData open = new AppTileChartData("VLI", chart, ChartGenerationStatus.Created);
             chart.EndTime = new DateTime(2000, 1, 1, 1, 15, 0);
-            AppTileChartData closed = new AppTileChartData("DJI", chart, ChartGenerationStatus.Created);
-            AppTileChartData empty = new AppTileChartData("DJI", new ChartData(), ChartGenerationStatus.BadData);
+            AppTileChartData closed = new AppTileChartData("VLI", chart, ChartGenerationStatus.Created);
+            AppTileChartData empty = new AppTileChartData("VLI", new ChartData(), ChartGenerationStatus.BadData);
 
             Assert.Equal((10.0, 5.0, true), (open.Change.Value, open.ChangePct.Value, open.IsOpen));
             Assert.Equal(new DateTime(2000, 1, 1, 1, 30, 0), open.LastDataPoint);

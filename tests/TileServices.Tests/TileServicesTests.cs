@@ -32,10 +32,10 @@ namespace PhoneTests
         public void PrimaryQuoteOfAnOpenMarketShowsTheTradeTime()
         {
             TileData data = TileDataHelper.GetTileData(
-                @"{""rtQ"":{""Lp"":1234.5,""Ld"":""05-03-2014"",""Lt"":""14:30:00"",""tz"":""IST"",""Eqsm"":""NIFTY"",""Opn"":1,""Chp"":1.25},""enUrl"":""http%3A%2F%2Fhost%2Fa.jpg""}",
-                "NIFTY 50", TileDataHelper.isPrimaryTile);
+                @"{""rtQ"":{""Lp"":1234.5,""Ld"":""05-03-2014"",""Lt"":""14:30:00"",""tz"":""IST"",""Eqsm"":""MONSOON"",""Opn"":1,""Chp"":1.25},""enUrl"":""http%3A%2F%2Fhost%2Fa.jpg""}",
+                "MONSOON 50", TileDataHelper.isPrimaryTile);
 
-            Assert.Equal(new[] { "NIFTY 50", "1,234.50", "+1.25%", "02:30 PM IST", "", "http%3A%2F%2Fhost%2Fa.jpg" },
+            Assert.Equal(new[] { "MONSOON 50", "1,234.50", "+1.25%", "02:30 PM IST", "", "http%3A%2F%2Fhost%2Fa.jpg" },
                 new[] { data.IndexName, data.Change, data.ChangePerc, data.Date, data.Ticker, data.ImageUrl });
         }
 
@@ -43,10 +43,10 @@ namespace PhoneTests
         public void StockQuoteOfAClosedMarketShowsTheTradeDateAndTicker()
         {
             TileData data = TileDataHelper.GetTileData(
-                @"[{""Lp"":478.53,""Ld"":""05-03-2014"",""Lt"":""15:58:00"",""tz"":""EST"",""Eqsm"":""MSFT"",""Opn"":0,""Chp"":-1.27}]",
-                "Microsoft", "StockDetailsOverview");
+                @"[{""Lp"":478.53,""Ld"":""05-03-2014"",""Lt"":""15:58:00"",""tz"":""EST"",""Eqsm"":""FNHL"",""Opn"":0,""Chp"":-1.27}]",
+                "Fernhill", "StockDetailsOverview");
 
-            Assert.Equal(new[] { "478.53", "-1.27%", "3/5/2014", "MSFT" }, new[] { data.Change, data.ChangePerc, data.Date, data.Ticker });
+            Assert.Equal(new[] { "478.53", "-1.27%", "3/5/2014", "FNHL" }, new[] { data.Change, data.ChangePerc, data.Date, data.Ticker });
         }
 
         [Fact]
@@ -60,8 +60,8 @@ namespace PhoneTests
         [Fact]
         public void EmptyFeedsShowDashes()
         {
-            foreach (TileData data in new[] { TileDataHelper.GetTileData("[]", "FTSE", TileDataHelper.isIndex), TileDataHelper.GetTileData("", "FTSE", TileDataHelper.isPrimaryTile) })
-                Assert.Equal(new[] { "FTSE", "-", "-", "-" }, new[] { data.IndexName, data.Change, data.ChangePerc, data.Date });
+            foreach (TileData data in new[] { TileDataHelper.GetTileData("[]", "HARBOUR", TileDataHelper.isIndex), TileDataHelper.GetTileData("", "HARBOUR", TileDataHelper.isPrimaryTile) })
+                Assert.Equal(new[] { "HARBOUR", "-", "-", "-" }, new[] { data.IndexName, data.Change, data.ChangePerc, data.Date });
         }
 
         [Fact]
@@ -92,14 +92,14 @@ namespace PhoneTests
         [Fact]
         public void WideFaceShowsTheQuoteOverTheFeedPictureOrFinanceGreen()
         {
-            TileData rising = new TileData { IndexName = "DOW", Date = "3/5/2014", Change = "48,458.05", ChangePerc = "+0.62%" };
-            Grid pictured = (Grid)TileUIGeneratorFactory.GetTileUIGenerator(TileSize.Wide, TileType.Primary, TileTemplateType.Flip, "I", "DOW",
+            TileData rising = new TileData { IndexName = "VALLEY", Date = "3/5/2014", Change = "48,458.05", ChangePerc = "+0.62%" };
+            Grid pictured = (Grid)TileUIGeneratorFactory.GetTileUIGenerator(TileSize.Wide, TileType.Primary, TileTemplateType.Flip, "I", "VALLEY",
                 System.Net.WebUtility.UrlEncode(Url("/images/wide.jpg"))).CreateTileUIElement(rising, TileDataHelper.isPrimaryTile);
-            Grid plain = (Grid)TileUIGeneratorFactory.GetTileUIGenerator(TileSize.Wide, TileType.Primary, TileTemplateType.Flip, "I", "DOW",
+            Grid plain = (Grid)TileUIGeneratorFactory.GetTileUIGenerator(TileSize.Wide, TileType.Primary, TileTemplateType.Flip, "I", "VALLEY",
                 Url("/images/missing.jpg")).CreateTileUIElement(rising, TileDataHelper.isPrimaryTile);
 
             Assert.Equal((691.0, 336.0), (pictured.Width, pictured.Height));
-            Assert.Equal(new[] { "DOW", "3/5/2014", "▲", " 48,458.05", "+0.62%" }, Texts(pictured));
+            Assert.Equal(new[] { "VALLEY", "3/5/2014", "▲", " 48,458.05", "+0.62%" }, Texts(pictured));
             Assert.IsType<ImageBrush>(pictured.Background);
             Assert.Equal(Color.FromArgb(0xFF, 0x00, 0x8A, 0x00), ((SolidColorBrush)plain.Background).Color);
         }
@@ -107,16 +107,16 @@ namespace PhoneTests
         [Fact]
         public void MediumFaceNamesAStockByItsTickerAndAnIndexByItsName()
         {
-            TileData falling = new TileData { IndexName = "FTSE", Ticker = "BERKSHIRE.B", Date = "d", Change = "9.00", ChangePerc = "-0.18%" };
-            TileData flat = new TileData { IndexName = "FTSE", Ticker = "UKX", Date = "d", Change = "9.00", ChangePerc = "0.00%" };
+            TileData falling = new TileData { IndexName = "HARBOUR", Ticker = "BRAMBLEDEN.B", Date = "d", Change = "9.00", ChangePerc = "-0.18%" };
+            TileData flat = new TileData { IndexName = "HARBOUR", Ticker = "HBX", Date = "d", Change = "9.00", ChangePerc = "0.00%" };
 
-            UIElement stock = TileUIGeneratorFactory.GetTileUIGenerator(TileSize.Medium, TileType.Secondary, TileTemplateType.Flip, "I", "Berkshire")
+            UIElement stock = TileUIGeneratorFactory.GetTileUIGenerator(TileSize.Medium, TileType.Secondary, TileTemplateType.Flip, "I", "Brambleden")
                 .CreateTileUIElement(falling, "StockDetailsOverview");
-            UIElement index = TileUIGeneratorFactory.GetTileUIGenerator(TileSize.Medium, TileType.Primary, TileTemplateType.Flip, "I", "FTSE")
+            UIElement index = TileUIGeneratorFactory.GetTileUIGenerator(TileSize.Medium, TileType.Primary, TileTemplateType.Flip, "I", "HARBOUR")
                 .CreateTileUIElement(flat, TileDataHelper.isIndex);
 
-            Assert.Equal(new[] { "BERKSH...", "▼ 9.00", "-0.18%", "d" }, Texts(stock));
-            Assert.Equal(new[] { "FTSE", "= 9.00", "0.00%", "d" }, Texts(index));
+            Assert.Equal(new[] { "BRAMBL...", "▼ 9.00", "-0.18%", "d" }, Texts(stock));
+            Assert.Equal(new[] { "HARBOUR", "= 9.00", "0.00%", "d" }, Texts(index));
         }
     }
 }
