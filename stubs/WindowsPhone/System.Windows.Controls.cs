@@ -102,7 +102,8 @@ namespace System.Windows.Controls
 
     /// <summary>
     /// Items with one selected. A change of selection raises SelectionChanged with the item left
-    /// and the item selected (null where there is none).
+    /// and the item selected (null where there is none); setting the selected index again, or one
+    /// past the items, changes nothing.
     /// </summary>
     public class Selector : Control
     {
@@ -131,6 +132,8 @@ namespace System.Windows.Controls
             get { return selectedIndex; }
             set
             {
+                if (value == selectedIndex || value >= System.Linq.Enumerable.Count(System.Linq.Enumerable.Cast<object>(items ?? new object[0])))
+                    return;
                 object removed = SelectedItem;
                 selectedIndex = value;
                 OnSelectionChanged(new SelectionChangedEventArgs(new System.Collections.Generic.List<object> { removed }, new System.Collections.Generic.List<object> { SelectedItem }));

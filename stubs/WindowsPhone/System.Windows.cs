@@ -177,7 +177,7 @@ namespace System.Windows
         internal readonly Collections.Generic.List<Markup.XamlBinding> Bindings = new Collections.Generic.List<Markup.XamlBinding>();
         internal Collections.Generic.Dictionary<string, object> NameScope;
 
-        /// <summary>The element's own data context, or else the one it inherits from its parent; setting it evaluates the bindings below.</summary>
+        /// <summary>The element's own data context, or else the one it inherits from its parent; setting it evaluates the bindings below that inherit it.</summary>
         public object DataContext
         {
             get { return dataContext ?? (Parent as FrameworkElement)?.DataContext; }
@@ -192,8 +192,10 @@ namespace System.Windows
         {
             foreach (Markup.XamlBinding binding in Bindings)
                 binding.Update(DataContext);
+            // A child with a data context of its own keeps its bindings.
             foreach (FrameworkElement child in Children)
-                child.UpdateBindings();
+                if (child.dataContext == null)
+                    child.UpdateBindings();
         }
 
         /// <summary>An element named with x:Name in the XAML this element was loaded from.</summary>
