@@ -1,10 +1,12 @@
 // The phone's part for a foreground app: it starts the app as the phone does (the Application, its
 // Launching event, the root frame navigated to the manifest's start page or to a tile's or toast's
 // URI), then passes on the user's taps and keys, and prints what the screen shows: the page, the
-// back stack, the app bar and the page's view model.
+// back stack, the app bar, what the view shows of its own (font, selected item, background) and the
+// page's view model.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics.Tracing;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
@@ -13,6 +15,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 using System.Xml.Linq;
 using Microsoft.Phone;
 using Microsoft.Phone.Controls;
@@ -30,6 +33,7 @@ namespace PhoneHost
         /// <summary>Launches the app and runs the commands read from input, one a line, until its end or the app closes.</summary>
         public static int Run(string uri, TextReader input, TextWriter output)
         {
+            HttpRequests.Start();
             OnUIThread(() =>
             {
                 // The app's deployment manifest names its Application class.
@@ -61,6 +65,9 @@ namespace PhoneHost
                     case "open":
                         OnUIThread(() => Open(int.Parse(argument), output));
                         break;
+                    case "more":
+                        OnUIThread(() => More(output));
+                        break;
                     case "back":
                         if (!frame.CanGoBack)
                             return Close(output);
@@ -86,7 +93,7 @@ namespace PhoneHost
                     case "show":
                         break;
                     default:
-                        output.WriteLine("commands: tap TEXT, select N, open N, back, deactivate, activate, close, show");
+                        output.WriteLine("commands: tap TEXT, select N, open N, more, back, deactivate, activate, close, show");
                         continue;
                 }
                 Print(output);
@@ -140,10 +147,11 @@ namespace PhoneHost
                 Console.Error.WriteLine("The app failed: " + failure);
         }
 
-        /// <summary>Waits until the UI thread is idle and the page and its panels have left their loading state.</summary>
+        /// <summary>Waits until the UI thread is idle, the app's requests are answered and the page and its panels have left their loading state.</summary>
         static void Settle()
         {
             DateTime end = DateTime.UtcNow + SettleTime;
+            bool quiet = false;
             do
             {
                 for (int round = 0; round < 3; round++)
@@ -157,8 +165,15 @@ namespace PhoneHost
                 // template does when it comes on screen.
                 if (panel?.GetType().GetProperty("IsVirtualized")?.GetValue(panel) is true)
                     OnUIThreadOnly(() => panel.GetType().GetMethod("Realize", Type.EmptyTypes).Invoke(panel, null));
-                else if (!IsLoading(page) && !IsLoading(panel))
-                    return;
+                else if (!IsLoading(page) && !IsLoading(panel) && HttpRequests.InFlight == 0)
+                {
+                    // Once more, for what the last answers started on the UI thread.
+                    if (quiet)
+                        return;
+                    quiet = true;
+                    continue;
+                }
+                quiet = false;
                 Thread.Sleep(100);
             }
             while (DateTime.UtcNow < end);
@@ -214,6 +229,17 @@ namespace PhoneHost
                 command.Execute(null);
         }
 
+        /// <summary>The user taps the "more" link under the list shown: its panel's ReadMore command runs.</summary>
+        static void More(TextWriter output)
+        {
+            object panel = SelectedPanel(((FrameworkElement)frame.Content).DataContext);
+            ICommand command = panel?.GetType().GetProperty("ReadMore")?.GetValue(panel) as ICommand;
+            if (command == null)
+                output.WriteLine("no more link");
+            else
+                command.Execute(null);
+        }
+
         /// <summary>The items a panel lists: those of its first collection that has any.</summary>
         static IEnumerable<object> Items(object panel)
         {
@@ -237,8 +263,29 @@ namespace PhoneHost
             if (bar != null)
                 output.WriteLine("app bar{0}: {1}", bar.IsVisible ? "" : " (hidden)", string.Join(", ",
                     bar.Buttons.Cast<ApplicationBarMenuItem>().Concat(bar.MenuItems.Cast<ApplicationBarMenuItem>()).Select(item => item.Text + (item.IsEnabled ? "" : " (disabled)"))));
+            string view = page == null ? "" : string.Join(", ", View(page));
+            if (view.Length > 0)
+                output.WriteLine("view: {0}", view);
             if (page?.DataContext != null)
                 Dump(page.DataContext, output, "", "", 4, new HashSet<object>());
+        }
+
+        /// <summary>What the page shows beside its view model: its own plain properties, its font, the item its selector shows and the frame's background.</summary>
+        static IEnumerable<string> View(PhoneApplicationPage page)
+        {
+            foreach (PropertyInfo property in page.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+            {
+                object value = property.GetValue(page);
+                if (value != null && (value.GetType().IsPrimitive || value.GetType().IsEnum || value is string))
+                    yield return property.Name + "=" + value;
+            }
+            if (page.FontFamily != null)
+                yield return "FontFamily=" + page.FontFamily.Source;
+            Selector selector = Elements(page).OfType<Selector>().FirstOrDefault();
+            if (selector != null)
+                yield return selector.GetType().Name + ".SelectedIndex=" + selector.SelectedIndex;
+            if (frame.Background is SolidColorBrush background)
+                yield return "frame Background=" + background.Color;
         }
 
         /// <summary>A view model's public state: its plain values on one line, then its collections and models, item by item.</summary>
@@ -281,6 +328,33 @@ namespace PhoneHost
                 else
                     Dump(property.Value, output, indent + "  ", property.Key + ": ", depth - 1, seen);
             }
+        }
+    }
+
+    /// <summary>Counts the app's HTTP requests that wait for their answer, from .NET's own events.</summary>
+    sealed class HttpRequests : EventListener
+    {
+        static HttpRequests listener;
+
+        static int inFlight;
+
+        internal static int InFlight => inFlight;
+
+        /// <summary>Starts counting, before the app makes its first request.</summary>
+        internal static void Start() => listener = listener ?? new HttpRequests();
+
+        protected override void OnEventSourceCreated(EventSource source)
+        {
+            if (source.Name == "System.Net.Http")
+                EnableEvents(source, EventLevel.Informational);
+        }
+
+        protected override void OnEventWritten(EventWrittenEventArgs e)
+        {
+            if (e.EventName == "RequestStart")
+                Interlocked.Increment(ref inFlight);
+            else if (e.EventName == "RequestStop")
+                Interlocked.Decrement(ref inFlight);
         }
     }
 }
