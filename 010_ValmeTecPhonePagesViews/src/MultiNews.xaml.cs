@@ -311,9 +311,8 @@ namespace ValmeTec.Phone.Pages.Views
             // Toggling the Favorite Buttons
             this.ToggleFavoriteButtons(true);
 
-            // this.pinning is only set for ContentParentDisplayGroup, so a delete on any other
-            // type fails here.
-            if (this.pinning.IsPagePinned())
+            // this.pinning is only set for a source; any other type has no tile to unpin.
+            if (this.pinning != null && this.pinning.IsPagePinned())
             {
                 // Removing the favourite also unpins the page, and the pin button is set up again
                 // afterwards.

@@ -159,8 +159,8 @@ namespace ValmeTec.Phone.Pages.Views
         }
 
         /// <summary>
-        /// This dereferences pinning, which is only set for TopStories and Source, the only types
-        /// whose app bar is visible.
+        /// Pinning is only set for TopStories and Source, the only types whose app bar is visible;
+        /// a page without it has no tile to unpin.
         /// </summary>
         private void Delete_Click()
         {
@@ -169,7 +169,7 @@ namespace ValmeTec.Phone.Pages.Views
 
             // Removing a favorite also unpins its tile, then refreshes the pin button so it offers
             // pinning again.
-            if (this.pinning.IsPagePinned())
+            if (this.pinning != null && this.pinning.IsPagePinned())
             {
                 this.pinning.UnpinPage();
                 EnablePinning(this.appBar.ApplicationBar, this.pinning);
