@@ -42,7 +42,7 @@ namespace ValmeTec.Phone.NewsApp
             app.Register<IItemsProvider<EntityListPanel>, string>("NewsClusterAllEntities", (c, mkt) => new NewsClusterDefinitionsPanelsProvider(
                 new EntityListPanelsProvider(new NetworkInfo("MarketCMSTodayFeed3"), mkt), new NewsClusterDefinitionsProvider(new NetworkInfo("NewsClusters"), mkt)));
             app.Register<IItemsProvider<EntityListPanel>, string>("NewsCluster", (c, mkt) => new NewsClusterPersistedOrderProvider(c.ResolveNamed<IItemsProvider<EntityListPanel>, string>("NewsClusterAllEntities", mkt)));
-            app.Register<ICompositePageMetadataProvider, string>("MultiNews", (c, mkt) => new EntityPanelsToCompositePageProvider(c.ResolveNamed<IItemsProvider<EntityListPanel>, string>("NewsCluster", mkt)));
+            app.Register<ICompositePageMetadataProvider, string>("MultiNews", (c, mkt) => new EntityPanelsToCompositePageProvider(new AdEntityListProvider(c.ResolveNamed<IItemsProvider<EntityListPanel>, string>("NewsCluster", mkt))));
             app.Register<ITileManager, string, Uri>("PartnerPano", (c, title, uri) => new TileManager(title, uri, new Uri("/Assets/Tiles/Partner.png", UriKind.Relative)));
             app.Register<ITileManager, string, Uri, EntityTypes>("News", (c, title, uri, type) => new TileManager(title, uri, new Uri("/Assets/Tiles/News.png", UriKind.Relative)));
             app.Register<ISettingsPanelsProvider>(c => new CommonSettingsPanelsProvider());
