@@ -62,6 +62,14 @@
               "source": { "name": "Valley Times" },
               "publicationDate": { "published": { "utctime": "134416116000000000" } }
             }
+          },
+          {
+            "destination": "news://application/view?entitytype=slideshow&pageId=SS1",
+            "content": {
+              "headline": "The storm in pictures",
+              "source": { "name": "Sample Wire" },
+              "publicationDate": { "published": { "utctime": "134416107000000000" } }
+            }
           }
         ]
       }
