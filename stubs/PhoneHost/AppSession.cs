@@ -151,7 +151,7 @@ namespace PhoneHost
         static void Settle()
         {
             DateTime end = DateTime.UtcNow + SettleTime;
-            bool quiet = false;
+            bool settledBefore = false;
             do
             {
                 for (int round = 0; round < 3; round++)
@@ -163,17 +163,16 @@ namespace PhoneHost
                 object page = (frame?.Content as FrameworkElement)?.DataContext, panel = SelectedPanel(page);
                 // Templates are not built: the panel a page shows is realized here, as its
                 // template does when it comes on screen.
+                bool settled = false;
                 if (panel?.GetType().GetProperty("IsVirtualized")?.GetValue(panel) is true)
                     OnUIThreadOnly(() => panel.GetType().GetMethod("Realize", Type.EmptyTypes).Invoke(panel, null));
-                else if (!IsLoading(page) && !IsLoading(panel) && HttpRequests.InFlight == 0)
-                {
-                    // Once more, for what the last answers started on the UI thread.
-                    if (quiet)
-                        return;
-                    quiet = true;
-                    continue;
-                }
-                quiet = false;
+                else
+                    settled = !IsLoading(page) && !IsLoading(panel) && HttpRequests.InFlight == 0;
+                // Settled twice, a while apart: a request the app was still preparing has gone
+                // out by then, and what the last answers started on the UI thread has run.
+                if (settled && settledBefore)
+                    return;
+                settledBefore = settled;
                 Thread.Sleep(100);
             }
             while (DateTime.UtcNow < end);
