@@ -41,7 +41,8 @@ namespace PhoneTests
             var world = (EntityListPanel)page.Panels[0];
             world.Realize();
             Assert.Equal(PanelState.Ready, CommonApp.Settled(world));
-            Assert.Equal(3, world.Items.Count);
+            // Its three headlines and the ad the ads feed has for World.
+            Assert.Equal(4, world.Items.Count);
         }
 
         [Fact]
