@@ -91,9 +91,10 @@ namespace Microsoft.Phone.Controls
             PhoneApplicationPage old = Content as PhoneApplicationPage;
             if (old != null)
             {
-                old.NavigatedFrom(args);
+                // As on the phone, the page left is in the back stack when it hears of it.
                 if (mode == NavigationMode.New)
                     backStack.Push(new JournalEntry { Source = CurrentSource, Content = old });
+                old.NavigatedFrom(args);
             }
             page.NavigationContext = new NavigationContext(uri);
             page.Parent = this;

@@ -1,6 +1,7 @@
 // Stand-in for the phone's push notification client (Microsoft.Phone.Notification): a named channel
 // that the push service gives a URI. The push service is not rebuilt: a channel's URI is made up
-// when it is opened and kept for the app, so Find sees it in a later run; no toast arrives by itself.
+// when it is opened and kept for the app, so Find sees it in a later run; no toast arrives by itself:
+// the host delivers one (Deliver) to the channels the running app has bound.
 using System;
 using System.Collections.Generic;
 
@@ -20,9 +21,25 @@ namespace Microsoft.Phone.Notification
     {
         const string ChannelsFile = "__PushChannels";
 
+        /// <summary>The channels the running app holds.</summary>
+        static readonly List<HttpNotificationChannel> Held = new List<HttpNotificationChannel>();
+
         public HttpNotificationChannel(string channelName)
         {
             ChannelName = channelName;
+            lock (Held)
+                Held.Add(this);
+        }
+
+        /// <summary>A toast for the running app: its channels bound to toasts that it listens to get it; false when none does.</summary>
+        internal static bool Deliver(IDictionary<string, string> toast)
+        {
+            List<HttpNotificationChannel> listening;
+            lock (Held)
+                listening = Held.FindAll(channel => channel.IsShellToastBound && channel.ShellToastNotificationReceived != null);
+            foreach (HttpNotificationChannel channel in listening)
+                channel.ShellToastNotificationReceived(channel, new NotificationEventArgs(toast));
+            return listening.Count > 0;
         }
 
         public string ChannelName { get; }

@@ -156,9 +156,30 @@ namespace System.Windows.Controls
     {
     }
 
+    /// <summary>A text box; a change of its text raises TextChanged.</summary>
     public class TextBox : Control
     {
-        public string Text { get; set; }
+        string text;
+
+        public event TextChangedEventHandler TextChanged;
+
+        public string Text
+        {
+            get { return text; }
+            set
+            {
+                if (text == value)
+                    return;
+                text = value;
+                TextChanged?.Invoke(this, new TextChangedEventArgs());
+            }
+        }
+    }
+
+    public delegate void TextChangedEventHandler(object sender, TextChangedEventArgs e);
+
+    public class TextChangedEventArgs : RoutedEventArgs
+    {
     }
 
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
