@@ -557,6 +557,8 @@ namespace ValmeTec.Phone.Common
                             toastNotificationHelper = new ToastNotificationHelper(backgroundColor, fontColor,
                                 new Uri("Assets/Logos/News_Notification.png", UriKind.RelativeOrAbsolute),
                                 new RelayCommand((p) => { navigation.Navigate(p.ToString(), "Navigation"); }));
+                            // A toast that comes while the app runs is shown in its banner.
+                            Platform.Notifications.NotificationManager.Instance.NotificationReceived += toastNotificationHelper.Show;
                         }
                     }
                 }

@@ -99,7 +99,7 @@ namespace ValmeTec.Phone.Controls
 
     /// <summary>
     /// The in-app toast banner: its colours and icon, and the command a tap runs with the toast's
-    /// navigation argument.
+    /// navigation argument. It shows the toast that came last (its title and message) until tapped.
     /// </summary>
     public class ToastNotificationHelper
     {
@@ -115,5 +115,25 @@ namespace ValmeTec.Phone.Controls
         public Color Foreground { get; private set; }
         public Uri Icon { get; private set; }
         public ICommand Navigate { get; private set; }
+
+        /// <summary>The toast shown (null when none is): its title, message and navigation argument.</summary>
+        public string Title { get; private set; }
+        public string Message { get; private set; }
+        public string Param { get; private set; }
+
+        public void Show(string title, string message, string param)
+        {
+            Title = title;
+            Message = message;
+            Param = param;
+        }
+
+        /// <summary>The user taps the banner: it closes, and the command runs with the toast's argument.</summary>
+        public void Tap()
+        {
+            string param = Param;
+            Title = Message = Param = null;
+            Navigate.Execute(param);
+        }
     }
 }

@@ -82,7 +82,7 @@ namespace ValmeTec.Phone.NewsApp.Pages
 
             // If user navigates to an RSS exception URL (media/blog channels), the url for the SourcesSearch page shows up as the next back stack url.
             // We don't want to go back to the SourcesSearch page when the user hits back. We want to go back to the previous page (such as News).
-            if (e.IsNavigationInitiator && e.NavigationMode != System.Windows.Navigation.NavigationMode.New && SourceListViewModel.RegionListMode != "Full")
+            if (e.IsNavigationInitiator && e.NavigationMode == System.Windows.Navigation.NavigationMode.New && SourceListViewModel.RegionListMode != "Full")
             {
                 INavigationService navigationService = ApplicationService.Container.Resolve<INavigationService>();
                 navigationService.RemoveBackEntry();
@@ -92,6 +92,11 @@ namespace ValmeTec.Phone.NewsApp.Pages
         private void AppBar_OnLoaded(object sender, RoutedEventArgs e)
         {
             base.AppBar_OnLoaded(sender, e);
+        }
+
+        private void SearchBox_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
+        {
+            SourceListViewModel.PopulateSearchBox.Execute((sender as System.Windows.Controls.TextBox).Text);
         }
 
         private void RegionList_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
