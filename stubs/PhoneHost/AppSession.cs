@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
@@ -16,7 +17,10 @@ using System.Windows.Input;
 using System.Xml.Linq;
 using Microsoft.Phone;
 using Microsoft.Phone.Controls;
+using Microsoft.Phone.Notification;
 using Microsoft.Phone.Shell;
+using Microsoft.Xna.Framework.GamerServices;
+using ValmeTec.Phone.Controls;
 
 namespace PhoneHost
 {
@@ -81,12 +85,39 @@ namespace PhoneHost
                             frame.Resume();
                         });
                         break;
+                    case "type":
+                        OnUIThread(() => TypeText(argument, output));
+                        break;
+                    case "toggle":
+                        OnUIThread(() => Toggle(int.Parse(argument), output));
+                        break;
+                    case "button":
+                        // The box may come a while after the app starts (Platform's version check).
+                        WaitFor(() => Guide.Shown != null);
+                        if (Guide.Shown == null)
+                            output.WriteLine("no message box shown");
+                        else
+                        {
+                            PrintMessageBox(output);
+                            OnUIThread(() => Guide.Press(int.Parse(argument)));
+                        }
+                        break;
+                    case "toast":
+                        string[] toast = argument.Split('|');
+                        Dictionary<string, string> fields = new Dictionary<string, string> { { "wp:Text1", toast[0] }, { "wp:Text2", toast.ElementAtOrDefault(1) }, { "wp:Param", toast.ElementAtOrDefault(2) } };
+                        // The app opens its push channel a while after it starts.
+                        bool received = false;
+                        WaitFor(() => { OnUIThreadOnly(() => received = HttpNotificationChannel.Deliver(fields)); return received; });
+                        if (!received)
+                            output.WriteLine("the app has no push channel bound to toasts");
+                        Settle();
+                        break;
                     case "close":
                         return Close(output);
                     case "show":
                         break;
                     default:
-                        output.WriteLine("commands: tap TEXT, select N, open N, back, deactivate, activate, close, show");
+                        output.WriteLine("commands: tap TEXT, select N, open N, type TEXT, toggle N, button N, toast TITLE|MESSAGE|PARAM, tap toast, back, deactivate, activate, close, show");
                         continue;
                 }
                 Print(output);
@@ -140,10 +171,53 @@ namespace PhoneHost
                 Console.Error.WriteLine("The app failed: " + failure);
         }
 
-        /// <summary>Waits until the UI thread is idle and the page and its panels have left their loading state.</summary>
+        /// <summary>The app's HTTP requests not yet answered (HttpClient's diagnostic events).</summary>
+        static int requestsInFlight;
+
+        static readonly IDisposable HttpWatch = DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(listener =>
+        {
+            if (listener.Name == "HttpHandlerDiagnosticListener")
+                listener.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
+                {
+                    if (e.Key == "System.Net.Http.HttpRequestOut.Start")
+                        Interlocked.Increment(ref requestsInFlight);
+                    else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                        Interlocked.Decrement(ref requestsInFlight);
+                }));
+        }));
+
+        sealed class Observer<T> : IObserver<T>
+        {
+            readonly Action<T> next;
+
+            public Observer(Action<T> next) => this.next = next;
+
+            public void OnNext(T value) => next(value);
+
+            public void OnError(Exception error)
+            {
+            }
+
+            public void OnCompleted()
+            {
+            }
+        }
+
+        /// <summary>Waits (at most the settle time) until the condition holds.</summary>
+        static void WaitFor(Func<bool> condition)
+        {
+            for (DateTime end = DateTime.UtcNow + SettleTime; !condition() && DateTime.UtcNow < end;)
+                Thread.Sleep(100);
+        }
+
+        /// <summary>
+        /// Waits until the UI thread is idle, the app's requests are answered and the page and its
+        /// panels have left their loading state, twice in a row.
+        /// </summary>
         static void Settle()
         {
             DateTime end = DateTime.UtcNow + SettleTime;
+            bool quiet = false;
             do
             {
                 for (int round = 0; round < 3; round++)
@@ -157,8 +231,14 @@ namespace PhoneHost
                 // template does when it comes on screen.
                 if (panel?.GetType().GetProperty("IsVirtualized")?.GetValue(panel) is true)
                     OnUIThreadOnly(() => panel.GetType().GetMethod("Realize", Type.EmptyTypes).Invoke(panel, null));
-                else if (!IsLoading(page) && !IsLoading(panel))
-                    return;
+                else if (!IsLoading(page) && !IsLoading(panel) && requestsInFlight == 0)
+                {
+                    if (quiet)
+                        return;
+                    quiet = true;
+                }
+                else
+                    quiet = false;
                 Thread.Sleep(100);
             }
             while (DateTime.UtcNow < end);
@@ -181,6 +261,15 @@ namespace PhoneHost
 
         static void Tap(string text, TextWriter output)
         {
+            if (text == "toast")
+            {
+                ToastNotificationHelper banner = ToastBanner();
+                if (banner?.Title == null)
+                    output.WriteLine("no toast shown");
+                else
+                    banner.Tap();
+                return;
+            }
             IApplicationBar bar = (frame.Content as PhoneApplicationPage)?.ApplicationBar;
             ApplicationBarMenuItem item = bar?.Buttons.Cast<ApplicationBarMenuItem>().Concat(bar.MenuItems.Cast<ApplicationBarMenuItem>())
                 .FirstOrDefault(candidate => string.Equals(candidate.Text, text, StringComparison.OrdinalIgnoreCase));
@@ -202,10 +291,25 @@ namespace PhoneHost
                 selector.SelectedIndex = index;
         }
 
-        /// <summary>The user taps item N of the list shown: its command runs.</summary>
+        /// <summary>
+        /// The user taps item N of the list shown (of a grouped list, counted across its groups):
+        /// in a list that picks items it is picked or dropped, else its command runs.
+        /// </summary>
         static void Open(int index, TextWriter output)
         {
-            object item = Items(SelectedPanel(((FrameworkElement)frame.Content).DataContext)).ElementAtOrDefault(index);
+            object panel = SelectedPanel(((FrameworkElement)frame.Content).DataContext);
+            IList picked = Picked(panel);
+            Type pickedType = picked?.GetType().GetGenericArguments().FirstOrDefault();
+            object item = Items(panel).SelectMany(entry => entry is IEnumerable group && pickedType?.IsInstanceOfType(entry) != true ? group.Cast<object>() : new[] { entry })
+                .ElementAtOrDefault(index);
+            if (item != null && picked != null)
+            {
+                if (picked.Contains(item))
+                    picked.Remove(item);
+                else
+                    picked.Add(item);
+                return;
+            }
             ICommand command = item?.GetType().GetProperties().Where(property => typeof(ICommand).IsAssignableFrom(property.PropertyType))
                 .OrderBy(property => property.Name == "Navigate" ? 0 : 1).Select(property => property.GetValue(item) as ICommand).FirstOrDefault(candidate => candidate != null);
             if (command == null)
@@ -213,6 +317,44 @@ namespace PhoneHost
             else
                 command.Execute(null);
         }
+
+        /// <summary>
+        /// What the user has picked in a list that picks items (with check boxes, as the sources
+        /// picker in its add mode and the clusters editor show): the panel's Selected… collection.
+        /// </summary>
+        static IList Picked(object panel) =>
+            panel == null || panel.GetType().GetProperty("IsAddMode")?.GetValue(panel) is false ? null
+            : panel.GetType().GetProperties().Where(property => property.Name.StartsWith("Selected", StringComparison.Ordinal) && typeof(IList).IsAssignableFrom(property.PropertyType))
+                .Select(property => property.GetValue(panel) as IList).FirstOrDefault(list => list != null);
+
+        /// <summary>The user types into the page's search box.</summary>
+        static void TypeText(string text, TextWriter output)
+        {
+            TextBox box = Elements((FrameworkElement)frame.Content).OfType<TextBox>().FirstOrDefault();
+            if (box == null)
+                output.WriteLine("no search box");
+            else
+                box.Text = text;
+        }
+
+        /// <summary>The user flips permission toggle N of the page shown (counted across its lists).</summary>
+        static void Toggle(int index, TextWriter output)
+        {
+            object panel = SelectedPanel(((FrameworkElement)frame.Content).DataContext);
+            PropertyInfo[] lists = panel?.GetType().GetProperties().Where(property => typeof(IEnumerable).IsAssignableFrom(property.PropertyType) && property.PropertyType != typeof(string)).ToArray();
+            object setting = (lists ?? new PropertyInfo[0]).SelectMany(property => (property.GetValue(panel) as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>())
+                .Where(item => item.GetType().GetProperty("SettingValue") != null).ElementAtOrDefault(index);
+            PropertyInfo value = setting?.GetType().GetProperty("SettingValue");
+            if (value == null)
+                output.WriteLine("no toggle {0}", index);
+            else
+                value.SetValue(setting, !(bool)value.GetValue(setting));
+        }
+
+        /// <summary>The app's in-app toast banner (AppBase keeps it).</summary>
+        static ToastNotificationHelper ToastBanner() =>
+            Application.Current is ValmeTec.Phone.Common.AppBase app ? typeof(ValmeTec.Phone.Common.AppBase).GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                .Where(field => field.FieldType == typeof(ToastNotificationHelper)).Select(field => (ToastNotificationHelper)field.GetValue(app)).FirstOrDefault() : null;
 
         /// <summary>The items a panel lists: those of its first collection that has any.</summary>
         static IEnumerable<object> Items(object panel)
@@ -239,18 +381,28 @@ namespace PhoneHost
                     bar.Buttons.Cast<ApplicationBarMenuItem>().Concat(bar.MenuItems.Cast<ApplicationBarMenuItem>()).Select(item => item.Text + (item.IsEnabled ? "" : " (disabled)"))));
             if (page?.DataContext != null)
                 Dump(page.DataContext, output, "", "", 4, new HashSet<object>());
+            PrintMessageBox(output);
+            ToastNotificationHelper banner = ToastBanner();
+            if (banner?.Title != null)
+                output.WriteLine("toast: {0}: {1} ({2})", banner.Title, banner.Message, banner.Param);
+        }
+
+        static void PrintMessageBox(TextWriter output)
+        {
+            Guide.MessageBox box = Guide.Shown;
+            if (box != null)
+                output.WriteLine("message box: {0}: {1} [{2}]", box.Title, box.Text, string.Join("] [", box.Buttons.Select((button, number) => number + " " + button)));
         }
 
         /// <summary>A view model's public state: its plain values on one line, then its collections and models, item by item.</summary>
         static void Dump(object model, TextWriter output, string indent, string label, int depth, HashSet<object> seen)
         {
-            if (!seen.Add(model))
-            {
-                output.WriteLine("{0}{1}{2} (above)", indent, label, model.GetType().Name);
-                return;
-            }
+            bool above = !seen.Add(model);
             List<string> values = new List<string>();
             List<KeyValuePair<string, object>> nested = new List<KeyValuePair<string, object>>();
+            // A group of a grouped list lists its members.
+            if (model is IEnumerable members)
+                nested.Add(new KeyValuePair<string, object>("Items", members));
             foreach (PropertyInfo property in model.GetType().GetProperties().Where(property => property.GetIndexParameters().Length == 0))
             {
                 object value;
@@ -264,8 +416,8 @@ namespace PhoneHost
                 else if (value is IEnumerable || type.Namespace != null && type.Namespace.StartsWith("ValmeTec", StringComparison.Ordinal))
                     nested.Add(new KeyValuePair<string, object>(property.Name, value));
             }
-            output.WriteLine("{0}{1}{2}: {3}", indent, label, model.GetType().Name, string.Join(", ", values));
-            if (depth == 0)
+            output.WriteLine("{0}{1}{2}: {3}{4}", indent, label, model.GetType().Name, string.Join(", ", values), above ? " (above)" : "");
+            if (depth == 0 || above)
                 return;
             foreach (KeyValuePair<string, object> property in nested)
             {

@@ -42,7 +42,13 @@ namespace PhoneHost
                       the screen, then run commands read one a line, printing the screen after each:
                         tap TEXT    tap the app-bar button or menu item of that text
                         select N    swipe to item N of the page's pivot (its panel N)
-                        open N      tap item N of the list shown
+                        open N      tap item N of the list shown (of a grouped list, counted
+                                    across its groups); in a list that picks items, pick or drop it
+                        type TEXT   type TEXT into the page's search box
+                        toggle N    flip permission toggle N of the settings page
+                        button N    press button N of the message box shown (waits for one)
+                        toast TITLE|MESSAGE|PARAM  a toast comes to the running app
+                        tap toast   tap the toast the app shows
                         back        press Back (at the first page it closes the app)
                         deactivate, activate, close, show";
 
