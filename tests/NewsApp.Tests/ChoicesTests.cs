@@ -1,0 +1,143 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using static PhoneTests.TestPhone;
+
+namespace PhoneTests
+{
+    /// <summary>
+    /// The app's own choices as the phone runs them (partner pages, sources, settings, clusters,
+    /// favourites, tiles, the update prompt and toasts), each host command in a process of its own.
+    /// </summary>
+    public class ChoicesTests
+    {
+        const string Views = "/ValmeTec.Phone.Pages;component/Views/";
+
+        /// <summary>
+        /// The test configuration as NewsAppTests makes it, with the update check (the platform
+        /// tests' version data: minimum 9.0), the store by its address, toasts and the notification service.
+        /// </summary>
+        public ChoicesTests()
+        {
+            string source = Path.Combine(AppContext.BaseDirectory, "data", "common", "configuration"), made = Path.Combine(AppContext.BaseDirectory, "choices-configuration");
+            JToken caches = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "news-app-configuration.json")))["Manifest"]["Caches"];
+            Directory.CreateDirectory(made);
+            foreach (string file in Directory.GetFiles(source))
+            {
+                JObject configuration = JObject.Parse(File.ReadAllText(file));
+                configuration["Manifest"]["Caches"] = caches;
+                JArray dataSources = (JArray)configuration["Manifest"]["DataSources"];
+                foreach (JObject dataSource in dataSources.Where(dataSource => dataSource["CacheId"] == null))
+                    dataSource["CacheId"] = "PlatformDataCache";
+                dataSources.First(dataSource => (string)dataSource["Id"] == "VersionCheckDataSource")["UrlTemplate"] = "{server}/platform/config/{AppID}/{Environment}/version.xml";
+                dataSources.Add(new JObject { ["Id"] = "NotificationRESTService", ["DisableVersionParam"] = true, ["UrlTemplate"] = "{server}/notifications/{command}{etc}&app={app}&ver={ver}&mkt={mkt}" });
+                JObject custom = (JObject)configuration["Custom"];
+                custom["InformUserUpdatedAppVersion"] = custom["AppStoreUpateViaUrl"] = true;
+                custom["ToastNotifications"] = new JObject { ["ToastEnabled"] = true, ["SIAppName"] = "News", ["Version"] = "1" };
+                File.WriteAllText(Path.Combine(made, Path.GetFileName(file)), configuration.ToString());
+            }
+            MakeConfiguration.MakeZip(made, Path.Combine(AppContext.BaseDirectory, "Configuration", "Configuration.zip"), Url(""));
+        }
+
+        static string[] Screens(string shown) => Regex.Split(shown, "^> .*$", RegexOptions.Multiline);
+
+        [Fact]
+        public void APartnersHubShowsItsThemeAndOpensASection()
+        {
+            string[] screens = Screens(HostProcesses(new[] { "launch", Views + "PartnerPano.xaml?sourceId=testwire&mkt=en-us", "--", "select 3", "open 0" }));
+
+            Assert.Contains("Key=BackgroundColor, Value=#102030", screens[0]);
+            Assert.Contains("[3] SectionsListPanel", screens[0]);
+            Assert.Contains("app bar: add, pin, refresh, settings", screens[0]);
+            Assert.StartsWith(Environment.NewLine + "page: " + Views + "PartnerMultiNews.xaml?id=testwire&sectionId=money&splitIndex=3&mkt=en-us", screens[2]);
+            Assert.Contains("Headline=Money story 1", screens[2]);
+        }
+
+        [Fact]
+        public void SourcesPickedInTheSearchAreKeptWhenThePageIsLeft()
+        {
+            string search = Views + "SourcesSearch.xaml?mode=add";
+            string[] screens = Screens(HostProcesses(new[] { "launch", search, "--", "type metro", "open 0", "back" }, new[] { "launch", search }));
+
+            Assert.DoesNotContain("DisplayName=Harbour Radio", screens[1]);
+            Assert.Contains("DisplayName=Metro News", screens[1]);
+            Assert.Matches("SelectedSources:\\s+\\[0\\] SourceViewModel: DisplayName=Metro News", screens[3]);
+        }
+
+        [Fact]
+        public void APermissionToggledIsKeptAtTheNextLaunch()
+        {
+            string[] screens = Screens(HostProcesses(new[] { "launch", "--", "tap settings", "toggle 3" }, new[] { "launch", "--", "tap settings" }));
+
+            Assert.Contains("HeaderText=Update only on Wi-Fi, SettingValue=False", screens[1]);
+            Assert.Contains("HeaderText=Update only on Wi-Fi, SettingValue=True", screens[2]);
+            Assert.Contains("HeaderText=Update only on Wi-Fi, SettingValue=True", screens[3]);
+        }
+
+        [Fact]
+        public void ClustersReorderedShowSoOnTheStartPage()
+        {
+            string[] screens = Screens(HostProcesses(new[] { "launch", Views + "NewsClusterEdit.xaml?mkt=en-us", "--", "open 0", "open 0", "back" }, new[] { "launch" }));
+
+            string[] titles = Regex.Matches(screens[3], "^    \\[\\d\\] EntityListPanel: .*Title=([^,]*)", RegexOptions.Multiline).Select(match => match.Groups[1].Value).ToArray();
+            Assert.Equal(new[] { "Sports", "World" }, titles);
+        }
+
+        [Fact]
+        public void AFavouriteAddedOnASourcesPageIsListedAmongTheChosenSources()
+        {
+            string news = Views + "News.xaml?name=Metro+News&id=site%3ametro.example&type=BDISource&entitytype=source&mkt=en-us";
+            string[] screens = Screens(HostProcesses(
+                new[] { "launch", news, "--", "tap add" },
+                new[] { "launch", Views + "SourcesSearch.xaml?mode=add" },
+                new[] { "launch", news, "--", "tap remove" },
+                new[] { "settings" }));
+
+            Assert.Contains("app bar: add (disabled), remove, pin to start", screens[1]);
+            Assert.Matches("SelectedSources:\\s+\\[0\\] SourceViewModel: DisplayName=Metro News", screens[1]);
+            Assert.Contains("setting sourceList: " + Environment.NewLine, screens[2]);
+        }
+
+        [Fact]
+        public void APinnedSourcePageIsATileThatOpensIt()
+        {
+            string page = Views + "MultiNews.xaml?name=Harbour+Radio&id=site%3aharbour.example&type=RSSSource&entitytype=source&rssnames=Harbour&mkt=en-us&rssfeed=" + WebUtility.UrlEncode(Url("/common/rss/feed.xml"));
+            string[] screens = Screens(HostProcesses(
+                new[] { "launch", page, "--", "tap pin to start" },
+                new[] { "tiles" },
+                new[] { "launch", page, "--", "tap unpin from start" },
+                new[] { "tiles" }));
+
+            Assert.Contains("tile 2: " + page + " (StandardTileData)", screens[1]);
+            Assert.Contains("Title: Harbour Radio", screens[1]);
+            Assert.Contains("page: " + page, screens[1]);
+            Assert.Contains("app bar: add (disabled), remove, pin to start", screens[2]);
+            Assert.DoesNotContain("tile 2", screens[2]);
+        }
+
+        [Fact]
+        public void TheUpdatePromptIsAnsweredEitherWay()
+        {
+            string[] screens = Screens(HostProcesses(new[] { "launch", "--", "button 1" }, new[] { "launch", "--", "button 0" }));
+
+            Assert.Contains("message box: Update available: ", screens[1]);
+            Assert.DoesNotContain("web browser", screens[1]);
+            Assert.StartsWith(Environment.NewLine + "message box: Update available: A new version of this app is available. Update now? [0 update] [1 cancel]" + Environment.NewLine + "web browser: http://store.example/news", screens[2]);
+        }
+
+        [Fact]
+        public void AToastThatComesWhileTheAppRunsIsShownAndOpensItsPage()
+        {
+            string partner = Views + "PartnerPano.xaml?sourceId=testwire&mkt=en-us";
+            string[] screens = Screens(HostProcesses(new[] { "launch", "--", "tap settings", "toggle 1", "back", "toast Test Wire|Top story|" + partner, "tap toast" }));
+
+            Assert.Contains("toast: Test Wire: Top story (" + partner + ")", screens[4]);
+            Assert.StartsWith(Environment.NewLine + "page: " + partner, screens[5]);
+            Assert.Contains(Registrations.Values, channel => channel.StartsWith("urn:push-channel:"));
+        }
+    }
+}
