@@ -58,14 +58,15 @@ namespace PhoneTests
         }
 
         [Fact]
-        public void SourcesPickedInTheSearchAreKeptWhenThePageIsLeft()
+        public void SourcesPickedInTheSearchAreKeptAndASourceOpenedFromItLeavesItOffTheBackStack()
         {
-            string search = Views + "SourcesSearch.xaml?mode=add";
-            string[] screens = Screens(HostProcesses(new[] { "launch", search, "--", "type metro", "open 0", "back" }, new[] { "launch", search }));
+            string search = Views + "SourcesSearch.xaml?mode=";
+            string[] screens = Screens(HostProcesses(new[] { "launch", search + "add", "--", "type metro", "open 0", "back" }, new[] { "launch", search + "search", "--", "open 0" }));
 
             Assert.DoesNotContain("DisplayName=Harbour Radio", screens[1]);
             Assert.Contains("DisplayName=Metro News", screens[1]);
             Assert.Matches("SelectedSources:\\s+\\[0\\] SourceViewModel: DisplayName=Metro News", screens[3]);
+            Assert.StartsWith(Environment.NewLine + "page: " + Views + "PartnerPano.xaml?sourceId=testwire&mkt=en-us" + Environment.NewLine + "back stack: " + Environment.NewLine, screens[4]);
         }
 
         [Fact]
