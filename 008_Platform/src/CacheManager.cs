@@ -342,7 +342,15 @@ namespace Platform
         public int GetSizeOfCaches()
         {
             int cachesSizeInBytes = 0;
-            foreach (ICache cacheTemp in this.Caches.Values)
+            // A copy taken under the lock, as the other readers take it: the caches are added on
+            // another thread while the app starts.
+            List<ICache> allCaches;
+            lock (this.objectLock)
+            {
+                allCaches = this.Caches.Values.ToList<ICache>();
+            }
+
+            foreach (ICache cacheTemp in allCaches)
             {
                 cachesSizeInBytes += cacheTemp.TotalSizeInBytes;
             }
