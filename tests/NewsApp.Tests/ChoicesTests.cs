@@ -23,24 +23,15 @@ namespace PhoneTests
         /// </summary>
         public ChoicesTests()
         {
-            string source = Path.Combine(AppContext.BaseDirectory, "data", "common", "configuration"), made = Path.Combine(AppContext.BaseDirectory, "choices-configuration");
-            JToken caches = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "news-app-configuration.json")))["Manifest"]["Caches"];
-            Directory.CreateDirectory(made);
-            foreach (string file in Directory.GetFiles(source))
+            NewsAppTests.Package(configuration =>
             {
-                JObject configuration = JObject.Parse(File.ReadAllText(file));
-                configuration["Manifest"]["Caches"] = caches;
                 JArray dataSources = (JArray)configuration["Manifest"]["DataSources"];
-                foreach (JObject dataSource in dataSources.Where(dataSource => dataSource["CacheId"] == null))
-                    dataSource["CacheId"] = "PlatformDataCache";
                 dataSources.First(dataSource => (string)dataSource["Id"] == "VersionCheckDataSource")["UrlTemplate"] = "{server}/platform/config/{AppID}/{Environment}/version.xml";
                 dataSources.Add(new JObject { ["Id"] = "NotificationRESTService", ["DisableVersionParam"] = true, ["UrlTemplate"] = "{server}/notifications/{command}{etc}&app={app}&ver={ver}&mkt={mkt}" });
                 JObject custom = (JObject)configuration["Custom"];
                 custom["InformUserUpdatedAppVersion"] = custom["AppStoreUpateViaUrl"] = true;
                 custom["ToastNotifications"] = new JObject { ["ToastEnabled"] = true, ["SIAppName"] = "News", ["Version"] = "1" };
-                File.WriteAllText(Path.Combine(made, Path.GetFileName(file)), configuration.ToString());
-            }
-            MakeConfiguration.MakeZip(made, Path.Combine(AppContext.BaseDirectory, "Configuration", "Configuration.zip"), Url(""));
+            });
         }
 
         static string[] Screens(string shown) => Regex.Split(shown, "^> .*$", RegexOptions.Multiline);

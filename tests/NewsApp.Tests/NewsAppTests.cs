@@ -16,8 +16,13 @@ namespace PhoneTests
     {
         const string Views = "/ValmeTec.Phone.Pages;component/Views/";
 
-        /// <summary>The test configuration, with the feeds kept in Platform's caches as the app's own configuration keeps them.</summary>
-        public NewsAppTests()
+        public NewsAppTests() => Package();
+
+        /// <summary>
+        /// The test configuration, with the feeds kept in Platform's caches as the app's own
+        /// configuration keeps them, and with what a test adds to it.
+        /// </summary>
+        internal static void Package(Action<JObject> change = null)
         {
             string source = Path.Combine(AppContext.BaseDirectory, "data", "common", "configuration"), cached = Path.Combine(AppContext.BaseDirectory, "news-configuration");
             JToken caches = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "news-app-configuration.json")))["Manifest"]["Caches"];
@@ -28,6 +33,7 @@ namespace PhoneTests
                 configuration["Manifest"]["Caches"] = caches;
                 foreach (JObject dataSource in configuration["Manifest"]["DataSources"].Where(dataSource => dataSource["CacheId"] == null))
                     dataSource["CacheId"] = "PlatformDataCache";
+                change?.Invoke(configuration);
                 File.WriteAllText(Path.Combine(cached, Path.GetFileName(file)), configuration.ToString());
             }
             MakeConfiguration.MakeZip(cached, Path.Combine(AppContext.BaseDirectory, "Configuration", "Configuration.zip"), Url(""));

@@ -15,10 +15,7 @@ namespace PhoneTests
         const string Views = "/ValmeTec.Phone.Pages;component/Views/";
 
         /// <summary>The test configuration, as NewsAppTests lays it.</summary>
-        public ReadingTests()
-        {
-            new NewsAppTests();
-        }
+        public ReadingTests() => NewsAppTests.Package();
 
         /// <summary>What the host printed after each command, the launch first.</summary>
         static string[] Screens(params string[][] commands) => Regex.Split(HostProcesses(commands), "^> .*$", RegexOptions.Multiline);
