@@ -226,11 +226,7 @@ namespace PhoneHost
             do
             {
                 for (int round = 0; round < 3; round++)
-                    using (ManualResetEventSlim idle = new ManualResetEventSlim())
-                    {
-                        Deployment.Current.Dispatcher.BeginInvoke(idle.Set);
-                        idle.Wait();
-                    }
+                    OnUIThreadOnly(() => { });
                 object page = (frame?.Content as FrameworkElement)?.DataContext, panel = SelectedPanel(page);
                 // Templates are not built: the panel a page shows is realized here, as its
                 // template does when it comes on screen.
@@ -250,6 +246,9 @@ namespace PhoneHost
         }
 
         static bool IsLoading(object model) => model?.GetType().GetProperty("State")?.GetValue(model)?.ToString() == "Loading";
+
+        /// <summary>The panel the page shown shows.</summary>
+        static object ShownPanel() => SelectedPanel(((FrameworkElement)frame.Content).DataContext);
 
         /// <summary>The panel a page shows: its one panel, or the selected one of its panels.</summary>
         static object SelectedPanel(object page)
@@ -275,14 +274,17 @@ namespace PhoneHost
                     banner.Tap();
                 return;
             }
-            IApplicationBar bar = (frame.Content as PhoneApplicationPage)?.ApplicationBar;
-            ApplicationBarMenuItem item = bar?.Buttons.Cast<ApplicationBarMenuItem>().Concat(bar.MenuItems.Cast<ApplicationBarMenuItem>())
+            ApplicationBarMenuItem item = BarItems((frame.Content as PhoneApplicationPage)?.ApplicationBar)
                 .FirstOrDefault(candidate => string.Equals(candidate.Text, text, StringComparison.OrdinalIgnoreCase));
             if (item == null)
                 output.WriteLine("no app-bar item \"{0}\"", text);
             else
                 item.Tap();
         }
+
+        /// <summary>An app bar's buttons, then its menu items (none without a bar).</summary>
+        static IEnumerable<ApplicationBarMenuItem> BarItems(IApplicationBar bar) =>
+            bar == null ? Enumerable.Empty<ApplicationBarMenuItem>() : bar.Buttons.Cast<ApplicationBarMenuItem>().Concat(bar.MenuItems.Cast<ApplicationBarMenuItem>());
 
         /// <summary>The user swipes to item N of the page's pivot, or to its panel N.</summary>
         static void Select(int index)
@@ -302,7 +304,7 @@ namespace PhoneHost
         /// </summary>
         static void Open(int index, TextWriter output)
         {
-            object panel = SelectedPanel(((FrameworkElement)frame.Content).DataContext);
+            object panel = ShownPanel();
             IList picked = Picked(panel);
             Type pickedType = picked?.GetType().GetGenericArguments().FirstOrDefault();
             object item = Items(panel).SelectMany(entry => entry is IEnumerable group && pickedType?.IsInstanceOfType(entry) != true ? group.Cast<object>() : new[] { entry })
@@ -326,7 +328,7 @@ namespace PhoneHost
         /// <summary>The user taps the "more" link under the list shown: its panel's ReadMore command runs.</summary>
         static void More(TextWriter output)
         {
-            object panel = SelectedPanel(((FrameworkElement)frame.Content).DataContext);
+            object panel = ShownPanel();
             ICommand command = panel?.GetType().GetProperty("ReadMore")?.GetValue(panel) as ICommand;
             if (command == null)
                 output.WriteLine("no more link");
@@ -356,7 +358,7 @@ namespace PhoneHost
         /// <summary>The user flips permission toggle N of the page shown (counted across its lists).</summary>
         static void Toggle(int index, TextWriter output)
         {
-            object panel = SelectedPanel(((FrameworkElement)frame.Content).DataContext);
+            object panel = ShownPanel();
             PropertyInfo[] lists = panel?.GetType().GetProperties().Where(property => typeof(IEnumerable).IsAssignableFrom(property.PropertyType) && property.PropertyType != typeof(string)).ToArray();
             object setting = (lists ?? new PropertyInfo[0]).SelectMany(property => (property.GetValue(panel) as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>())
                 .Where(item => item.GetType().GetProperty("SettingValue") != null).ElementAtOrDefault(index);
@@ -394,7 +396,7 @@ namespace PhoneHost
             IApplicationBar bar = page?.ApplicationBar;
             if (bar != null)
                 output.WriteLine("app bar{0}: {1}", bar.IsVisible ? "" : " (hidden)", string.Join(", ",
-                    bar.Buttons.Cast<ApplicationBarMenuItem>().Concat(bar.MenuItems.Cast<ApplicationBarMenuItem>()).Select(item => item.Text + (item.IsEnabled ? "" : " (disabled)"))));
+                    BarItems(bar).Select(item => item.Text + (item.IsEnabled ? "" : " (disabled)"))));
             string view = page == null ? "" : string.Join(", ", View(page));
             if (view.Length > 0)
                 output.WriteLine("view: {0}", view);
