@@ -182,7 +182,6 @@ namespace Microsoft.Phone.Controls
 
     public class ObscuredEventArgs : EventArgs
     {
-        public bool IsLocked { get; internal set; }
     }
 
     public class PanoramaItem : ContentControl
@@ -212,7 +211,6 @@ namespace Microsoft.Phone.Controls
 
     public class PivotItem : ContentControl
     {
-        public object Header { get; set; }
     }
 
     public class PivotItemEventArgs : EventArgs

@@ -211,18 +211,15 @@ namespace Microsoft.Phone.Shell
     {
         public static bool IsVisible { get; set; } = true;
 
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<System.Windows.DependencyObject, ProgressIndicator> indicators = new System.Runtime.CompilerServices.ConditionalWeakTable<System.Windows.DependencyObject, ProgressIndicator>();
-
-        public static void SetProgressIndicator(System.Windows.DependencyObject element, ProgressIndicator progressIndicator) => indicators.AddOrUpdate(element, progressIndicator);
-
-        public static ProgressIndicator GetProgressIndicator(System.Windows.DependencyObject element) => indicators.TryGetValue(element, out ProgressIndicator indicator) ? indicator : null;
+        /// <summary>The tray is not drawn, so the page's progress indicator is not kept.</summary>
+        public static void SetProgressIndicator(System.Windows.DependencyObject element, ProgressIndicator progressIndicator)
+        {
+        }
     }
 
     public class ProgressIndicator : System.Windows.DependencyObject
     {
         public string Text { get; set; }
-        public bool IsVisible { get; set; }
-        public bool IsIndeterminate { get; set; }
     }
 
     /// <summary>The app's lifetime events, raised by the phone (the host).</summary>

@@ -74,7 +74,6 @@ namespace System.Windows.Controls
 
     public class UserControl : Control
     {
-        public UIElement Content { get; set; }
     }
 
     /// <summary>An element that shows one piece of content through a template.</summary>

@@ -164,8 +164,8 @@ namespace System.Windows
         public ResourceDictionary Resources { get; } = new ResourceDictionary();
         public System.Windows.Markup.XmlLanguage Language { get; set; }
         public string Name { get; set; }
-        public double ActualWidth { get; internal set; }
-        public double ActualHeight { get; internal set; }
+        public double ActualWidth { get; }
+        public double ActualHeight { get; }
 
         /// <summary>The element that holds this one in the element tree (null at its root).</summary>
         public DependencyObject Parent { get; internal set; }
