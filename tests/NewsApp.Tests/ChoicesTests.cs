@@ -5,6 +5,7 @@ using System.Net;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static PhoneTests.NewsAppTests;
 using static PhoneTests.TestPhone;
 
 namespace PhoneTests
@@ -15,8 +16,6 @@ namespace PhoneTests
     /// </summary>
     public class ChoicesTests
     {
-        const string Views = "/ValmeTec.Phone.Pages;component/Views/";
-
         /// <summary>
         /// The test configuration as NewsAppTests makes it, with the update check (the platform
         /// tests' version data: minimum 9.0), the store by its address, toasts and the notification service.
@@ -33,8 +32,6 @@ namespace PhoneTests
                 custom["ToastNotifications"] = new JObject { ["ToastEnabled"] = true, ["SIAppName"] = "News", ["Version"] = "1" };
             });
         }
-
-        static string[] Screens(string shown) => Regex.Split(shown, "^> .*$", RegexOptions.Multiline);
 
         [Fact]
         public void APartnersHubShowsItsThemeAndOpensASection()

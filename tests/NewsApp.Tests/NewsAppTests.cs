@@ -14,7 +14,7 @@ namespace PhoneTests
     /// </summary>
     public class NewsAppTests
     {
-        const string Views = "/ValmeTec.Phone.Pages;component/Views/";
+        internal const string Views = "/ValmeTec.Phone.Pages;component/Views/";
 
         public NewsAppTests() => Package();
 
@@ -40,7 +40,7 @@ namespace PhoneTests
         }
 
         /// <summary>What the host printed after each command, the launch first.</summary>
-        static string[] Screens(string shown) => Regex.Split(shown, "^> .*$", RegexOptions.Multiline);
+        internal static string[] Screens(string shown) => Regex.Split(shown, "^> .*$", RegexOptions.Multiline);
 
         [Fact]
         public void LaunchShowsTheTopNewsClustersWithTheirHeadlines()

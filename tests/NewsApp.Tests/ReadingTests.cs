@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Net;
-using System.Text.RegularExpressions;
 using Xunit;
+using static PhoneTests.NewsAppTests;
 using static PhoneTests.TestPhone;
 
 namespace PhoneTests
@@ -12,18 +12,16 @@ namespace PhoneTests
     /// </summary>
     public class ReadingTests
     {
-        const string Views = "/ValmeTec.Phone.Pages;component/Views/";
-
         /// <summary>The test configuration, as NewsAppTests lays it.</summary>
-        public ReadingTests() => NewsAppTests.Package();
+        public ReadingTests() => Package();
 
         /// <summary>What the host printed after each command, the launch first.</summary>
-        static string[] Screens(params string[][] commands) => Regex.Split(HostProcesses(commands), "^> .*$", RegexOptions.Multiline);
+        static string[] Run(params string[][] commands) => Screens(HostProcesses(commands));
 
         [Fact]
         public void ATopicAndASourceOpenAsNewsLists()
         {
-            string[] screens = Screens(
+            string[] screens = Run(
                 new[] { "launch", Views + "News.xaml?name=Harbour&id=harbour&type=BDITopic&entitytype=topic&mkt=en-us", "--", "open 0" },
                 new[] { "launch", Views + "News.xaml?name=Coast&id=site%3Acoast.example&type=BDISource&entitytype=source&mkt=en-us" });
 
@@ -36,7 +34,7 @@ namespace PhoneTests
         public void AnEditionAndAnRssSourceOpenWithAPanelPerFeed()
         {
             string feeds = WebUtility.UrlEncode(Url("/common/rss/feed.xml") + "," + Url("/common/rss/atom.xml"));
-            string[] screens = Screens(
+            string[] screens = Run(
                 new[] { "launch", "--", "select 1", "more" },
                 new[] { "launch", Views + "MultiNews.xaml?name=Coast&id=coast&type=RSSSource&entitytype=source&rssnames=Coast%2CMetro&mkt=en-us&rssfeed=" + feeds, "--", "select 1" });
 
@@ -50,7 +48,7 @@ namespace PhoneTests
         [Fact]
         public void TheReaderShowsTheArticlesBlocksAndKeepsTheLargerFont()
         {
-            string[] screens = Screens(
+            string[] screens = Run(
                 new[] { "launch", "--", "open 0", "tap larger", "tap larger", "back", "select 1", "open 0" },
                 new[] { "launch", Views + "ArticleReader.xaml?contentId=NONE" });
 
@@ -67,7 +65,7 @@ namespace PhoneTests
         [Fact]
         public void ASlideshowOpensFromAnArticleAndOnItsOwnAndWalksItsSlides()
         {
-            string[] screens = Screens(new[] { "launch", "--", "open 0", "open 6", "back", "back", "open 1", "select 1", "back" });
+            string[] screens = Run(new[] { "launch", "--", "open 0", "open 6", "back", "back", "open 1", "select 1", "back" });
 
             Assert.Contains("page: " + Views + "Slideshow.xaml?contentId=A1&context=article&startIdx=1", screens[2]);
             Assert.Contains("view: SlideshowView.SelectedIndex=1, frame Background=#FF000000", screens[2]);
@@ -80,7 +78,7 @@ namespace PhoneTests
         [Fact]
         public void AVideoOpensTheMediaPlayerWithItsFile()
         {
-            string[] screens = Screens(new[] { "launch", "--", "open 2" });
+            string[] screens = Run(new[] { "launch", "--", "open 2" });
 
             Assert.StartsWith("\nmedia player: " + Url("/videos/storm-103.mp4") + "\n", screens[1].Replace("\r", ""));
         }
@@ -88,7 +86,7 @@ namespace PhoneTests
         [Fact]
         public void AdsStandInTheListsAndTheArticle()
         {
-            string[] screens = Screens(new[] { "launch", "--", "open 0" });
+            string[] screens = Run(new[] { "launch", "--", "open 0" });
 
             Assert.Matches("\\[3\\] EntityViewModel: Type=Ad\\s+Data: Ad: ApplicationId=test-ads-app, AdUnitId=cluster-world", screens[0]);
             Assert.Matches("InlineAd: BlockType=InlineAd\\s+Ad: Ad: ApplicationId=test-ads-app, AdUnitId=unit-1", screens[1]);
