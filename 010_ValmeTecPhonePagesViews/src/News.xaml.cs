@@ -159,7 +159,7 @@ namespace ValmeTec.Phone.Pages.Views
         }
 
         /// <summary>
-        /// Pinning is only set for TopStories and Source, the only types whose app bar is visible;
+        /// Pinning is only set for newsCluster and source, the only types whose app bar is visible;
         /// a page without it has no tile to unpin.
         /// </summary>
         private void Delete_Click()
