@@ -36,13 +36,14 @@ namespace PhoneTests
         [Fact]
         public void APartnersHubShowsItsThemeAndOpensASection()
         {
-            string[] screens = Screens(HostProcesses(new[] { "launch", Views + "PartnerPano.xaml?sourceId=testwire&mkt=en-us", "--", "select 3", "open 0" }));
+            string[] screens = Screens(HostProcesses(new[] { "launch", Views + "PartnerPano.xaml?sourceId=testwire&mkt=en-us", "--", "select 3", "open 1" }));
 
             Assert.Contains("Key=BackgroundColor, Value=#102030", screens[0]);
             Assert.Contains("[3] SectionsListPanel", screens[0]);
             Assert.Contains("app bar: add, pin, refresh, settings", screens[0]);
-            Assert.StartsWith(Environment.NewLine + "page: " + Views + "PartnerMultiNews.xaml?id=testwire&sectionId=money&splitIndex=3&mkt=en-us", screens[2]);
-            Assert.Contains("Headline=Money story 1", screens[2]);
+            Assert.StartsWith(Environment.NewLine + "page: " + Views + "PartnerMultiNews.xaml?id=testwire&sectionId=science&splitIndex=3&mkt=en-us", screens[2]);
+            Assert.Contains("view: Pivot.SelectedIndex=1", screens[2]);
+            Assert.Contains("Headline=Science story 1", screens[2]);
         }
 
         [Fact]
