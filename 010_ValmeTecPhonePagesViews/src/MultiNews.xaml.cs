@@ -132,7 +132,7 @@ namespace ValmeTec.Phone.Pages.Views
             if (Enum.TryParse<EntityTypes>(this.entitytype, out entityTypeParsed))
             {
                 this.isAppBarVisible = true;
-                // Pinning is only set up for ContentParentDisplayGroup; for any other type
+                // Pinning is only set up for source; for any other type
                 // this.pinning stays null.
                 if (entityTypeParsed == EntityTypes.source)
                 {

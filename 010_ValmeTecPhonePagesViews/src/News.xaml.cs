@@ -59,7 +59,7 @@ namespace ValmeTec.Phone.Pages.Views
             this.NavigationContext.QueryString.TryGetValue("mkt", out mkt);
 
             NewsType type;
-            // An absent or unrecognized "type" query value falls back to Category rather than
+            // An absent or unrecognized "type" query value falls back to Bedrock rather than
             // failing the page load.
             if (!Enum.TryParse(uriStringNewsType, out type))
             {
@@ -69,7 +69,7 @@ namespace ValmeTec.Phone.Pages.Views
             this.isAppBarVisible = false;
 
             EntityTypes entityType;
-            // Only TopStories and Source entities get a visible app bar and a tile manager; for
+            // Only newsCluster and source entities get a visible app bar and a tile manager; for
             // any other or unparsed entity type, pinning stays null.
             if (Enum.TryParse(uriStringEntityType, out entityType))
             {
@@ -77,8 +77,8 @@ namespace ValmeTec.Phone.Pages.Views
                 {
                     this.isAppBarVisible = true;
 
-                    // TopStories pins a rebuilt multi-news URL with the name encoded into two
-                    // slots and empty placeholders, while Source pins this page's own URI.
+                    // newsCluster pins a rebuilt multi-news URL with the name encoded into two
+                    // slots and empty placeholders, while source pins this page's own URI.
                     var multinewsUri = entityType == EntityTypes.newsCluster ? new Uri(string.Format(CultureInfo.InvariantCulture, UrlUtils.MultiNewsPageUrl, WebUtility.UrlEncode(name), WebUtility.UrlEncode(name), uriStringNewsType, entityType, string.Empty, mkt, string.Empty), UriKind.Relative) : new Uri(this.getAbsoluteUri(), UriKind.Relative);
 
                     this.pinning = ApplicationService.Container.TryResolveNamed<ITileManager, string, Uri, EntityTypes>(
