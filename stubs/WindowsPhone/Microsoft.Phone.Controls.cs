@@ -159,11 +159,9 @@ namespace Microsoft.Phone.Controls
 
     public enum PageOrientation
     {
-        None = 0,
         Portrait = 1,
         Landscape = 2,
         PortraitUp = 5,
-        PortraitDown = 9,
         LandscapeLeft = 18,
         LandscapeRight = 34
     }

@@ -135,7 +135,7 @@ namespace System.Windows.Controls
                     return;
                 object removed = SelectedItem;
                 selectedIndex = value;
-                OnSelectionChanged(new SelectionChangedEventArgs(new System.Collections.Generic.List<object> { removed }, new System.Collections.Generic.List<object> { SelectedItem }));
+                OnSelectionChanged(new SelectionChangedEventArgs(new System.Collections.Generic.List<object> { removed }));
             }
         }
 
@@ -188,14 +188,12 @@ namespace System.Windows.Controls
 
     public class SelectionChangedEventArgs : RoutedEventArgs
     {
-        public SelectionChangedEventArgs(System.Collections.IList removedItems, System.Collections.IList addedItems)
+        public SelectionChangedEventArgs(System.Collections.IList removedItems)
         {
             RemovedItems = removedItems;
-            AddedItems = addedItems;
         }
 
         public System.Collections.IList RemovedItems { get; }
-        public System.Collections.IList AddedItems { get; }
     }
 
     public class Image : FrameworkElement

@@ -18,12 +18,7 @@ namespace Platform.Instrumentation
         /// <summary>
         /// The Slug of the ExtraInfoPageBinding if it is not null!
         /// </summary>
-        Slug,
-
-        /// <summary>
-        /// The content's headline.
-        /// </summary>
-        Headline
+        Slug
     }
 
     /// <summary>
