@@ -4,6 +4,7 @@ namespace ValmeTec.Phone.Pages.Views
 {
     public partial class PartnerMultiNews
     {
+        internal System.Windows.Controls.Grid LayoutRoot;
         internal ValmeTec.Phone.Controls.ApplicationBarWrapper appBar;
 
         private bool _contentLoaded;
@@ -17,6 +18,7 @@ namespace ValmeTec.Phone.Pages.Views
 
             _contentLoaded = true;
             System.Windows.Application.LoadComponent(this, new System.Uri("/ValmeTec.Phone.Pages;component/Views/PartnerMultiNews.xaml", System.UriKind.Relative));
+            this.LayoutRoot = (System.Windows.Controls.Grid)this.FindName("LayoutRoot");
             this.appBar = (ValmeTec.Phone.Controls.ApplicationBarWrapper)this.FindName("appBar");
         }
     }

@@ -4,6 +4,8 @@ namespace ValmeTec.Phone.Pages.Views
 {
     public partial class SettingsPage
     {
+        internal System.Windows.Controls.Grid LayoutRoot;
+
         private bool _contentLoaded;
 
         public void InitializeComponent()
@@ -15,6 +17,7 @@ namespace ValmeTec.Phone.Pages.Views
 
             _contentLoaded = true;
             System.Windows.Application.LoadComponent(this, new System.Uri("/ValmeTec.Phone.Pages;component/Views/SettingsPage.xaml", System.UriKind.Relative));
+            this.LayoutRoot = (System.Windows.Controls.Grid)this.FindName("LayoutRoot");
         }
     }
 }
