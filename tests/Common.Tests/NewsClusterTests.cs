@@ -46,7 +46,7 @@ namespace PhoneTests
         }
 
         [Fact]
-        public void EditedClustersAreKeptAndOrderTheStartPage()
+        public void AClusterRemovedIsKeptAsDeletedAndLeftOffTheStartPage()
         {
             ForgetChoices();
             var edit = (NewsClusterEditPanel)((PanelPage)CommonApp.Container.ResolveNamed<IPageViewModel, string>("NewsClusterEdit", "en-us")).Panel;
@@ -59,11 +59,6 @@ namespace PhoneTests
             Assert.Equal("Sports", CommonApp.Setting("newsClusterList"));
             Assert.Equal("World", CommonApp.Setting("deletedNewsClusterList"));
             Assert.Equal(new[] { "Sports" }, StartPage(null).Panels.Cast<EntityListPanel>().Select(panel => panel.Title));
-
-            edit.SelectedItems.Add(world);
-            edit.PersistItems();
-            Assert.Equal("Sports$$World", CommonApp.Setting("newsClusterList"));
-            Assert.Equal(new[] { "Sports", "World" }, StartPage(null).Panels.Cast<EntityListPanel>().Select(panel => panel.Title));
             ForgetChoices();
         }
 

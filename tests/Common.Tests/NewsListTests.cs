@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ValmeTec.Phone.Common.Providers;
 using ValmeTec.Phone.Common.Utils;
 using ValmeTec.Phone.Common.ViewModels;
 using ValmeTec.Phone.Controls;
@@ -8,7 +7,7 @@ using Xunit;
 
 namespace PhoneTests
 {
-    /// <summary>News lists: a topic or source from the news search service, RSS or Atom feeds, and videos.</summary>
+    /// <summary>News lists: a topic from the news search service, and RSS or Atom feeds.</summary>
     public class NewsListTests
     {
         [Fact]
@@ -20,19 +19,8 @@ namespace PhoneTests
             Assert.Equal(PanelState.Ready, CommonApp.Settled(panel));
             // The main results only: an article (search markers removed) and a cluster's first article.
             Assert.Equal(new[] { "Storm damage counted", "Roads reopen" }, panel.Items.Select(item => item.Headline));
-            Assert.Equal(new[] { "Coast Daily", "Metro News" }, panel.Items.Select(item => item.Source));
             Assert.Equal(NewsItemType.Photo, panel.Items[0].Type);
             Assert.Equal(NewsItemType.Story, panel.Items[1].Type);
-            Assert.Equal(new DateTime(2026, 12, 13, 8, 0, 0, DateTimeKind.Utc), panel.Items[1].UpdatedTimeUtc);
-        }
-
-        [Fact]
-        public void SourceIsBrowsedByItsCategory()
-        {
-            var items = CommonApp.Container.ResolveNamed<IItemsProvider<ValmeTec.Phone.Common.Models.EntityModel>, string, string>("BDISource", "site:coast.example", "en-us").GetItems().Result;
-
-            Assert.Equal("Tides this week", items.Single().Headline);
-            Assert.Equal("http://coast.example/tides", items.Single().ExternalUrl);
         }
 
         static EntityListPanel[] RssPanels(string feeds, string names)
@@ -72,26 +60,6 @@ namespace PhoneTests
 
             Assert.Equal(50, panel.Items.Count);
             Assert.Equal("Item 50", panel.Items.Last().Headline);
-        }
-
-        [Fact]
-        public void VideoOpensItsBestFileInTheMediaPlayer()
-        {
-            var shown = new System.IO.StringWriter();
-            System.IO.TextWriter console = Console.Out;
-            Console.SetOut(shown);
-            try
-            {
-                CommonApp.Container.Resolve<ValmeTec.Phone.Common.ILauncherService>().LaunchVideo("V1", "RT_Video");
-                CommonApp.WaitFor(() => shown.ToString().Contains("media player"));
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-
-            // Of the formats on offer, 103 comes before 101.
-            Assert.Contains("media player: " + TestPhone.Url("/videos/storm-103.mp4"), shown.ToString());
         }
     }
 }

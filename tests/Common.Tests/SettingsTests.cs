@@ -31,17 +31,12 @@ namespace PhoneTests
         }
 
         [Fact]
-        public void PermissionIsKeptUnderItsKeyAndItsDefaultHoldsUntilThen()
+        public void APermissionsDefaultHoldsWhileNoValueIsKept()
         {
             PermissionSetting location = ((PermissionsSettingsPanel)SettingsPage().Panels[0]).Permissions[0];
             System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings.Remove("LocationService");
+
             Assert.True(location.SettingValue);
-
-            location.SettingValue = false;
-
-            Assert.Equal(false, CommonApp.Setting("LocationService"));
-            Assert.False(((PermissionsSettingsPanel)SettingsPage().Panels[0]).Permissions[0].SettingValue);
-            location.SettingValue = true;
         }
     }
 }

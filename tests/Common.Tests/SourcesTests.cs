@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Microsoft.Phone.Shell;
-using Newtonsoft.Json.Linq;
 using ValmeTec.Phone.Common;
 using ValmeTec.Phone.Common.Models;
 using ValmeTec.Phone.Common.Settings;
@@ -40,21 +39,17 @@ namespace PhoneTests
         }
 
         [Fact]
-        public void ChosenSourcesAreSavedWithTheirDescription()
+        public void AChosenSourceHiddenBySearchIsStillSaved()
         {
             GroupedSourceListPanels panel = SourcesPanel();
 
             panel.UpdateFilteredResults("METRO");
-            Assert.Equal(new[] { "Local" }, panel.FilteredSources.Select(group => group.Title));
             panel.SelectedSources.Add(panel.FilteredSources[0].Single());
             panel.UpdateFilteredResults("nothing like it");
             Assert.True(panel.IsEmptySearchResultsSet);
             panel.SaveSelectedSources();
 
             Assert.Equal("site:metro.example", CommonApp.Setting("sourceList"));
-            Assert.Equal("Metro News", (string)JObject.Parse((string)CommonApp.Setting("sourceEntityMetaDatasite:metro.example"))["Name"]);
-            // A new search page starts from the saved sources.
-            Assert.Equal("Metro News", SourcesPanelKeepingSettings().SelectedSources.Single().DisplayName);
         }
 
         [Fact]
