@@ -1,4 +1,4 @@
-// L2, the short example for the finance data contracts (002), whose client is absent: it reads the
+// The short example for the finance data contracts (002), whose client is absent: it reads the
 // finance service's watch-list and chart JSON into the contracts and prints what their logic
 // makes of it: instrument keys and lists, names in the reader's languages, chart change and state.
 using System;

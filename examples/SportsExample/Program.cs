@@ -1,4 +1,4 @@
-// L1: the sports services (013) with the app search (012) used as the sports app uses them, against
+// The sports services (013) with the app search (012) used as the sports app uses them, against
 // the content server's sample data. The phone host runs it in its own process
 // (phone --app sports run-example SportsExample), so the settings it writes stay in the sports app's
 // isolated store, where the sports tile agent that the host runs next reads them.

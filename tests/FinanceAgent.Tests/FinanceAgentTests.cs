@@ -6,7 +6,7 @@ using static PhoneTests.TestPhone;
 
 namespace PhoneTests
 {
-    /// <summary>A3: the finance agent run by the phone's scheduler (the host).</summary>
+    /// <summary>The finance agent run by the phone's scheduler (the host).</summary>
     public class FinanceAgentTests
     {
         const string Agent = "ValmeTec.Phone.FinanceBackgroundAgent";

@@ -10,7 +10,7 @@ using static PhoneTests.TestPhone;
 
 namespace PhoneTests
 {
-    /// <summary>L2: the finance data contracts (002) read from service JSON, and their logic.</summary>
+    /// <summary>The finance data contracts (002) read from service JSON, and their logic.</summary>
     public class FinanceModelsTests
     {
         [ModuleInitializer]

@@ -8,7 +8,7 @@ using static PhoneTests.TestPhone;
 
 namespace PhoneTests
 {
-    /// <summary>A1: the news agent run by the phone's scheduler (the host).</summary>
+    /// <summary>The news agent run by the phone's scheduler (the host).</summary>
     public class NewsAgentTests
     {
         const string Agent = "ValmeTec.Phone.NewsAgent";

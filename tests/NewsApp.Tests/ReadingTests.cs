@@ -7,7 +7,7 @@ using static PhoneTests.TestPhone;
 namespace PhoneTests
 {
     /// <summary>
-    /// Reading news in the app as the phone runs it (N2-N5, N16, N17): the host launches it with
+    /// Reading news in the app as the phone runs it: the host launches it with
     /// the test configuration and data (tests/data/common) and passes on the user's commands.
     /// </summary>
     public class ReadingTests

@@ -6,7 +6,7 @@ using static PhoneTests.TestPhone;
 
 namespace PhoneTests
 {
-    /// <summary>A2: the sports agent run on the live-tile settings the sports app writes.</summary>
+    /// <summary>The sports agent run on the live-tile settings the sports app writes.</summary>
     public class SportsAgentTests
     {
         const string LeagueTile = "/LeaguePage.xaml?entityType=league&league=NFL_US&title=NFL";

@@ -11,7 +11,7 @@ using static PhoneTests.SportsApp;
 
 namespace PhoneTests
 {
-    /// <summary>L1: the sports services as the example calls them, against the test content server.</summary>
+    /// <summary>The sports services as the example calls them, against the test content server.</summary>
     public class SportsServicesTests
     {
         public SportsServicesTests() => Start();

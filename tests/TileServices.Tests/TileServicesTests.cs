@@ -15,7 +15,7 @@ using static PhoneTests.TestPhone;
 
 namespace PhoneTests
 {
-    /// <summary>The finance tile rules of 005 that the finance agent (A3) rests on.</summary>
+    /// <summary>The finance tile rules of 005 that the finance agent rests on.</summary>
     public class TileServicesTests
     {
         /// <summary>Formatters keep the culture of their first use; the tests read en-US text.</summary>

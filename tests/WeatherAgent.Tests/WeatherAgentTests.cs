@@ -10,7 +10,7 @@ using static PhoneTests.TestPhone;
 
 namespace PhoneTests
 {
-    /// <summary>A4 and A4b: the weather agent run on the configuration the weather app writes.</summary>
+    /// <summary>The weather agent run on the configuration the weather app writes.</summary>
     public class WeatherAgentTests
     {
         const string ParisTile = "/MainPage.xaml?tileId=Paris&locationId=Paris%2C%20Ile-de-France%2C%20France";
