@@ -83,9 +83,9 @@ namespace ContentServer
                     response.StatusCode = 404;
                     return;
                 }
-                string etag = "\"" + File.GetLastWriteTimeUtc(path).Ticks.ToString("x") + "\"";
-                DateTime modified = File.GetLastWriteTimeUtc(path);
-                modified = modified.AddTicks(-(modified.Ticks % TimeSpan.TicksPerSecond));
+                DateTime written = File.GetLastWriteTimeUtc(path);
+                string etag = "\"" + written.Ticks.ToString("x") + "\"";
+                DateTime modified = written.AddTicks(-(written.Ticks % TimeSpan.TicksPerSecond));
                 response.AddHeader("ETag", etag);
                 response.AddHeader("Last-Modified", modified.ToString("R"));
                 if (File.Exists(path + ".headers"))
@@ -100,14 +100,14 @@ namespace ContentServer
                     return;
                 }
                 string extension = Path.GetExtension(path).ToLowerInvariant();
-                byte[] body = File.ReadAllBytes(path);
+                bool text = extension == ".json" || extension == ".js" || extension == ".xml";
+                byte[] body = text ? Encoding.UTF8.GetBytes(File.ReadAllText(path).Replace("{server}", BaseUrl)) : File.ReadAllBytes(path);
                 switch (extension)
                 {
                     case ".json":
                     case ".js":
                     case ".xml":
                         response.ContentType = extension == ".xml" ? "text/xml; charset=utf-8" : "application/json; charset=utf-8";
-                        body = Encoding.UTF8.GetBytes(File.ReadAllText(path).Replace("{server}", BaseUrl));
                         break;
                     case ".jpg":
                         response.ContentType = "image/jpeg";
