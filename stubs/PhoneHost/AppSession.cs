@@ -76,12 +76,7 @@ namespace PhoneHost
                         OnUIThread(frame.GoBack);
                         break;
                     case "deactivate":
-                        OnUIThread(() =>
-                        {
-                            frame.Suspend();
-                            PhoneApplicationService.Current.Deactivate();
-                        });
-                        IsolatedStorageSettings.ApplicationSettings.Save();
+                        Leave(PhoneApplicationService.Current.Deactivate);
                         break;
                     case "activate":
                         OnUIThread(() =>
@@ -134,15 +129,20 @@ namespace PhoneHost
         /// <summary>The Back key at the first page, or the user closing the app: the page is left and the app gets Closing.</summary>
         static int Close(TextWriter output)
         {
+            Leave(PhoneApplicationService.Current.Close);
+            output.WriteLine("app closed");
+            return 0;
+        }
+
+        /// <summary>The page is left and the app gets the lifecycle event; the phone keeps the settings, as when the app's process ends.</summary>
+        static void Leave(Action lifecycleEvent)
+        {
             OnUIThread(() =>
             {
                 frame.Suspend();
-                PhoneApplicationService.Current.Close();
+                lifecycleEvent();
             });
-            // The phone keeps the settings when the app's process ends.
             IsolatedStorageSettings.ApplicationSettings.Save();
-            output.WriteLine("app closed");
-            return 0;
         }
 
         /// <summary>The start page the app's manifest names.</summary>
