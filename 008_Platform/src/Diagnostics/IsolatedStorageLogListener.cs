@@ -30,22 +30,26 @@ namespace Platform.Diagnostics
         {
             lock (this.sync)
             {
-                using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+                // The store is opened only to begin a file: the first time, and when the file is full.
+                if (this.writer == null || this.writer.BaseStream.Length >= this.maxLogFileSize)
                 {
-                    if (this.writer == null)
+                    using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
                     {
-                        store.CreateDirectory(LogFolder);
-                        this.writer = new StreamWriter(store.OpenFile(LogFile, FileMode.Append, FileAccess.Write, FileShare.Read));
-                    }
-                    else if (this.writer.BaseStream.Length >= this.maxLogFileSize)
-                    {
-                        this.writer.Dispose();
-                        if (store.FileExists(OldLogFile))
+                        if (this.writer == null)
                         {
-                            store.DeleteFile(OldLogFile);
+                            store.CreateDirectory(LogFolder);
+                        }
+                        else
+                        {
+                            this.writer.Dispose();
+                            if (store.FileExists(OldLogFile))
+                            {
+                                store.DeleteFile(OldLogFile);
+                            }
+
+                            store.MoveFile(LogFile, OldLogFile);
                         }
 
-                        store.MoveFile(LogFile, OldLogFile);
                         this.writer = new StreamWriter(store.OpenFile(LogFile, FileMode.Append, FileAccess.Write, FileShare.Read));
                     }
                 }
