@@ -60,8 +60,9 @@ public static class MakeConfiguration
         {
             writer.Write(Magic);
             writer.Write(Version);
-            writer.Write(MD5.HashData(items.ToArray()));
-            writer.Write(items.ToArray());
+            byte[] body = items.ToArray();
+            writer.Write(MD5.HashData(body));
+            writer.Write(body);
         }
         return file.ToArray();
     }
@@ -84,10 +85,7 @@ public static class MakeConfiguration
         switch (value.ValueKind)
         {
             case JsonValueKind.Object:
-                int count = 0;
-                foreach (JsonProperty property in value.EnumerateObject())
-                    count++;
-                writer.Write(checked((ushort)count));
+                writer.Write(checked((ushort)value.EnumerateObject().Count()));
                 foreach (JsonProperty property in value.EnumerateObject())
                     WriteItem(writer, property.Name, property.Value, server);
                 break;
