@@ -1,14 +1,13 @@
 using System;
 using System.IO;
 using Xunit;
+using static PhoneTests.TestPhone;
 
 namespace PhoneTests
 {
     /// <summary>Configuration load at the start: the market's packaged file, the fallback, the cached copy, updates.</summary>
     public class ConfigurationTests
     {
-        static string NewFolder() => Path.Combine(Path.GetTempPath(), "phone-tests", Guid.NewGuid().ToString("N"));
-
         [Fact]
         public void MarketWithoutConfigurationFallsBackToRow()
         {

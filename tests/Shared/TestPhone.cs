@@ -26,7 +26,8 @@ namespace PhoneTests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", NewFolder());
         }
 
-        static string NewFolder() => Path.Combine(Path.GetTempPath(), "phone-tests", Guid.NewGuid().ToString("N"));
+        /// <summary>A new folder name under the temporary folder, not yet made.</summary>
+        internal static string NewFolder() => Path.Combine(Path.GetTempPath(), "phone-tests", Guid.NewGuid().ToString("N"));
 
         public static string Url(string path) => Server.Value.BaseUrl + path;
 
