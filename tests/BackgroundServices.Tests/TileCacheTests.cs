@@ -12,7 +12,7 @@ namespace PhoneTests
         [Fact]
         public void OfflineRebuildShowsOnlyTheUnexpiredCachedImagesOnTheTileWhoseUriHoldsTheId()
         {
-            Host(new[] { "reset" }, new[] { "pin", "/Page.xaml?tileId=T1" }, new[] { "pin", "/Page.xaml?tileId=T2" });
+            Host(Reset, new[] { "pin", "/Page.xaml?tileId=T1" }, new[] { "pin", "/Page.xaml?tileId=T2" });
             IsolatedStorageSettings.ApplicationSettings["T2"] = new TileUpdateData
             {
                 TileId = "T2",

@@ -17,9 +17,7 @@ namespace PhoneTests
             {""symbol"":""DJI"",""fullInstrument"":""126.10.!DJI.126.$INDU"",""LocalizedShortName"":""DOW""},
             {""symbol"":""HBX"",""fullInstrument"":""199.10.HBX"",""LocalizedShortName"":""HARBOUR""}]}";
 
-        static string[] Set(string key, string value) => new[] { "set", key, value };
         static string[] Pin(string uri) => new[] { "pin", uri };
-        static readonly string[] Reset = { "reset" };
         static readonly string[] RunAgent = { "run-agent", Agent };
 
         /// <summary>The finance app's settings (each tile kind has a URL template of its own), then more commands.</summary>

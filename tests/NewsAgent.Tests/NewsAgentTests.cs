@@ -13,8 +13,6 @@ namespace PhoneTests
     {
         const string Agent = "ValmeTec.Phone.NewsAgent";
 
-        static string[] Set(string key, string value) => new[] { "set", key, value };
-        static readonly string[] Reset = { "reset" };
         static readonly string[] RunAgent = { "run-agent", Agent };
 
         [Fact]

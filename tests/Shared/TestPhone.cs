@@ -34,6 +34,12 @@ namespace PhoneTests
         /// <summary>The registrations the content server's notification service holds.</summary>
         public static System.Collections.Concurrent.ConcurrentDictionary<string, string> Registrations => Server.Value.Registrations;
 
+        /// <summary>The host's command that sets a setting of the app to a value.</summary>
+        public static string[] Set(string key, string value) => new[] { "set", key, value };
+
+        /// <summary>The host's command that clears the store, the settings and the tiles.</summary>
+        public static readonly string[] Reset = { "reset" };
+
         /// <summary>Runs host commands in this process, one after another; returns what they printed.</summary>
         public static string Host(params string[][] commands)
         {

@@ -11,12 +11,11 @@ namespace PhoneTests
     {
         const string LeagueTile = "/LeaguePage.xaml?entityType=league&league=NFL_US&title=NFL";
 
-        static string[] Set(string key, string value) => new[] { "set", key, value };
         static readonly string[] RunAgent = { "run-agent", "ValmeTec.Phone.SportsAgent" };
 
         static string[][] LiveTileSettings(bool enabled, string mappings) => new[]
         {
-            new[] { "reset" },
+            Reset,
             new[] { "pin", LeagueTile, "NFL" },
             Set("EnableLiveTiles", enabled ? "true" : "false"),
             Set("PrimaryLiveTileTitle", "Sports"),

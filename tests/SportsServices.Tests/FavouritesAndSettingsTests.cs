@@ -58,7 +58,7 @@ namespace PhoneTests
             Package();
 
             string shown = HostProcesses(
-                new[] { "reset" },
+                Reset,
                 new[] { "pin", "/LeaguePage.xaml?entityType=league&league=NFL_US&title=NFL", "NFL" },
                 new[] { "run-example", "SportsExample" },
                 new[] { "run-agent", "ValmeTec.Phone.SportsAgent" });

@@ -15,7 +15,6 @@ namespace PhoneTests
     {
         const string ParisTile = "/MainPage.xaml?tileId=Paris&locationId=Paris%2C%20Ile-de-France%2C%20France";
         const string Bellevue = "47.6101,-122.2015";
-        static readonly string[] Reset = { "reset" };
         static readonly string[] RunAgent = { "run-agent", "ValmeTec.Phone.WeatherBackgroundAgent" };
         static string[] Put() => new[] { "put", WeatherConfigurationCache.FileName, Url("/weather/config.xml") };
         static string[] Position(string position) => new[] { "position", position };
