@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -42,16 +41,10 @@ namespace PhoneTests
         /// <summary>Writes the app's Configuration/Configuration.zip for the test content server.</summary>
         public static void Package()
         {
-            string source = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "sports-configuration.json")).Replace("{server}/sports/tiles/", "{server}/sports/");
-            string zipFile = Path.Combine(AppContext.BaseDirectory, "Configuration", "Configuration.zip");
-            Directory.CreateDirectory(Path.GetDirectoryName(zipFile));
-            File.Delete(zipFile);
-            using (ZipArchive zip = ZipFile.Open(zipFile, ZipArchiveMode.Create))
-            using (Stream entry = zip.CreateEntry("row.abc").Open())
-            {
-                byte[] file = MakeConfiguration.MakeFile(source, TestPhone.Url(""));
-                entry.Write(file, 0, file.Length);
-            }
+            string source = Path.Combine(AppContext.BaseDirectory, "sports-configuration");
+            Directory.CreateDirectory(source);
+            File.WriteAllText(Path.Combine(source, "row.json"), File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "sports-configuration.json")).Replace("{server}/sports/tiles/", "{server}/sports/"));
+            MakeConfiguration.MakeZip(source, Path.Combine(AppContext.BaseDirectory, "Configuration", "Configuration.zip"), TestPhone.Url(""));
         }
 
         public static SportsResponseData Request(IUiQuery query) => (SportsResponseData)new SportsController().RequestV2(query).AsTask().Result;
