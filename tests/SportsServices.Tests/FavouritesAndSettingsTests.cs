@@ -55,8 +55,6 @@ namespace PhoneTests
         [Fact]
         public void TheSportsAgentUsesTheLiveTileSettingsTheExampleWrote()
         {
-            Package();
-
             string shown = HostProcesses(
                 Reset,
                 new[] { "pin", "/LeaguePage.xaml?entityType=league&league=NFL_US&title=NFL", "NFL" },
