@@ -11,12 +11,28 @@ namespace PhoneTests
     /// <summary>App search (012 through 013): normalisation, the entity index, suggestions and grammar rules.</summary>
     public class SearchTests
     {
+        static readonly Lazy<AppSearchProvider> searchReady = new Lazy<AppSearchProvider>(() =>
+        {
+            AppSearchProvider search = new AppSearchProvider();
+            Assert.True(search.InitializeAsync(0).AsTask().Result);
+            Func<string, string, bool> found = (text, type) => (search.AutoCompleteEntitiesAsync(text, type).AsTask().Result as List<LookupResult>)?.Count == 1;
+            for (int wait = 0; wait < 100 && !(found("bournemouth", AppSearchProvider.EntityTypeTeam) && found("wilson", AppSearchProvider.EntityTypePlayer)); wait++)
+                System.Threading.Thread.Sleep(100);
+            return search;
+        });
+
+        /// <summary>
+        /// The tests' one provider, with its grammar and all team and player rosters loaded (every provider
+        /// fills the same search dataset).
+        /// </summary>
+        static AppSearchProvider SearchReady() => searchReady.Value;
+
         readonly AppSearchProvider search;
 
         public SearchTests()
         {
             Start();
-            search = SportsServicesTests.SearchReady();
+            search = SearchReady();
         }
 
         SearchResult Query(string text) => (SearchResult)search.QueryAsync(text).AsTask().Result;
