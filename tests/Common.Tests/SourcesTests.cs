@@ -13,9 +13,10 @@ namespace PhoneTests
     /// <summary>Sources search: the market's sources merged with its partners, grouped by category; regions; choosing and saving sources, and unpinning those left out.</summary>
     public class SourcesTests
     {
-        static GroupedSourceListPanels SourcesPanel()
+        static GroupedSourceListPanels SourcesPanel(bool keepSettings = false)
         {
-            CommonApp.Container.Resolve<ISettingsManager>().SetEntityValue(EntityTypes.source, "", null);
+            if (!keepSettings)
+                CommonApp.Container.Resolve<ISettingsManager>().SetEntityValue(EntityTypes.source, "", null);
             var page = (PanelPage)CommonApp.Container.ResolveNamed<IPageViewModel, string, string>("SourcesSearch", "Sources", "en-us");
             var panel = (GroupedSourceListPanels)page.Panel;
             Assert.Equal(PanelState.Ready, CommonApp.Settled(panel));
@@ -64,19 +65,12 @@ namespace PhoneTests
             new TileManager(radio.DisplayName, new Uri(radio.QueryString, UriKind.RelativeOrAbsolute), new Uri("Assets/Logos/Source_110.png", UriKind.Relative), new Uri("Assets/Logos/Source_202.png", UriKind.Relative)).PinPage();
             Assert.Contains(ShellTile.ActiveTiles, tile => tile.NavigationUri.OriginalString == radio.QueryString);
 
-            panel = SourcesPanelKeepingSettings();
+            panel = SourcesPanel(keepSettings: true);
             panel.SelectedSources.Remove(panel.SelectedSources.Single());
             panel.SaveSelectedSources();
 
             Assert.Equal("", CommonApp.Setting("sourceList"));
             Assert.DoesNotContain(ShellTile.ActiveTiles, tile => tile.NavigationUri.OriginalString == radio.QueryString);
-        }
-
-        static GroupedSourceListPanels SourcesPanelKeepingSettings()
-        {
-            var panel = (GroupedSourceListPanels)((PanelPage)CommonApp.Container.ResolveNamed<IPageViewModel, string, string>("SourcesSearch", "Sources", "en-us")).Panel;
-            CommonApp.Settled(panel);
-            return panel;
         }
     }
 }
