@@ -36,7 +36,7 @@ namespace PhoneTests
         [Fact]
         public void APartnersHubShowsItsThemeAndOpensASection()
         {
-            string[] screens = Screens(HostProcesses(new[] { "launch", Views + "PartnerPano.xaml?sourceId=testwire&mkt=en-us", "--", "select 3", "open 1" }));
+            string[] screens = Run(new[] { "launch", Views + "PartnerPano.xaml?sourceId=testwire&mkt=en-us", "--", "select 3", "open 1" });
 
             Assert.Contains("Key=BackgroundColor, Value=#102030", screens[0]);
             Assert.Contains("[3] SectionsListPanel", screens[0]);
@@ -50,7 +50,7 @@ namespace PhoneTests
         public void SourcesPickedInTheSearchAreKeptAndASourceOpenedFromItLeavesItOffTheBackStack()
         {
             string search = Views + "SourcesSearch.xaml?mode=";
-            string[] screens = Screens(HostProcesses(new[] { "launch", search + "add", "--", "type metro", "open 0", "back" }, new[] { "launch", search + "search", "--", "open 0" }));
+            string[] screens = Run(new[] { "launch", search + "add", "--", "type metro", "open 0", "back" }, new[] { "launch", search + "search", "--", "open 0" });
 
             Assert.DoesNotContain("DisplayName=Harbour Radio", screens[1]);
             Assert.Contains("DisplayName=Metro News", screens[1]);
@@ -61,7 +61,7 @@ namespace PhoneTests
         [Fact]
         public void APermissionToggledIsKeptAtTheNextLaunch()
         {
-            string[] screens = Screens(HostProcesses(new[] { "launch", "--", "tap settings", "toggle 3" }, new[] { "launch", "--", "tap settings" }));
+            string[] screens = Run(new[] { "launch", "--", "tap settings", "toggle 3" }, new[] { "launch", "--", "tap settings" });
 
             Assert.Contains("HeaderText=Update only on Wi-Fi, SettingValue=False", screens[1]);
             Assert.Contains("HeaderText=Update only on Wi-Fi, SettingValue=True", screens[2]);
@@ -71,7 +71,7 @@ namespace PhoneTests
         [Fact]
         public void ClustersReorderedShowSoOnTheStartPage()
         {
-            string[] screens = Screens(HostProcesses(new[] { "launch", Views + "NewsClusterEdit.xaml?mkt=en-us", "--", "open 0", "open 0", "back" }, new[] { "launch" }));
+            string[] screens = Run(new[] { "launch", Views + "NewsClusterEdit.xaml?mkt=en-us", "--", "open 0", "open 0", "back" }, new[] { "launch" });
 
             string[] titles = Regex.Matches(screens[3], "^    \\[\\d\\] EntityListPanel: .*Title=([^,]*)", RegexOptions.Multiline).Select(match => match.Groups[1].Value).ToArray();
             Assert.Equal(new[] { "Sports", "World" }, titles);
@@ -81,11 +81,11 @@ namespace PhoneTests
         public void AFavouriteAddedOnASourcesPageIsListedAmongTheChosenSources()
         {
             string news = Views + "News.xaml?name=Metro+News&id=site%3ametro.example&type=BDISource&entitytype=source&mkt=en-us";
-            string[] screens = Screens(HostProcesses(
+            string[] screens = Run(
                 new[] { "launch", news, "--", "tap add" },
                 new[] { "launch", Views + "SourcesSearch.xaml?mode=add" },
                 new[] { "launch", news, "--", "tap remove" },
-                new[] { "settings" }));
+                new[] { "settings" });
 
             Assert.Contains("app bar: add (disabled), remove, pin to start", screens[1]);
             Assert.Matches("SelectedSources:\\s+\\[0\\] SourceViewModel: DisplayName=Metro News", screens[1]);
@@ -96,11 +96,11 @@ namespace PhoneTests
         public void APinnedSourcePageIsATileThatOpensIt()
         {
             string page = Views + "MultiNews.xaml?name=Harbour+Radio&id=site%3aharbour.example&type=RSSSource&entitytype=source&rssnames=Harbour&mkt=en-us&rssfeed=" + WebUtility.UrlEncode(Url("/common/rss/feed.xml"));
-            string[] screens = Screens(HostProcesses(
+            string[] screens = Run(
                 new[] { "launch", page, "--", "tap pin to start" },
                 new[] { "tiles" },
                 new[] { "launch", page, "--", "tap unpin from start" },
-                new[] { "tiles" }));
+                new[] { "tiles" });
 
             Assert.Contains("tile 2: " + page + " (StandardTileData)", screens[1]);
             Assert.Contains("Title: Harbour Radio", screens[1]);
@@ -112,7 +112,7 @@ namespace PhoneTests
         [Fact]
         public void TheUpdatePromptIsAnsweredEitherWay()
         {
-            string[] screens = Screens(HostProcesses(new[] { "launch", "--", "button 1" }, new[] { "launch", "--", "button 0" }));
+            string[] screens = Run(new[] { "launch", "--", "button 1" }, new[] { "launch", "--", "button 0" });
 
             Assert.Contains("message box: Update available: ", screens[1]);
             Assert.DoesNotContain("web browser", screens[1]);
@@ -123,7 +123,7 @@ namespace PhoneTests
         public void AToastThatComesWhileTheAppRunsIsShownAndOpensItsPage()
         {
             string partner = Views + "PartnerPano.xaml?sourceId=testwire&mkt=en-us";
-            string[] screens = Screens(HostProcesses(new[] { "launch", "--", "tap settings", "toggle 1", "back", "toast Test Wire|Top story|" + partner, "tap toast" }));
+            string[] screens = Run(new[] { "launch", "--", "tap settings", "toggle 1", "back", "toast Test Wire|Top story|" + partner, "tap toast" });
 
             Assert.Contains("toast: Test Wire: Top story (" + partner + ")", screens[4]);
             Assert.StartsWith(Environment.NewLine + "page: " + partner, screens[5]);

@@ -42,6 +42,9 @@ namespace PhoneTests
         /// <summary>What the host printed after each command, the launch first.</summary>
         internal static string[] Screens(string shown) => Regex.Split(shown, "^> .*$", RegexOptions.Multiline);
 
+        /// <summary>Runs host commands each in a process of its own; returns the screens the host printed.</summary>
+        internal static string[] Run(params string[][] commands) => Screens(HostProcesses(commands));
+
         [Fact]
         public void LaunchShowsTheTopNewsClustersWithTheirHeadlines()
         {
@@ -56,7 +59,7 @@ namespace PhoneTests
         [Fact]
         public void RefreshReloadsThePageAndSettingsOpensTheSettingsPage()
         {
-            string[] screens = Screens(HostProcesses(new[] { "launch", "--", "tap refresh", "tap settings", "back" }));
+            string[] screens = Run(new[] { "launch", "--", "tap refresh", "tap settings", "back" });
 
             Assert.Equal(Regex.Matches(screens[0], "EntityListPanel").Count, Regex.Matches(screens[1], "EntityListPanel").Count);
             Assert.Contains("Headline=Talks resume & hopes rise", screens[1]);
@@ -69,10 +72,10 @@ namespace PhoneTests
         [Fact]
         public void TheAppResumesItsPageAndAfterClosingStartsAnewFromPlatformsCache()
         {
-            string[] screens = Screens(HostProcesses(
+            string[] screens = Run(
                 new[] { "launch", "--", "deactivate", "activate", "close" },
                 new[] { "network", "off" },
-                new[] { "launch" }));
+                new[] { "launch" });
 
             Assert.Contains("Headline=Talks resume & hopes rise", screens[2]);
             Assert.Contains("app closed", screens[3]);

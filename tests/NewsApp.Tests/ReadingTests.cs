@@ -15,9 +15,6 @@ namespace PhoneTests
         /// <summary>The test configuration, as NewsAppTests lays it.</summary>
         public ReadingTests() => Package();
 
-        /// <summary>What the host printed after each command, the launch first.</summary>
-        static string[] Run(params string[][] commands) => Screens(HostProcesses(commands));
-
         [Fact]
         public void ATopicAndASourceOpenAsNewsLists()
         {
