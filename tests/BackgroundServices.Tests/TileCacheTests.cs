@@ -28,7 +28,7 @@ namespace PhoneTests
             new TileUpdateHelper(TileCacheManager.Instance()).UpdateTile("T2");
 
             string shown = Host(new[] { "tiles" });
-            string t2 = shown.Substring(shown.IndexOf("tile 3:", StringComparison.Ordinal));
+            string t2 = Tile(shown, 3);
             Assert.Contains("tile 2: /Page.xaml?tileId=T1 (FlipTileData)" + Environment.NewLine + "tile 3:", shown);
             Assert.Contains("  Title: Cached", t2);
             Assert.Contains("  BackgroundImage: isostore:/Shared/ShellContent/T2/live.jpg", t2);

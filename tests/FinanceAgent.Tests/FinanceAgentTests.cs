@@ -33,9 +33,6 @@ namespace PhoneTests
 
         static readonly string[] HomePageIndices = { "set", "GlobSettings", GlobSettings, "ValmeTec.Phone.TileServices.GlobSettings, ValmeTec.Phone.TileServices" };
 
-        /// <summary>What the host printed for tile number n.</summary>
-        static string Tile(string shown, int n) => Regex.Match(shown, $@"tile {n}: .*?(?=\ntile |\nsetting |$)", RegexOptions.Singleline).Value;
-
         static string Image(string property, string folder, string name, string size) =>
             $@"  {property}: isostore:/Shared/ShellContent/{Regex.Escape(folder)}/-?\d+_{name}\.jpg \({size}, \d+ bytes\)";
 

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // The phone's state (settings, tiles, the store) is one per process, as on the phone.
@@ -39,6 +40,9 @@ namespace PhoneTests
 
         /// <summary>The host's command that clears the store, the settings and the tiles.</summary>
         public static readonly string[] Reset = { "reset" };
+
+        /// <summary>What the host printed for tile number n.</summary>
+        public static string Tile(string shown, int n) => Regex.Match(shown, $@"tile {n}: .*?(?=\ntile |\nsetting |$)", RegexOptions.Singleline).Value;
 
         /// <summary>Runs host commands in this process, one after another; returns what they printed.</summary>
         public static string Host(params string[][] commands)

@@ -30,8 +30,8 @@ namespace PhoneTests
             Host(LiveTileSettings(true, "{\"NFL_US\":\"nfl.xml\"}"));
             string shown = Host(RunAgent);
 
-            string primary = shown.Substring(0, shown.IndexOf("tile 2:", StringComparison.Ordinal));
-            string league = shown.Substring(shown.IndexOf("tile 2:", StringComparison.Ordinal));
+            string primary = Tile(shown, 1);
+            string league = Tile(shown, 2);
             Assert.Contains("  Title: Sports", primary);
             Assert.Contains("  BackContent: Primary headline", primary);
             Assert.Contains("  WideBackgroundImage: isostore:/Shared/ShellContent/PRIMARY_TILE/WideFront.jpg (691x336, ", primary);
