@@ -17,9 +17,7 @@ namespace PhoneTests
             {""symbol"":""DJI"",""fullInstrument"":""126.10.!DJI.126.$INDU"",""LocalizedShortName"":""DOW""},
             {""symbol"":""HBX"",""fullInstrument"":""199.10.HBX"",""LocalizedShortName"":""HARBOUR""}]}";
 
-        static string[] Set(string key, string value) => new[] { "set", key, value };
         static string[] Pin(string uri) => new[] { "pin", uri };
-        static readonly string[] Reset = { "reset" };
         static readonly string[] RunAgent = { "run-agent", Agent };
 
         /// <summary>The finance app's settings (each tile kind has a URL template of its own), then more commands.</summary>
@@ -34,9 +32,6 @@ namespace PhoneTests
         }.Concat(then).ToArray();
 
         static readonly string[] HomePageIndices = { "set", "GlobSettings", GlobSettings, "ValmeTec.Phone.TileServices.GlobSettings, ValmeTec.Phone.TileServices" };
-
-        /// <summary>What the host printed for tile number n.</summary>
-        static string Tile(string shown, int n) => Regex.Match(shown, $@"tile {n}: .*?(?=\ntile |\nsetting |$)", RegexOptions.Singleline).Value;
 
         static string Image(string property, string folder, string name, string size) =>
             $@"  {property}: isostore:/Shared/ShellContent/{Regex.Escape(folder)}/-?\d+_{name}\.jpg \({size}, \d+ bytes\)";

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // The phone's state (settings, tiles, the store) is one per process, as on the phone.
@@ -26,12 +27,22 @@ namespace PhoneTests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", NewFolder());
         }
 
-        static string NewFolder() => Path.Combine(Path.GetTempPath(), "phone-tests", Guid.NewGuid().ToString("N"));
+        /// <summary>A new folder name under the temporary folder, not yet made.</summary>
+        internal static string NewFolder() => Path.Combine(Path.GetTempPath(), "phone-tests", Guid.NewGuid().ToString("N"));
 
         public static string Url(string path) => Server.Value.BaseUrl + path;
 
         /// <summary>The registrations the content server's notification service holds.</summary>
         public static System.Collections.Concurrent.ConcurrentDictionary<string, string> Registrations => Server.Value.Registrations;
+
+        /// <summary>The host's command that sets a setting of the app to a value.</summary>
+        public static string[] Set(string key, string value) => new[] { "set", key, value };
+
+        /// <summary>The host's command that clears the store, the settings and the tiles.</summary>
+        public static readonly string[] Reset = { "reset" };
+
+        /// <summary>What the host printed for tile number n.</summary>
+        public static string Tile(string shown, int n) => Regex.Match(shown, $@"tile {n}: .*?(?=\ntile |\nsetting |$)", RegexOptions.Singleline).Value;
 
         /// <summary>Runs host commands in this process, one after another; returns what they printed.</summary>
         public static string Host(params string[][] commands)

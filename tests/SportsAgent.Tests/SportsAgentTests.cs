@@ -11,12 +11,11 @@ namespace PhoneTests
     {
         const string LeagueTile = "/LeaguePage.xaml?entityType=league&league=NFL_US&title=NFL";
 
-        static string[] Set(string key, string value) => new[] { "set", key, value };
         static readonly string[] RunAgent = { "run-agent", "ValmeTec.Phone.SportsAgent" };
 
         static string[][] LiveTileSettings(bool enabled, string mappings) => new[]
         {
-            new[] { "reset" },
+            Reset,
             new[] { "pin", LeagueTile, "NFL" },
             Set("EnableLiveTiles", enabled ? "true" : "false"),
             Set("PrimaryLiveTileTitle", "Sports"),
@@ -31,8 +30,8 @@ namespace PhoneTests
             Host(LiveTileSettings(true, "{\"NFL_US\":\"nfl.xml\"}"));
             string shown = Host(RunAgent);
 
-            string primary = shown.Substring(0, shown.IndexOf("tile 2:", StringComparison.Ordinal));
-            string league = shown.Substring(shown.IndexOf("tile 2:", StringComparison.Ordinal));
+            string primary = Tile(shown, 1);
+            string league = Tile(shown, 2);
             Assert.Contains("  Title: Sports", primary);
             Assert.Contains("  BackContent: Primary headline", primary);
             Assert.Contains("  WideBackgroundImage: isostore:/Shared/ShellContent/PRIMARY_TILE/WideFront.jpg (691x336, ", primary);

@@ -55,10 +55,8 @@ namespace PhoneTests
         [Fact]
         public void TheSportsAgentUsesTheLiveTileSettingsTheExampleWrote()
         {
-            Package();
-
             string shown = HostProcesses(
-                new[] { "reset" },
+                Reset,
                 new[] { "pin", "/LeaguePage.xaml?entityType=league&league=NFL_US&title=NFL", "NFL" },
                 new[] { "run-example", "SportsExample" },
                 new[] { "run-agent", "ValmeTec.Phone.SportsAgent" });
