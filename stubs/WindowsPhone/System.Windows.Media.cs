@@ -198,9 +198,8 @@ namespace System.Windows.Media.Imaging
             int height = framework == null || double.IsNaN(framework.Height) ? 0 : (int)framework.Height;
             if (width == 0 || height == 0)
                 return;
-            Bitmap = new SKBitmap(width, height);
-            using (SKCanvas canvas = new SKCanvas(Bitmap))
-                Fill(canvas, (element as Panel)?.Background, width, height);
+            UsePixels(new int[width * height], width, height);
+            Render(element, transform);
         }
 
         static void Fill(SKCanvas canvas, Brush brush, int width, int height)
