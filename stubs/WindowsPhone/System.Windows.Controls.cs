@@ -1,6 +1,7 @@
 // Stand-in for Silverlight's System.Windows.Controls: the element tree that tile faces are built
 // from. Layout and drawing are not rebuilt (see WriteableBitmap).
 using System.Collections.ObjectModel;
+using System.Windows.Markup;
 using System.Windows.Media;
 
 namespace System.Windows.Controls
@@ -9,6 +10,7 @@ namespace System.Windows.Controls
     {
     }
 
+    [ContentProperty("Children")]
     public class Panel : FrameworkElement
     {
         public Brush Background { get; set; }
