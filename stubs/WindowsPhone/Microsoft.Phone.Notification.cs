@@ -50,11 +50,12 @@ namespace Microsoft.Phone.Notification
 
         public event EventHandler<NotificationEventArgs> ShellToastNotificationReceived;
 
+        static Dictionary<string, Channel> ReadChannels() => PhoneStore.Read<Dictionary<string, Channel>>(ChannelsFile) ?? new Dictionary<string, Channel>();
+
         public static HttpNotificationChannel Find(string channelName)
         {
-            Dictionary<string, Channel> channels = PhoneStore.Read<Dictionary<string, Channel>>(ChannelsFile);
             Channel channel;
-            if (channels == null || !channels.TryGetValue(channelName, out channel))
+            if (!ReadChannels().TryGetValue(channelName, out channel))
                 return null;
             return new HttpNotificationChannel(channelName) { ChannelUri = channel.Uri, IsShellToastBound = channel.ToastBound };
         }
@@ -81,7 +82,7 @@ namespace Microsoft.Phone.Notification
 
         public void Close()
         {
-            Dictionary<string, Channel> channels = PhoneStore.Read<Dictionary<string, Channel>>(ChannelsFile) ?? new Dictionary<string, Channel>();
+            Dictionary<string, Channel> channels = ReadChannels();
             channels.Remove(ChannelName);
             PhoneStore.Write(ChannelsFile, channels);
         }
@@ -92,7 +93,7 @@ namespace Microsoft.Phone.Notification
 
         void Keep()
         {
-            Dictionary<string, Channel> channels = PhoneStore.Read<Dictionary<string, Channel>>(ChannelsFile) ?? new Dictionary<string, Channel>();
+            Dictionary<string, Channel> channels = ReadChannels();
             channels[ChannelName] = new Channel { Uri = ChannelUri, ToastBound = IsShellToastBound };
             PhoneStore.Write(ChannelsFile, channels);
         }
