@@ -122,12 +122,12 @@ namespace Windows.Storage
 
         public IAsyncAction DeleteAsync() => DeleteAsync(StorageDeleteOption.Default);
 
-        public IAsyncAction DeleteAsync(StorageDeleteOption option) => AsyncInfo.Run(token => Task.Run(() =>
+        public IAsyncAction DeleteAsync(StorageDeleteOption option) => Run(() =>
         {
             if (!Directory.Exists(Path))
                 throw new FileNotFoundException("The folder does not exist.", Path);
             Directory.Delete(Path, true);
-        }, token));
+        });
 
         /// <summary>The name to create under the collision option when one exists already.</summary>
         internal static string Unique(string path, CreationCollisionOption option, bool exists)
@@ -150,6 +150,8 @@ namespace Windows.Storage
         }
 
         internal static IAsyncOperation<T> Run<T>(Func<T> work) => AsyncInfo.Run(token => Task.Run(work, token));
+
+        internal static IAsyncAction Run(Action work) => AsyncInfo.Run(token => Task.Run(work, token));
     }
 
     public sealed class StorageFile : IStorageFile
@@ -190,18 +192,18 @@ namespace Windows.Storage
 
         public IAsyncAction DeleteAsync() => DeleteAsync(StorageDeleteOption.Default);
 
-        public IAsyncAction DeleteAsync(StorageDeleteOption option) => AsyncInfo.Run(token => Task.Run(() =>
+        public IAsyncAction DeleteAsync(StorageDeleteOption option) => StorageFolder.Run(() =>
         {
             if (!File.Exists(Path))
                 throw new FileNotFoundException("The file does not exist.", Path);
             File.Delete(Path);
-        }, token));
+        });
 
-        public IAsyncAction MoveAsync(StorageFolder destinationFolder) => AsyncInfo.Run(token => Task.Run(() =>
+        public IAsyncAction MoveAsync(StorageFolder destinationFolder) => StorageFolder.Run(() =>
         {
             string target = Target(destinationFolder, Name, NameCollisionOption.FailIfExists);
             File.Move(Path, target, true);
-        }, token));
+        });
 
         public IAsyncOperation<StorageFile> CopyAsync(StorageFolder destinationFolder, string desiredNewName, NameCollisionOption option) => StorageFolder.Run(() =>
         {
