@@ -220,11 +220,11 @@ namespace Windows.Storage
 
         public IAsyncOperation<IRandomAccessStream> OpenAsync(FileAccessMode accessMode) => StorageFolder.Run(() =>
             (IRandomAccessStream)new RandomAccessStream(accessMode == FileAccessMode.Read
-                ? new FileStream(Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete)
+                ? OpenForRead(Path)
                 : new FileStream(Path, FileMode.Open, FileAccess.ReadWrite, FileShare.Read | FileShare.Delete)));
 
         public IAsyncOperation<IRandomAccessStreamWithContentType> OpenReadAsync() => StorageFolder.Run(() =>
-            (IRandomAccessStreamWithContentType)new RandomAccessStream(new FileStream(Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete)));
+            (IRandomAccessStreamWithContentType)new RandomAccessStream(OpenForRead(Path)));
 
         public IAsyncOperation<BasicProperties> GetBasicPropertiesAsync() => StorageFolder.Run(() =>
         {
@@ -233,6 +233,9 @@ namespace Windows.Storage
                 throw new FileNotFoundException("The file does not exist.", Path);
             return new BasicProperties { Size = (ulong)info.Length, DateModified = info.LastWriteTimeUtc };
         });
+
+        /// <summary>The file opened for reading, leaving others free to write or delete it.</summary>
+        internal static FileStream OpenForRead(string path) => new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete);
     }
 }
 
@@ -328,7 +331,7 @@ namespace System.IO
     public static class WindowsRuntimeStorageExtensions
     {
         public static Task<Stream> OpenStreamForReadAsync(this IStorageFile windowsRuntimeFile) =>
-            Task.Run(() => (Stream)new FileStream(windowsRuntimeFile.Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete));
+            Task.Run(() => (Stream)StorageFile.OpenForRead(windowsRuntimeFile.Path));
 
         public static Task<Stream> OpenStreamForWriteAsync(this IStorageFile windowsRuntimeFile) =>
             Task.Run(() => (Stream)new FileStream(windowsRuntimeFile.Path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read | FileShare.Delete));
