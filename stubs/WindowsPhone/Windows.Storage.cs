@@ -122,12 +122,12 @@ namespace Windows.Storage
 
         public IAsyncAction DeleteAsync() => DeleteAsync(StorageDeleteOption.Default);
 
-        public IAsyncAction DeleteAsync(StorageDeleteOption option) => AsyncInfo.Run(token => Task.Run(() =>
+        public IAsyncAction DeleteAsync(StorageDeleteOption option) => Run(() =>
         {
             if (!Directory.Exists(Path))
                 throw new FileNotFoundException("The folder does not exist.", Path);
             Directory.Delete(Path, true);
-        }, token));
+        });
 
         /// <summary>The name to create under the collision option when one exists already.</summary>
         internal static string Unique(string path, CreationCollisionOption option, bool exists)
@@ -150,6 +150,8 @@ namespace Windows.Storage
         }
 
         internal static IAsyncOperation<T> Run<T>(Func<T> work) => AsyncInfo.Run(token => Task.Run(work, token));
+
+        internal static IAsyncAction Run(Action work) => AsyncInfo.Run(token => Task.Run(work, token));
     }
 
     public sealed class StorageFile : IStorageFile
@@ -190,18 +192,18 @@ namespace Windows.Storage
 
         public IAsyncAction DeleteAsync() => DeleteAsync(StorageDeleteOption.Default);
 
-        public IAsyncAction DeleteAsync(StorageDeleteOption option) => AsyncInfo.Run(token => Task.Run(() =>
+        public IAsyncAction DeleteAsync(StorageDeleteOption option) => StorageFolder.Run(() =>
         {
             if (!File.Exists(Path))
                 throw new FileNotFoundException("The file does not exist.", Path);
             File.Delete(Path);
-        }, token));
+        });
 
-        public IAsyncAction MoveAsync(StorageFolder destinationFolder) => AsyncInfo.Run(token => Task.Run(() =>
+        public IAsyncAction MoveAsync(StorageFolder destinationFolder) => StorageFolder.Run(() =>
         {
             string target = Target(destinationFolder, Name, NameCollisionOption.FailIfExists);
             File.Move(Path, target, true);
-        }, token));
+        });
 
         public IAsyncOperation<StorageFile> CopyAsync(StorageFolder destinationFolder, string desiredNewName, NameCollisionOption option) => StorageFolder.Run(() =>
         {
@@ -218,11 +220,11 @@ namespace Windows.Storage
 
         public IAsyncOperation<IRandomAccessStream> OpenAsync(FileAccessMode accessMode) => StorageFolder.Run(() =>
             (IRandomAccessStream)new RandomAccessStream(accessMode == FileAccessMode.Read
-                ? new FileStream(Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete)
+                ? OpenForRead(Path)
                 : new FileStream(Path, FileMode.Open, FileAccess.ReadWrite, FileShare.Read | FileShare.Delete)));
 
         public IAsyncOperation<IRandomAccessStreamWithContentType> OpenReadAsync() => StorageFolder.Run(() =>
-            (IRandomAccessStreamWithContentType)new RandomAccessStream(new FileStream(Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete)));
+            (IRandomAccessStreamWithContentType)new RandomAccessStream(OpenForRead(Path)));
 
         public IAsyncOperation<BasicProperties> GetBasicPropertiesAsync() => StorageFolder.Run(() =>
         {
@@ -231,6 +233,9 @@ namespace Windows.Storage
                 throw new FileNotFoundException("The file does not exist.", Path);
             return new BasicProperties { Size = (ulong)info.Length, DateModified = info.LastWriteTimeUtc };
         });
+
+        /// <summary>The file opened for reading, leaving others free to write or delete it.</summary>
+        internal static FileStream OpenForRead(string path) => new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete);
     }
 }
 
@@ -326,7 +331,7 @@ namespace System.IO
     public static class WindowsRuntimeStorageExtensions
     {
         public static Task<Stream> OpenStreamForReadAsync(this IStorageFile windowsRuntimeFile) =>
-            Task.Run(() => (Stream)new FileStream(windowsRuntimeFile.Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete));
+            Task.Run(() => (Stream)StorageFile.OpenForRead(windowsRuntimeFile.Path));
 
         public static Task<Stream> OpenStreamForWriteAsync(this IStorageFile windowsRuntimeFile) =>
             Task.Run(() => (Stream)new FileStream(windowsRuntimeFile.Path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read | FileShare.Delete));
