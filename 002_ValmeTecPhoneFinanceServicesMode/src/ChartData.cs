@@ -155,7 +155,7 @@ namespace ValmeTec.Phone.FinanceServices.Models
             sb.Append("StartTime: " + this.StartTime + ": ");
             sb.Append("EndTime: " + this.EndTime + ": ");
             // Each point is written using DataPoint's own ToString.
-            sb.Append("Series: " + string.Join(",", this.Series));
+            sb.Append("Series: " + string.Join(",", this.Series ?? new List<DataPoint>()));
             return sb.ToString();
         }
 
