@@ -97,6 +97,8 @@ namespace ValmeTec.Phone.FinanceServices.Models
                         return -1;
                     else
                     {
+                        if (x.Perc == null || y.Perc == null)
+                            return (x.Perc == null ? 1 : 0) - (y.Perc == null ? 1 : 0);
                         if (x.Perc < y.Perc)
                             return 1;
                         else if (x.Perc == y.Perc)
