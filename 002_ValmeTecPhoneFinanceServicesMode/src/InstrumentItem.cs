@@ -142,8 +142,8 @@ namespace ValmeTec.Phone.FinanceServices.Models
 
         private List<InstrumentItem> items = new List<InstrumentItem>();
         /// <summary>
-        /// count, not items.Count, is the logical length. Clear, RemoveAt and Insert only shift or
-        /// reset count, so items may hold stale entries beyond it.
+        /// count, not items.Count, is the logical length. RemoveAt only shifts entries and lowers
+        /// count, so items may hold stale entries beyond it.
         /// </summary>
         private int count = 0;
 
@@ -186,7 +186,14 @@ namespace ValmeTec.Phone.FinanceServices.Models
         /// </summary>
         public int Add(InstrumentItem value)
         {
-            items.Add(value);
+            if (count < items.Count)
+            {
+                items[count] = value;
+            }
+            else
+            {
+                items.Add(value);
+            }
             count++;
 
             return (count - 1);
@@ -197,8 +204,8 @@ namespace ValmeTec.Phone.FinanceServices.Models
         /// </summary>
         public void Clear()
         {
-            // Only resets count; the backing list keeps its items, and the enumerators still
-            // return them.
+            // Empties the backing list and resets count.
+            items.Clear();
             count = 0;
         }
 
@@ -259,10 +266,14 @@ namespace ValmeTec.Phone.FinanceServices.Models
         /// </summary>
         public void Insert(int index, object value)
         {
-            // Works only while a stale slot lies past count (after a Clear or RemoveAt);
-            // otherwise, or with index at or past count, the call does nothing.
-            if (((count + 1) <= items.Count) && (index < count) && (index >= 0))
+            // Reuses a stale slot past count when one exists, otherwise grows the backing list;
+            // with index outside 0..count the call does nothing.
+            if ((index <= count) && (index >= 0))
             {
+                if (count == items.Count)
+                {
+                    items.Add(null);
+                }
                 count++;
                 for (int i = (count - 1); i > index; i--)
                 {
@@ -319,16 +330,16 @@ namespace ValmeTec.Phone.FinanceServices.Models
         }
 
         /// <summary>
-        /// Enumerates the whole backing list, including slots past count.
+        /// Enumerates the first count items of the backing list.
         /// </summary>
         public IEnumerator<InstrumentItem> GetEnumerator()
         {
-            return items.GetEnumerator();
+            return items.Take(count).GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return items.GetEnumerator();
+            return items.Take(count).GetEnumerator();
         }
 
         public override string ToString()
@@ -336,8 +347,8 @@ namespace ValmeTec.Phone.FinanceServices.Models
             string response = string.Empty;
             if (this.count > 0)
             {
-                // Joins every backing item, not just the first count, once count is above zero.
-                response = string.Join(",", this.items.Select(item => { return item.InputInstrument; }));
+                // Joins the first count backing items.
+                response = string.Join(",", this.items.Take(this.count).Select(item => { return item.InputInstrument; }));
             }
 
             return response;
