@@ -108,9 +108,9 @@ namespace ValmeTec.Phone.TileServices
                 return null;
             }
 
-            // The ticker goes in as the name, so the tile shows it in preference to the index
+            // A cached ticker goes in as the name, so the tile shows it in preference to the index
             // name.
-            var generator = TileUIGeneratorFactory.GetTileUIGenerator(TileSize.Medium, TileType.Secondary, TileTemplateType.Default, name:tileData.Ticker);
+            var generator = TileUIGeneratorFactory.GetTileUIGenerator(TileSize.Medium, TileType.Secondary, TileTemplateType.Default, name:tileData.Ticker.Equals("-") ? string.Empty : tileData.Ticker);
             var uiElment = generator.CreateTileUIElementForSingleTile(tileData);
 
             if (uiElment == null)
