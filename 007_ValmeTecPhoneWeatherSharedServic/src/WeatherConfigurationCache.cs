@@ -90,6 +90,14 @@ namespace ValmeTec.Phone.WeatherSharedServices
                 #if DEBUG
                 System.Diagnostics.Debugger.Break();
                 #endif
+                using(IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication())
+                {
+                    if(storage.FileExists(FileName))
+                    {
+                        storage.DeleteFile(FileName);
+                    }
+                }
+                throw;
             }
             finally
             {
