@@ -12,8 +12,7 @@ namespace Platform
     {
         /// <summary>
         /// Pending download tasks per bundle id. The dictionary is shared by all instances. Each
-        /// update locks the BundleCache registered under that id, so it is guarded only for bundles
-        /// published to CacheManager.
+        /// update holds BundleCountsLock, and only bundles published to CacheManager are counted.
         /// </summary>
         private static Dictionary<string, int> BundleTasksCount = new Dictionary<string, int>();
         /// <summary>
@@ -21,6 +20,7 @@ namespace Platform
         /// its count would reach zero, so an absent key means no responses are pending.
         /// </summary>
         private static Dictionary<string, int> BundleResponsesCount = new Dictionary<string, int>();
+        private static readonly object BundleCountsLock = new object();
         private CachePolicy _cachePolicy;
         /// <summary>
         /// Set once the committed copy holds data, either from earlier runs (found during metadata
@@ -60,7 +60,7 @@ namespace Platform
         /// <summary>
         /// Registers this instance with CacheManager under CacheId unless a cache with that id is
         /// already registered. If one exists, this instance is not added, and the static counters
-        /// lock the registered one.
+        /// use the registered one.
         /// </summary>
         public async Task PublishCache()
         {
@@ -98,9 +98,9 @@ namespace Platform
                 if (entry != null)
                 {
                     var activeFileStream = bundleCacheMetadata.ActiveCache.ReadFileAsync(entry.FileName, default(CancellationToken)).Result;
-                    // The copy keeps the committed entry's key, ETag, server times and flags, so
-                    // it matches the entry it came from.
-                    currentCacheEntry = WriteCacheEntryAsync(entry.KeyString, entry.OriginalUri, activeFileStream, entry.ETag, entry.ServerLastModifiedTime, entry.ServerExpiryTime, entry.IsPrefetch, entry.IsImage).Result;
+                    // The copy keeps the committed entry's key and flags, and takes the
+                    // revalidated ETag and server times.
+                    currentCacheEntry = WriteCacheEntryAsync(entry.KeyString, entry.OriginalUri, activeFileStream, eTag, serverLastModifiedTime, serverExpiryTime, entry.IsPrefetch, entry.IsImage).Result;
                 }
             }
             return currentCacheEntry;
@@ -367,7 +367,7 @@ namespace Platform
 
             if (bundleCache != null)
             {
-                lock (bundleCache)
+                lock (BundleCountsLock)
                 {
                     var count = 0;
                     if (BundleTasksCount.TryGetValue(bundleId, out count))
@@ -397,7 +397,7 @@ namespace Platform
 
             if (bundleCache != null)
             {
-                lock (bundleCache)
+                lock (BundleCountsLock)
                 {
                     var count = 0;
                     if (BundleTasksCount.TryGetValue(bundleId, out count))
@@ -426,7 +426,7 @@ namespace Platform
 
             if (bundleCache != null)
             {
-                lock (bundleCache)
+                lock (BundleCountsLock)
                 {
                     var count = 0;
                     if (BundleResponsesCount.TryGetValue(bundleId, out count))
@@ -457,7 +457,7 @@ namespace Platform
 
             if (bundleCache != null)
             {
-                lock (bundleCache)
+                lock (BundleCountsLock)
                 {
                     var count = 0;
                     if (BundleResponsesCount.TryGetValue(bundleId, out count))
@@ -485,9 +485,8 @@ namespace Platform
                                 if (bundleCache != null)
                                 {
                                     // Swaps the staging and committed copies and marks the
-                                    // committed copy as readable. It runs while the bundle's lock
-                                    // is held, so no counter update for this bundle can run at the
-                                    // same time.
+                                    // committed copy as readable. It runs while BundleCountsLock
+                                    // is held, so no counter update can run at the same time.
                                     bundleCache.CommitCacheAsync();
                                 }
                             }
