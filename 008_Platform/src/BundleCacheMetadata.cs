@@ -221,7 +221,7 @@ namespace Platform
                 // until WriteMetadataWorkItem sets it, making the save synchronous for callers.
                 this.saveEvent.Reset();
                 this.SaveAsync(forceSerialize);
-                // If the write work item throws before Set, this wait never returns.
+                // The write work item sets the event whether or not the write succeeds.
                 this.saveEvent.WaitOne();
             }
         }
@@ -368,28 +368,37 @@ namespace Platform
 
         private async void WriteMetadataWorkItem(IAsyncAction operation)
         {
-            this.lastSerializationTime = DateTimeOffset.UtcNow;
-            // Open the stream for write
-            StorageFile newCacheMetadataFile = await this.CacheFolder.Folder.CreateFileAsync(BundleCacheMetadata.MetadataFileName, CreationCollisionOption.ReplaceExisting);
-            using (Stream stream = await newCacheMetadataFile.OpenStreamForWriteAsync())
+            try
             {
-                BinaryWriter writer = new BinaryWriter(stream, System.Text.Encoding.Unicode);
+                this.lastSerializationTime = DateTimeOffset.UtcNow;
+                // Open the stream for write
+                StorageFile newCacheMetadataFile = await this.CacheFolder.Folder.CreateFileAsync(BundleCacheMetadata.MetadataFileName, CreationCollisionOption.ReplaceExisting);
+                using (Stream stream = await newCacheMetadataFile.OpenStreamForWriteAsync())
+                {
+                    BinaryWriter writer = new BinaryWriter(stream, System.Text.Encoding.Unicode);
 
-                // Layout must match Load: uint identifier, byte version, then the active and
-                // inactive IDs as length-prefixed strings in Unicode.
-                writer.Write(BundleCacheMetadata.MetadataFileIdentifier);
-                writer.Write(BundleCacheMetadata.MetadataFileVersion);
-                writer.Write(this.activeCacheId);
-                writer.Write(this.inActiveCacheId);
+                    // Layout must match Load: uint identifier, byte version, then the active and
+                    // inactive IDs as length-prefixed strings in Unicode.
+                    writer.Write(BundleCacheMetadata.MetadataFileIdentifier);
+                    writer.Write(BundleCacheMetadata.MetadataFileVersion);
+                    writer.Write(this.activeCacheId);
+                    writer.Write(this.inActiveCacheId);
+                }
+
+                // Cleared only after a successful write, so a failed save leaves the metadata marked
+                // as changed.
+                this.bundleCacheMetadataChanged = false;
             }
-
-            // Signals the waiting SerializeMetadataToDisk only after the stream has been disposed
-            // and the data flushed.
-            this.saveEvent.Set();
-
-            // Cleared only after a successful write, so a failed save leaves the metadata marked
-            // as changed.
-            this.bundleCacheMetadataChanged = false;
+            catch (Exception e)
+            {
+                classLogger.WriteExceptionDelegate(() => { return e.ToString(); });
+            }
+            finally
+            {
+                // Signals the waiting SerializeMetadataToDisk once the write has ended and its stream
+                // is disposed, whether or not the write succeeded.
+                this.saveEvent.Set();
+            }
         }
     }
 }
