@@ -255,9 +255,8 @@ namespace Platform
             if (Policy.ExpireAtTime != TimeSpan.Zero)
             {
                 DateTimeOffset currentTime = DateTimeOffset.UtcNow;
-                // The daily cutoff is built from today's UTC date and given the local offset by
-                // the DateTimeOffset constructor.
-                DateTimeOffset expireTimeUtc = new DateTimeOffset(new DateTime(currentTime.Year, currentTime.Month, currentTime.Day, Policy.ExpireAtTime.Hours, Policy.ExpireAtTime.Minutes, Policy.ExpireAtTime.Seconds));
+                // The daily cutoff is built from today's UTC date and given a zero (UTC) offset.
+                DateTimeOffset expireTimeUtc = new DateTimeOffset(new DateTime(currentTime.Year, currentTime.Month, currentTime.Day, Policy.ExpireAtTime.Hours, Policy.ExpireAtTime.Minutes, Policy.ExpireAtTime.Seconds), TimeSpan.Zero);
 
                 // if last update happened before expiration time, then expire at that time, else expire the next day
                 if (entry.UpdateTime < expireTimeUtc)
@@ -477,7 +476,8 @@ namespace Platform
         /// <param name="key"> Identifier for the cache entry to be deleted</param>
         public void DeleteCacheEntry(string key)
         {
-            // Only the metadata record is removed. The entry's file is not deleted here.
+            // RemoveEntryFromMetaData removes the metadata record and also starts deleting the
+            // entry's file.
             this.CacheMetadata.RemoveEntryFromMetaData(key);
         }
 
