@@ -355,6 +355,7 @@ namespace Platform
                 {
                     var entries = this.CacheEntriesDictionary.ToList();
                     this.CacheEntriesDictionary.Clear();
+                    this.metadataForceUpdate = true;
                     return entries;
                 }
             }
