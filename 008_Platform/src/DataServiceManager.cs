@@ -170,7 +170,15 @@ namespace Platform
             {
                 // A duplicate DataServiceId throws ArgumentException. The entry lasts until the
                 // next LoadManifest.
-                this.queryServices.Add(qsInfo.DataServiceId, qsInfo);
+                this.queryInfoLock.EnterWriteLock();
+                try
+                {
+                    this.queryServices.Add(qsInfo.DataServiceId, qsInfo);
+                }
+                finally
+                {
+                    this.queryInfoLock.ExitWriteLock();
+                }
             }
         }
 
