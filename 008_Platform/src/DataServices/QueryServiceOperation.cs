@@ -35,7 +35,7 @@ namespace Platform.DataServices
         public Task<ResponseData> DownloadDataAsync(QueryServiceTaskDescriptor taskDescriptor, IProgress<QueryServiceProgress> progress, CancellationToken cancel)
         {
             // The bundle task count is raised before the work starts, so the bundle shows pending
-            // work at once. It is lowered inside the task after the response is chosen.
+            // work at once. It is lowered when the task ends, also when the task throws.
             if (!string.IsNullOrWhiteSpace(taskDescriptor.BundleId))
             {
                 BundleCache.AddOrIncrementBundleTasksCount(taskDescriptor.BundleId);
@@ -47,157 +47,162 @@ namespace Platform.DataServices
 
                 // The helper is disposed on every exit from the task, including exceptions thrown
                 // by QueryServiceFailure.
-                using (AutoPendingRequestHelper autoPendingRequestHelper = new AutoPendingRequestHelper(taskDescriptor.DataProviderRequest))
+                try
                 {
-                    // check the network connectivity
-                    bool networkIsAvailable = taskDescriptor.DataProvider.IsConnected();
-
-                    // Always check the cache (for action tokens such as dismiss AU, we still want to check the cache to see if ETag is available)
-                    CacheResponse cachedResponseData = null;
-                    if (taskDescriptor.dataCache != null && taskDescriptor.DataProviderRequest != null)
+                    using (AutoPendingRequestHelper autoPendingRequestHelper = new AutoPendingRequestHelper(taskDescriptor.DataProviderRequest))
                     {
-                        cachedResponseData = await this.GetCachedResponse(taskDescriptor.dataCache, taskDescriptor.DataProviderRequest, progress, cancel);
-                    }
+                        // check the network connectivity
+                        bool networkIsAvailable = taskDescriptor.DataProvider.IsConnected();
 
-                    bool cachedDataFound = cachedResponseData != null;
-                    // A network fetch is forced when a cached entry exists but is stale and
-                    // allowed to refresh, or when its stored URL differs from the requested URL,
-                    // ignoring case. With no cache entry this stays false, and refreshData picks
-                    // that case up on its own.
-                    bool getNetworkResponse = cachedDataFound && (cachedResponseData.IsStale && cachedResponseData.CanRefreshEntryBasedOnActiveStartTime || 0 != string.Compare(taskDescriptor.DataProviderRequest.Url, cachedResponseData.Entry.OriginalUri, StringComparison.OrdinalIgnoreCase));
-                    bool refreshData = taskDescriptor.BypassCache || !cachedDataFound || getNetworkResponse;
-                    bool fetchFromNetwork = networkIsAvailable && refreshData;
-
-                    // Create a bool here for auto-refresh
-                    bool suspendForAutoRefresh = taskDescriptor.DataProviderRequest.EnableAutoRefresh && !networkIsAvailable && refreshData;
-
-                    // Bundled local data is tried only when the cache missed, and only if the
-                    // device is offline or the manifest does not limit the first-run fallback to
-                    // offline starts.
-                    bool triedLocalCache = !cachedDataFound && (!networkIsAvailable || !ConfigurationManager.Manifest.EnableFREForOfflineOnly);
-                    if (triedLocalCache && ConfigurationManager.Manifest.LocalProviderFREOnly)
-                    {
-                        // With LocalProviderFREOnly set, local data stays limited to the first
-                        // run, so it is skipped once FREDone is true.
-                        triedLocalCache = !Process.Instance.FREDone;
-                    }
-
-                    ResponseData networkResponseData = null;
-                    bool localProviderResponseFound = false;
-                    ResponseData localProviderResponse = null;
-
-                    if (triedLocalCache)
-                    {
-                        classLogger.WriteInfoDelegate(() => { return string.Format(CultureInfo.InvariantCulture, "DownloadDataAsync: Getting local data for {0}", taskDescriptor.DataProviderRequest.Url); });
-
-                        // Primary data is not in the cache. Check to see if this is a hard-offline start case and there may only be
-                        // local data to feed the UI.
-                        //
-                        localProviderResponse = await this.GetAndReportLocalResponse(taskDescriptor, progress, cancel);
-                        localProviderResponseFound = localProviderResponse != null;
-                    }
-
-                    // Local data counts as available only when it was actually tried and returned
-                    // something. That keeps the failure below from firing on a hard-offline first
-                    // run that local data can serve.
-                    bool cachedDataAvailable = cachedDataFound || triedLocalCache && localProviderResponseFound;
-                    if (!cachedDataAvailable)
-                    {
-                        ReportQueryServiceProgress(progress, QueryServiceStatusCode.CachedEntryNotFound, "no cache entry found");
-                    }
-
-                    // the clock is running down
-                    if (suspendForAutoRefresh)
-                    {
-                        QueryServiceController.Instance.SuspendQueryServiceTask(taskDescriptor.DataProviderRequest, progress, cancel);
-
-                        // try again
-                        fetchFromNetwork = true;
-                    }
-
-                    if (fetchFromNetwork)
-                    {
-                        string previousETag = null;
-                        DateTimeOffset? lastModifiedDateTimeOffset = null;
-
-                        // build some HTTP conditional headers if there is a cache entry
-                        if (cachedResponseData != null && cachedResponseData.Entry != null)
+                        // Always check the cache (for action tokens such as dismiss AU, we still want to check the cache to see if ETag is available)
+                        CacheResponse cachedResponseData = null;
+                        if (taskDescriptor.dataCache != null && taskDescriptor.DataProviderRequest != null)
                         {
-                            previousETag = cachedResponseData.Entry.ETag;
-                            lastModifiedDateTimeOffset = cachedResponseData.Entry.ServerLastModifiedTime;
+                            cachedResponseData = await this.GetCachedResponse(taskDescriptor.dataCache, taskDescriptor.DataProviderRequest, progress, cancel);
                         }
 
-                        networkResponseData = await this.GetNetworkResponse(taskDescriptor, progress, cancel, cachedResponseData, previousETag, lastModifiedDateTimeOffset);
-                    }
+                        bool cachedDataFound = cachedResponseData != null;
+                        // A network fetch is forced when a cached entry exists but is stale and
+                        // allowed to refresh, or when its stored URL differs from the requested URL,
+                        // ignoring case. With no cache entry this stays false, and refreshData picks
+                        // that case up on its own.
+                        bool getNetworkResponse = cachedDataFound && (cachedResponseData.IsStale && cachedResponseData.CanRefreshEntryBasedOnActiveStartTime || 0 != string.Compare(taskDescriptor.DataProviderRequest.Url, cachedResponseData.Entry.OriginalUri, StringComparison.OrdinalIgnoreCase));
+                        bool refreshData = taskDescriptor.BypassCache || !cachedDataFound || getNetworkResponse;
+                        bool fetchFromNetwork = networkIsAvailable && refreshData;
 
-                    // QueryServiceFailure throws only when FailWithException is set and the task
-                    // is not a prefetch. In every other case execution falls through and null is
-                    // returned.
-                    if (networkResponseData == null && !cachedDataAvailable)
-                    {
+                        // Create a bool here for auto-refresh
+                        bool suspendForAutoRefresh = taskDescriptor.DataProviderRequest.EnableAutoRefresh && !networkIsAvailable && refreshData;
+
+                        // Bundled local data is tried only when the cache missed, and only if the
+                        // device is offline or the manifest does not limit the first-run fallback to
+                        // offline starts.
+                        bool triedLocalCache = !cachedDataFound && (!networkIsAvailable || !ConfigurationManager.Manifest.EnableFREForOfflineOnly);
+                        if (triedLocalCache && ConfigurationManager.Manifest.LocalProviderFREOnly)
+                        {
+                            // With LocalProviderFREOnly set, local data stays limited to the first
+                            // run, so it is skipped once FREDone is true.
+                            triedLocalCache = !Process.Instance.FREDone;
+                        }
+
+                        ResponseData networkResponseData = null;
+                        bool localProviderResponseFound = false;
+                        ResponseData localProviderResponse = null;
+
+                        if (triedLocalCache)
+                        {
+                            classLogger.WriteInfoDelegate(() => { return string.Format(CultureInfo.InvariantCulture, "DownloadDataAsync: Getting local data for {0}", taskDescriptor.DataProviderRequest.Url); });
+
+                            // Primary data is not in the cache. Check to see if this is a hard-offline start case and there may only be
+                            // local data to feed the UI.
+                            //
+                            localProviderResponse = await this.GetAndReportLocalResponse(taskDescriptor, progress, cancel);
+                            localProviderResponseFound = localProviderResponse != null;
+                        }
+
+                        // Local data counts as available only when it was actually tried and returned
+                        // something. That keeps the failure below from firing on a hard-offline first
+                        // run that local data can serve.
+                        bool cachedDataAvailable = cachedDataFound || triedLocalCache && localProviderResponseFound;
+                        if (!cachedDataAvailable)
+                        {
+                            ReportQueryServiceProgress(progress, QueryServiceStatusCode.CachedEntryNotFound, "no cache entry found");
+                        }
+
+                        // the clock is running down
+                        if (suspendForAutoRefresh)
+                        {
+                            QueryServiceController.Instance.SuspendQueryServiceTask(taskDescriptor.DataProviderRequest, progress, cancel);
+
+                            // try again
+                            fetchFromNetwork = true;
+                        }
+
+                        if (fetchFromNetwork)
+                        {
+                            string previousETag = null;
+                            DateTimeOffset? lastModifiedDateTimeOffset = null;
+
+                            // build some HTTP conditional headers if there is a cache entry
+                            if (cachedResponseData != null && cachedResponseData.Entry != null)
+                            {
+                                previousETag = cachedResponseData.Entry.ETag;
+                                lastModifiedDateTimeOffset = cachedResponseData.Entry.ServerLastModifiedTime;
+                            }
+
+                            networkResponseData = await this.GetNetworkResponse(taskDescriptor, progress, cancel, cachedResponseData, previousETag, lastModifiedDateTimeOffset);
+                        }
+
+                        // QueryServiceFailure throws only when FailWithException is set and the task
+                        // is not a prefetch. In every other case execution falls through and null is
+                        // returned.
+                        if (networkResponseData == null && !cachedDataAvailable)
+                        {
+                            classLogger.WriteQueryServiceFetchObjectAsyncStop(taskDescriptor.DataProviderRequest.Url);
+
+                            // we need to fail
+                            QueryServiceFailure(taskDescriptor, PlatformExceptionCode.NetworkFailureWithNoCachedData, null, cachedDataAvailable);
+                        }
+
+                        // Make sure we are able to stop the watch so even in the event of a cached-only read we are sure to stop it
+                        //
                         classLogger.WriteQueryServiceFetchObjectAsyncStop(taskDescriptor.DataProviderRequest.Url);
 
-                        // we need to fail
-                        QueryServiceFailure(taskDescriptor, PlatformExceptionCode.NetworkFailureWithNoCachedData, null, cachedDataAvailable);
-                    }
+                        ResponseData responseData = null;
+                        // This is kept apart from responseData so that the bundle rewrite below runs
+                        // only when the returned object is the transformed cache entry, not local
+                        // data.
+                        ResponseData cachedStaleData = null; // need to make sure this value gets returned in all paths so we can handle 304 case
 
-                    // Make sure we are able to stop the watch so even in the event of a cached-only read we are sure to stop it
-                    //
-                    classLogger.WriteQueryServiceFetchObjectAsyncStop(taskDescriptor.DataProviderRequest.Url);
-
-                    ResponseData responseData = null;
-                    // This is kept apart from responseData so that the bundle rewrite below runs
-                    // only when the returned object is the transformed cache entry, not local
-                    // data.
-                    ResponseData cachedStaleData = null; // need to make sure this value gets returned in all paths so we can handle 304 case
-
-                    if (networkResponseData != null)
-                    {
-                        responseData = networkResponseData;
-                    }
-                    else
-                    {
-                        if (cachedResponseData != null)
+                        if (networkResponseData != null)
                         {
-                            cachedStaleData = await this.TransformCachedResponse(cachedResponseData, taskDescriptor, progress, cancel, false);
-                            if (cachedStaleData != null)
+                            responseData = networkResponseData;
+                        }
+                        else
+                        {
+                            if (cachedResponseData != null)
                             {
-                                responseData = cachedStaleData;
+                                cachedStaleData = await this.TransformCachedResponse(cachedResponseData, taskDescriptor, progress, cancel, false);
+                                if (cachedStaleData != null)
+                                {
+                                    responseData = cachedStaleData;
+                                }
+                            }
+
+                            // Use the local data if there's nothing from the network and cache is null or stale
+                            //
+                            if (responseData == null && localProviderResponse != null)
+                            {
+                                responseData = localProviderResponse;
                             }
                         }
 
-                        // Use the local data if there's nothing from the network and cache is null or stale
-                        //
-                        if (responseData == null && localProviderResponse != null)
+                        // Rewrite the entry served from a bundle cache with the data handed back.
+                        if (!fetchFromNetwork && responseData != null && taskDescriptor.dataCache != null && taskDescriptor.dataCache.IsBundleCache() && responseData == cachedStaleData && cachedResponseData.Entry != null)
                         {
-                            responseData = localProviderResponse;
+                            CacheEntry cacheEntry = cachedResponseData.Entry;
+
+                            await taskDescriptor.dataCache.WriteCacheEntryAsync(cacheEntry.KeyString, cacheEntry.OriginalUri, responseData.DataByteArray, cacheEntry.ETag, cacheEntry.ServerLastModifiedTime, cacheEntry.ServerExpiryTime, cacheEntry.IsPrefetch, cacheEntry.IsImage);
                         }
+
+                        // Every non-null response takes one response count, and every task gives back
+                        // its task count in the finally below. CommitResponseDataChanges later releases
+                        // the response count once ResponseDataDone fires.
+                        // Subscribe to the response to ensure resource counts are updated correctly.
+                        if (responseData != null)
+                        {
+                            BundleCache.AddOrIncrementBundleResponseCount(taskDescriptor.BundleId);
+                            responseData.BundleId = taskDescriptor.BundleId;
+                            // The handler is attached only to non-null responses, which are the only
+                            // ones that take a response count.
+                            responseData.ResponseDataDone += CommitResponseDataChanges;
+                        }
+
+                        return responseData;
                     }
-
-                    // Rewrite the entry served from a bundle cache with the data handed back.
-                    if (!fetchFromNetwork && responseData != null && taskDescriptor.dataCache.IsBundleCache() && responseData == cachedStaleData && cachedResponseData.Entry != null)
-                    {
-                        CacheEntry cacheEntry = cachedResponseData.Entry;
-
-                        await taskDescriptor.dataCache.WriteCacheEntryAsync(cacheEntry.KeyString, cacheEntry.OriginalUri, responseData.DataByteArray, cacheEntry.ETag, cacheEntry.ServerLastModifiedTime, cacheEntry.ServerExpiryTime, cacheEntry.IsPrefetch, cacheEntry.IsImage);
-                    }
-
-                    // Every task takes one response count, even a null result, and gives back its
-                    // task count. CommitResponseDataChanges later releases the response count once
-                    // ResponseDataDone fires.
-                    BundleCache.AddOrIncrementBundleResponseCount(taskDescriptor.BundleId);
+                }
+                finally
+                {
                     BundleCache.DecrementBundleTasksCount(taskDescriptor.BundleId);
-
-                    // Subscribe to the response to ensure resource counts are updated correctly.
-                    if (responseData != null)
-                    {
-                        responseData.BundleId = taskDescriptor.BundleId;
-                        // The handler is attached only to non-null responses. A null result
-                        // therefore never releases its response count through this path.
-                        responseData.ResponseDataDone += CommitResponseDataChanges;
-                    }
-
-                    return responseData;
                 }
             });
 
@@ -580,93 +585,98 @@ namespace Platform.DataServices
 
                 CacheEntry cacheEntry = null;
 
-                // handle the case where there was new data received
-                //
-                if (networkProviderResponse.StatusCode != HttpStatusCode.NotModified && networkProviderResponse.ByteArray != null && networkProviderResponse.ByteArray.Length > 0)
+                try
                 {
-                    if (taskDescriptor.DataProviderRequest.ReturnLocalUri)
-                    {
-                        networkResponseData = new ResponseData();
-                        networkResponseData.ResponseFailed = false;
-                    }
-                    else if (!taskDescriptor.IsImage)
-                    {
-                        networkResponseData = this.GetTransformedData(taskDescriptor, networkProviderResponse.ByteArray, progress, cachedResponseData != null, InputSource.Network);
-                        if (networkResponseData == null)
-                        {
-                            FlightRecorder.LogContentError(LogLevel.High, taskDescriptor.DataProviderRequest.DestUri.AbsoluteUri, "data_transform_failed.", (int)networkProviderResponse.StatusCode, string.Empty, TimeSpan.Zero);
-                        }
-                    }
-                    else
-                    {
-                        MemoryStream stream = WriteBytesToStream(networkProviderResponse.ByteArray);
-                        networkResponseData = new ResponseData { WasNetworkOffline = false, Stream = stream };
-
-                        networkResponseData.ContentType = QueryServiceOperation.GetImageContentType(taskDescriptor.DataProviderRequest.Url);
-                    }
-
-                    // Save the data, only when networkResponseData is not already set to ResponseFailed
+                    // handle the case where there was new data received
                     //
-                    if (taskDescriptor.dataCache != null && networkResponseData != null && !networkResponseData.ResponseFailed)
+                    if (networkProviderResponse.StatusCode != HttpStatusCode.NotModified && networkProviderResponse.ByteArray != null && networkProviderResponse.ByteArray.Length > 0)
                     {
-                        // Queued responses go to an in-memory queue instead of the cache.
-                        // cacheEntry stays null, so LastUpdateTime is set to the current UTC time.
-                        if (!taskDescriptor.QueueResponseInMemory)
+                        if (taskDescriptor.DataProviderRequest.ReturnLocalUri)
                         {
-                            cacheEntry = await taskDescriptor.dataCache.WriteCacheEntryAsync(taskDescriptor.DataProviderRequest.RetrieveHash(), taskDescriptor.DataProviderRequest.Url, networkProviderResponse.ByteArray, etagFromResponse, lastModifiedDateTimeOffsetFromResponse, expiryTimeFromResponse, taskDescriptor.IsPrefetchOperation, taskDescriptor.IsImage, cancel);
+                            networkResponseData = new ResponseData();
+                            networkResponseData.ResponseFailed = false;
+                        }
+                        else if (!taskDescriptor.IsImage)
+                        {
+                            networkResponseData = this.GetTransformedData(taskDescriptor, networkProviderResponse.ByteArray, progress, cachedResponseData != null, InputSource.Network);
+                            if (networkResponseData == null)
+                            {
+                                FlightRecorder.LogContentError(LogLevel.High, taskDescriptor.DataProviderRequest.DestUri.AbsoluteUri, "data_transform_failed.", (int)networkProviderResponse.StatusCode, string.Empty, TimeSpan.Zero);
+                            }
                         }
                         else
                         {
-                            networkResponseData.ResponseId = QueryServiceResponseQueue.Instance.AddToResponseQueue(taskDescriptor.dataCache, taskDescriptor.DataProviderRequest.RetrieveHash(), taskDescriptor.DataProviderRequest.Url, networkProviderResponse.ByteArray, etagFromResponse, lastModifiedDateTimeOffsetFromResponse, expiryTimeFromResponse, taskDescriptor.IsPrefetchOperation, taskDescriptor.IsImage);
+                            MemoryStream stream = WriteBytesToStream(networkProviderResponse.ByteArray);
+                            networkResponseData = new ResponseData { WasNetworkOffline = false, Stream = stream };
+
+                            networkResponseData.ContentType = QueryServiceOperation.GetImageContentType(taskDescriptor.DataProviderRequest.Url);
+                        }
+
+                        // Save the data, only when networkResponseData is not already set to ResponseFailed
+                        //
+                        if (taskDescriptor.dataCache != null && networkResponseData != null && !networkResponseData.ResponseFailed)
+                        {
+                            // Queued responses go to an in-memory queue instead of the cache.
+                            // cacheEntry stays null, so LastUpdateTime is set to the current UTC time.
+                            if (!taskDescriptor.QueueResponseInMemory)
+                            {
+                                cacheEntry = await taskDescriptor.dataCache.WriteCacheEntryAsync(taskDescriptor.DataProviderRequest.RetrieveHash(), taskDescriptor.DataProviderRequest.Url, networkProviderResponse.ByteArray, etagFromResponse, lastModifiedDateTimeOffsetFromResponse, expiryTimeFromResponse, taskDescriptor.IsPrefetchOperation, taskDescriptor.IsImage, cancel);
+                            }
+                            else
+                            {
+                                networkResponseData.ResponseId = QueryServiceResponseQueue.Instance.AddToResponseQueue(taskDescriptor.dataCache, taskDescriptor.DataProviderRequest.RetrieveHash(), taskDescriptor.DataProviderRequest.Url, networkProviderResponse.ByteArray, etagFromResponse, lastModifiedDateTimeOffsetFromResponse, expiryTimeFromResponse, taskDescriptor.IsPrefetchOperation, taskDescriptor.IsImage);
+                            }
+                        }
+
+                        if (networkResponseData != null)
+                        {
+                            networkResponseData.IsCachedResponse = false;
+                            networkResponseData.IsStaleResponse = false;
+                            networkResponseData.LastUpdateTime = (cacheEntry == null) ? DateTimeOffset.Now.ToUniversalTime() : cacheEntry.UpdateTime;
+                        }
+                    }
+                    else if (networkProviderResponse.StatusCode == HttpStatusCode.NotModified && cachedResponseData != null)
+                    {
+                        // handle the case where data was 304'ed
+                        ResponseData cachedStaleData = await this.TransformCachedResponse(cachedResponseData, taskDescriptor, progress, cancel, false);
+                        if (cachedStaleData != null)
+                        {
+                            networkResponseData = cachedStaleData;
+
+                            // update the metadata to be current -- this will cause the cache entry to be current and the date updated, so don't get data
+                            // from network again until its' expired again
+                            //
+                            networkResponseData.ServerResponseNotModified = true;
+                            // Refreshes the stored validators and expiry so the entry counts as fresh
+                            // again, and takes the new update time from the refreshed entry.
+                            cacheEntry = taskDescriptor.dataCache.MakeCacheEntryCurrent(taskDescriptor.DataProviderRequest.RetrieveHash(), etagFromResponse, lastModifiedDateTimeOffsetFromResponse, expiryTimeFromResponse);
+                            networkResponseData.LastUpdateTime = cacheEntry.UpdateTime;
+                            networkResponseData.IsCachedResponse = false; // updated
+                            networkResponseData.IsStaleResponse = false;
                         }
                     }
 
-                    if (networkResponseData != null)
+                    if (cacheEntry != null)
                     {
-                        networkResponseData.IsCachedResponse = false;
-                        networkResponseData.IsStaleResponse = false;
-                        networkResponseData.LastUpdateTime = (cacheEntry == null) ? DateTimeOffset.Now.ToUniversalTime() : cacheEntry.UpdateTime;
+                        if (taskDescriptor.DataProviderRequest.ReturnLocalUri)
+                        {
+                            // In local-URI mode the caller gets the cache file path in place of the
+                            // bytes.
+                            networkResponseData.DataString = cacheEntry.CacheFolder.FolderUri + "/" + cacheEntry.FileName;
+                            networkResponseData.DataByteArray = null;
+                        }
+                        else
+                        {
+                            networkResponseData.ResponseId = cacheEntry.FileName;
+                        }
                     }
                 }
-                else if (networkProviderResponse.StatusCode == HttpStatusCode.NotModified && cachedResponseData != null)
+                finally
                 {
-                    // handle the case where data was 304'ed
-                    ResponseData cachedStaleData = await this.TransformCachedResponse(cachedResponseData, taskDescriptor, progress, cancel, false);
-                    if (cachedStaleData != null)
-                    {
-                        networkResponseData = cachedStaleData;
-
-                        // update the metadata to be current -- this will cause the cache entry to be current and the date updated, so don't get data
-                        // from network again until its' expired again
-                        //
-                        networkResponseData.ServerResponseNotModified = true;
-                        // Refreshes the stored validators and expiry so the entry counts as fresh
-                        // again, and takes the new update time from the refreshed entry.
-                        cacheEntry = taskDescriptor.dataCache.MakeCacheEntryCurrent(taskDescriptor.DataProviderRequest.RetrieveHash(), etagFromResponse, lastModifiedDateTimeOffsetFromResponse, expiryTimeFromResponse);
-                        networkResponseData.LastUpdateTime = cacheEntry.UpdateTime;
-                        networkResponseData.IsCachedResponse = false; // updated
-                        networkResponseData.IsStaleResponse = false;
-                    }
+                    // decrement the active network requests count
+                    //
+                    QueryServiceOperation.RemovePendingNetworkTask(taskDescriptor);
                 }
-
-                if (cacheEntry != null)
-                {
-                    if (taskDescriptor.DataProviderRequest.ReturnLocalUri)
-                    {
-                        // In local-URI mode the caller gets the cache file path in place of the
-                        // bytes.
-                        networkResponseData.DataString = cacheEntry.CacheFolder.FolderUri + "/" + cacheEntry.FileName;
-                        networkResponseData.DataByteArray = null;
-                    }
-                    else
-                    {
-                        networkResponseData.ResponseId = cacheEntry.FileName;
-                    }
-                }
-
-                // decrement the active network requests count
-                //
-                QueryServiceOperation.RemovePendingNetworkTask(taskDescriptor);
             }
 
             return networkResponseData;
@@ -761,12 +771,15 @@ namespace Platform.DataServices
                             // when FailWithException is set and the task is not a prefetch.
                             localData = this.GetTransformedData(taskDescriptor, dataProviderResponse.ByteArray, progress, false, InputSource.Local);
                         }
+                        else
+                        {
+                            localData = new ResponseData();
+                        }
 
                         // Without a transformer, the raw bytes are handed back as well.
                         if (taskDescriptor.DataProviderRequest.DataTransformer == null)
                         {
                             // If the transform failed without throwing, localData is null here.
-                            // For images with no transformer, localData has not been created yet.
                             localData.DataByteArray = dataProviderResponse.ByteArray;
                         }
 
