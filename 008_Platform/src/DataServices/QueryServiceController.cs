@@ -271,8 +271,8 @@ namespace Platform.DataServices
             if (string.IsNullOrWhiteSpace(token)) { return; }
             var items = taskList.CancelAndClear(token);
             ResetPrefetchProgressCount(token);
-            // CancelAndClear(token) may return null when nothing matched, and the progress for the
-            // token has already been reset at that point.
+            // CancelAndClear(token) gives an empty list when nothing matched, and the progress for
+            // the token has already been reset at that point.
             if (items == null) { return; }
             foreach (var item in items)
             {

@@ -87,10 +87,9 @@ namespace Platform.DataServices
         /// <param name="item">The item.</param>
         public void Add(QueryServiceTaskDescriptor item)
         {
-            // The count is checked outside the lock and only for exact equality, so the callback
-            // fires when the list holds exactly the threshold number of tasks, passing the delta,
-            // 20 by default.
-            if (this.taskList.Count == this.purgeWhenCapacityReaches && this.Callback != null)
+            // The count is read under the lock, and the callback fires whenever the list holds at
+            // least the threshold number of tasks, passing the delta, 20 by default.
+            if (this.GetCount() >= this.purgeWhenCapacityReaches && this.Callback != null)
             {
                 // Runs before the new item is added, so the callback can trim the list first.
                 this.Callback.ListMaxCapacityReached(this.purgeWhenCapacityReaches - this.maxCapacity);
@@ -197,14 +196,13 @@ namespace Platform.DataServices
             // users can send in a token and a list of id's as well
             string group, sub;
             // A group plus subgroup matches both ids; a group alone matches any task in that group
-            // that has a token. With no group, query stays null and CancelOperationAndRemoveItem
-            // then throws when it iterates it.
+            // that has a token. With no group, query stays empty and nothing is cancelled.
             QueryServiceController.Instance.ParseToken(token, out group, out sub);
 
             IList<QueryServiceTaskDescriptor> query;
             lock (classLock)
             {
-                query = null;
+                query = new List<QueryServiceTaskDescriptor>();
                 if (group != null && sub != null)
                 {
                     // Starts from the parsed ids, so a task whose GroupId or SubgroupId is null
