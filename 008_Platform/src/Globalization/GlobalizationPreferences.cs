@@ -30,8 +30,8 @@ namespace Platform.Globalization
         {
             get
             {
-                // A new entry is appended on every read, so the returned list grows each time the
-                // property is read.
+                // The list is rebuilt on every read and holds only the current language.
+                languages.Clear();
                 var lang = getter.GetLanguage().ToString();
                 if(lang != null)
                 {
