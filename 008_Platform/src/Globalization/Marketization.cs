@@ -107,7 +107,7 @@ namespace Platform.Globalization
         /// <returns>the market list supported by given language.</returns>
         public static IList<GeographicRegion> GetRegionsList()
         {
-            string language = GetQualifiedLanguageString();
+            string language = GetQualifiedLanguage().LanguageTag;
             var currentRegion = GetCurrentMarketInfo().GeographicRegion;
             // Markets that fail to parse give DefaultMarket, whose null region throws on
             // CodeTwoLetter here.
@@ -324,8 +324,8 @@ namespace Platform.Globalization
         /// <returns>qualified system language string</returns>
         public static string GetQualifiedLanguageString()
         {
-            // Returns DisplayName rather than LanguageTag, and the result is used as a market-list
-            // lookup key.
+            // Returns DisplayName, the whole culture name; GetRegionsList looks markets up by
+            // LanguageTag instead.
             return GetQualifiedLanguage().DisplayName;
         }
 
