@@ -375,10 +375,15 @@ namespace Platform.Instrumentation
         }
 
         /// <summary>
-        /// Not gated by CEIP, unlike the other log methods. Success means at least one result.
+        /// Gated by CEIP, like the other log methods. Success means at least one result.
         /// </summary>
         public void LogSearch(string query, int resultCount, Dictionary<string, string> attributes = null)
         {
+            if (this.isCeipDisabled)
+            {
+                return;
+            }
+
             string mainUri = string.Empty;
             string uri = string.Empty;
             bool success = resultCount > 0 ? true : false;
