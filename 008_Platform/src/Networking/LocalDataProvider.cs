@@ -153,18 +153,24 @@ namespace Platform.Networking
             var dataProviderResponse = new DataProviderResponse();
             // The file is read only on the first call. Later calls, and calls after Deserialize
             // filled the buffer, return the cached bytes without touching storage.
-            if (this.dataBuffer == null)
+            if (this.dataBuffer == null && this.filePath != null)
             {
                 // Read local file
                 try
                 {
                     StorageFile file;
-                    // A path starting with "ms-appdata:" is loaded as an application URI. Any
-                    // other path is looked up relative to the installed package folder.
+                    // A path starting with "ms-appdata:" is loaded as an application URI. A rooted
+                    // path is opened directly. Any other path is looked up relative to the
+                    // installed package folder.
                     if (this.filePath.StartsWith("ms-appdata:"))
                     {
                         // We are trying to retrieve a file from ms-appdata
                         file = await StorageFile.GetFileFromApplicationUriAsync(new Uri(this.filePath));
+                    }
+                    else if (Path.IsPathRooted(this.filePath))
+                    {
+                        // We are trying to retrieve a file from an absolute path
+                        file = await StorageFile.GetFileFromPathAsync(this.filePath);
                     }
                     else
                     {
@@ -252,7 +258,7 @@ namespace Platform.Networking
             if (element != null)
             {
                 // Walk through the xml to a particular element.
-                if (element.Name == "LocalDataProvider")
+                if (element.Name == "LocalDataProvider" || element.Name == "DataProvider")
                 {
                     // Re-encodes the element text as UTF-8. That matches Serialize's decoding only
                     // when the original file bytes were valid UTF-8.
