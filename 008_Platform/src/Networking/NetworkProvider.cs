@@ -318,20 +318,17 @@ namespace Platform.Networking {
                 builder.Append(uri.Query);
 
                 foreach (KeyValuePair<string, string> kvp in queryParameters) {
-                    // With no existing query, no '?' is added, so only a URI that already has a
-                    // query gets a valid result.
-                    if (uri.Query != null && uri.Query.Length > 0) {
-                        builder.Append("&");
-                    }
+                    // The first parameter starts the query with '?' when there is none yet; the
+                    // others are separated by '&'.
+                    builder.Append(builder.Length > 0 ? "&" : "?");
 
                     builder.Append(kvp.Key);
                     builder.Append("=");
                     builder.Append(kvp.Value);
                 }
 
-                // AbsoluteUri already holds the query, so the query is repeated once before the
-                // new parameters are added.
-                string uriString = uri.AbsoluteUri + builder;
+                // The query is rebuilt after the path, and any fragment is kept at the end.
+                string uriString = uri.GetLeftPart(UriPartial.Path) + builder + uri.Fragment;
                 result = new Uri(uriString);
             }
 
