@@ -110,12 +110,10 @@ namespace Platform.Notifications
                 {
                     ClassLogger.Write(DiagnosticLogLevel.Error, "Unable to initialize the http push channel.");
                     // This path skips registration, so no channel URI is sent to the service.
-                    return true;
+                    return false;
                 }
 
-                await this.CreateOrRefreshRegistration();
-
-                return true;
+                return await this.CreateOrRefreshRegistration();
             }
             catch (Exception e)
             {
@@ -151,7 +149,12 @@ namespace Platform.Notifications
 
                         IsolatedStorageSettings.ApplicationSettings[ToastNotificationsEnabledPropertyName] = false;
 
-                        // Uses the configuration loaded by the last EnableNotifications call.
+                        // Uses the configuration loaded by the last EnableNotifications call, or loads it now.
+                        if (this.notificationConfiguration == null)
+                        {
+                            this.notificationConfiguration = this.GetConfiguration();
+                        }
+
                         INotificationServiceProvider serviceProvider = NotificationServiceProvider.CreateNotificationServiceProvider(
                             this.notificationConfiguration.Version,
                             this.notificationConfiguration.SIAppName,
