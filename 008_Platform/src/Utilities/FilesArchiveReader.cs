@@ -24,7 +24,7 @@ namespace Platform.Utilities
             this.archiveFile = file;
             // Blocks until the header index is built, so Contains and GetFile work as soon as the
             // constructor returns.
-            Task.WaitAll(this.ReadArchiveAsync());
+            Task.WaitAll(Task.Run(() => this.ReadArchiveAsync()));
         }
 
         private async Task ReadArchiveAsync()
