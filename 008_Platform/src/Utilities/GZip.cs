@@ -54,12 +54,34 @@ namespace Platform.Utilities
             inputCount++;
 
             // FExtra set
-            if (0 != flag)
+            if (0 != (flag & 4))
             {
                 // 6 for the above header fields
                 int xlen = input[inputCount++] | (input[inputCount++] << 8);
                 // XLEN is little-endian, e.g. bytes 0x06 0x00 skip six bytes of extra data.
                 inputCount += xlen;
+            }
+
+            // FName set: zero-terminated original file name
+            if (0 != (flag & 8))
+            {
+                while (input[inputCount++] != 0)
+                {
+                }
+            }
+
+            // FComment set: zero-terminated comment
+            if (0 != (flag & 16))
+            {
+                while (input[inputCount++] != 0)
+                {
+                }
+            }
+
+            // FHCrc set: two-byte header CRC
+            if (0 != (flag & 2))
+            {
+                inputCount += 2;
             }
 
             // Check read bounds
