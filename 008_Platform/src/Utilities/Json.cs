@@ -91,10 +91,17 @@ namespace Platform.Utilities
 
             using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(jsonString)))
             {               
-                // Unlike TrySerialize, parse errors are not caught and propagate out of this Try
-                // method; true means only that the input was non-empty.
-                obj = Deserialize(objType, stream);
-                return true;
+                // As in TrySerialize, parse errors are caught and reported as false.
+                try
+                {
+                    obj = Deserialize(objType, stream);
+                    return true;
+                }
+                catch (Exception)
+                {
+                    obj = null;
+                    return false;
+                }
             }
         }
 
