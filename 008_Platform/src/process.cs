@@ -624,6 +624,7 @@ namespace Platform
             }
 
             isSuspending = true;
+            lastSuspendedTime = DateTime.Now;
             Task suspendTask = Task.Run(async () =>
             {
                 if (this.configInitTask != null)     // Since OnSuspend can be executed even before activation.
