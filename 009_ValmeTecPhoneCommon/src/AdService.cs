@@ -102,14 +102,20 @@ namespace ValmeTec.Phone.Common
                         break;
                     case AdContext.L2:
                         ad = await GetMatchingAd(ClusterAds, contextKey);
+                        if (ad != null)
+                        {
+                            ad.Width = AdWidth;
+                            ad.Height = AdHeight;
+                        }
+
                         break;
                     case AdContext.Cluster:
                         ad = await GetMatchingAd(ClusterAds, contextKey);
                         if (ad != null)
                         {
                             // The cluster dictionary hands back the same Ad instance each time, so
-                            // this resize sticks to the stored model and an L2 request for the
-                            // same key also gets the panorama size.
+                            // this resize sticks to the stored model until an L2 request for the
+                            // same key sets the standard size back.
                             ad.Width = PanoWidth;
                             ad.Height = PanoHeight;
                         }
@@ -143,7 +149,7 @@ namespace ValmeTec.Phone.Common
                         // This synchronous path blocks on the refresh so the queue holds current
                         // ads before one is taken; a caller on the UI thread waits for the
                         // provider call.
-                        ObtainAds(NetworkOptions.None).Wait();
+                        Task.Run(() => ObtainAds(NetworkOptions.None)).Wait();
                         var next = this.GetNextQueueAd(this.ArticleAdsQueue);
                         // A supported unit passed in by the caller wins over the queued ad, but
                         // the queue has already been advanced by one.
