@@ -102,6 +102,7 @@ namespace ValmeTec.Phone.Common
                             _marketPlaceSearchTask.ContentIdentifier = uiEventValue.Message;
                             _marketPlaceSearchTask.ContentType = MarketplaceContentType.Applications;
                             _marketPlaceSearchTask.Show();
+                            isAppStoreWebUrlUsed = true;
                         }
                     }
 
