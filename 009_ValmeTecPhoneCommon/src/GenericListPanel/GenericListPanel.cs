@@ -282,7 +282,18 @@ namespace ValmeTec.Phone.Common.GenericListPanel
             // The timer is stopped during the fetch so that a tick cannot start an overlapping
             // refresh. It is restarted only if this refresh was not cancelled.
             StopRefreshTimer();
-            await FetchAndRenderTask(tokenSource, isForceRefresh);
+            try
+            {
+                await FetchAndRenderTask(tokenSource, isForceRefresh);
+            }
+            catch
+            {
+                if (!tokenSource.IsCancellationRequested && ShouldAutoRefresh())
+                {
+                    StartRefreshTimer(refreshIntervalOnError);
+                }
+                throw;
+            }
             if (!tokenSource.IsCancellationRequested)
             {
                 // Turn on the auto refresh timer when the panel is fully processed.
