@@ -54,7 +54,7 @@ namespace ValmeTec.Phone.Common.Mock
         {
             // count is static, so every Destination attribute shares one position. With the
             // default Length of 3, successive calls give entries 0, 1, 2, 0, 1, 2, and so on.
-            if (count == Length)
+            if (count >= Length)
             {
                 count = 1;
             }
