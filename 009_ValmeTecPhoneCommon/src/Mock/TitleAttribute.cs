@@ -38,7 +38,7 @@ namespace ValmeTec.Phone.Common.Mock
         {
             // When it reaches Length the counter wraps to 1. With Length 3 the titles go 0, 1, 2,
             // 0, and so on.
-            if (count == Length)
+            if (count >= Length)
                 count = 1;
             else
                 count++;
