@@ -205,7 +205,7 @@ namespace ValmeTec.Phone.Common.Providers.BedrockProviders
                             // Landscape or square title images (height not greater than width) are
                             // added immediately as a focus image; taller images go to the portrait
                             // path and are shown after the first body block instead.
-                            if (originalImage.Height <= originalImage.Width)
+                            if (originalImage != null && originalImage.Height <= originalImage.Width)
                             {
 
                                 string titleImageUrl = BedrockUtils.GetImageSizeUrl(titleImageData.Image, ImageTypeView.Original);
@@ -223,7 +223,7 @@ namespace ValmeTec.Phone.Common.Providers.BedrockProviders
                                     article.Add(titleImage);
                                 }
                             }
-                            else
+                            else if (originalImage != null)
                             {
                                 portraitImageUrl = originalImage.Url.ToString();
                                 portraitImageHeight = originalImage.Height;
@@ -407,6 +407,16 @@ namespace ValmeTec.Phone.Common.Providers.BedrockProviders
                             }
                         }
                     });
+
+                    // The first body was the last block, so the held-back portrait image follows it here.
+                    if (!string.IsNullOrWhiteSpace(portraitImageUrl) && bodyCount == 1)
+                    {
+                        var lastTitleImagePageUrl = UrlUtils.GetAppPageUrl(PageType.ArticleSlideshow);
+                        lastTitleImagePageUrl = string.Format(CultureInfo.InvariantCulture, lastTitleImagePageUrl, articleId, "article", imageIndex++, region);
+                        article.Add(new FocusImage(portraitImageUrl, portraitImageHeight, potraitImageWidth, portraitImageCaption, portraitImageAttribution,
+                            new RelayCommand(p => NavigationService.Navigate(lastTitleImagePageUrl, "Navigation"))));
+                        bodyCount++;
+                    }
                 }
                 #endregion // Add Blocks...........
 
