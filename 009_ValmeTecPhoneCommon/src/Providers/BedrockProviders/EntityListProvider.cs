@@ -43,9 +43,8 @@ namespace ValmeTec.Phone.Common.Providers.BedrockProviders
                 return null;
             }
             var entities = new List<EntityModel>();
-            // The index is shared across clusters, but the break leaves only the inner loop, so
-            // the limit applies only to the first cluster that reaches it. Later clusters keep
-            // adding, because the index then passes count and never equals it again.
+            // The index is shared across clusters, and reaching the limit returns at once, so
+            // the limit applies to all clusters together.
             var index = 0;
             foreach (var cluster in clusterGroupView.Clusters)
             {
@@ -65,7 +64,7 @@ namespace ValmeTec.Phone.Common.Providers.BedrockProviders
                         {
                             if (++index == count)
                             {
-                                break;
+                                return entities;
                             }
                         }
                     }
