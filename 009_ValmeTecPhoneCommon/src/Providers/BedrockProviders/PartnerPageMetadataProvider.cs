@@ -84,9 +84,9 @@ namespace ValmeTec.Phone.Common.Providers.BedrockProviders
             List<IPanelViewModel> panelList = data.DataObject as List<IPanelViewModel>;
             if (panelList != null)
             {
-                // Drops the first splitIndex panels; RemoveRange throws if splitIndex exceeds the
-                // number of panels returned, so splitIndex must not be larger than that count.
-                panelList.RemoveRange(0, splitIndex);
+                // Drops the first splitIndex panels, or every panel when fewer than splitIndex were
+                // returned.
+                panelList.RemoveRange(0, splitIndex < panelList.Count ? splitIndex : panelList.Count);
             }
             CompositePageMetadata metadata = new CompositePageMetadata { Title = source.Name, Panels = panelList };
             return metadata;
