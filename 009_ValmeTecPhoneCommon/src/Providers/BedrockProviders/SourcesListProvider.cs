@@ -133,7 +133,7 @@ namespace ValmeTec.Phone.Common.Providers.BedrockProviders
                         // Categories are split on commas as-is, so an empty cell yields one empty
                         // category.
                         source.Categories = new List<string>(((string)topic[categoriesIndex]).Split(','));
-                        source.Description = (string)topic[descriptionIndex];
+                        source.Description = descriptionIndex >= 0 ? (string)topic[descriptionIndex] : null;
                         source.Featured_hash = (string)topic[imageHashIndex];
                         source.Region = this.region;
 
