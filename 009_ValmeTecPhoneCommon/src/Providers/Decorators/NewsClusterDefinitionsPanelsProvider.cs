@@ -25,7 +25,7 @@ namespace ValmeTec.Phone.Common.Providers.Decorators
         {
             // Both providers are awaited in sequence, so the cluster definitions are fetched only
             // after the panel list has arrived, with the same network options.
-            IEnumerable<EntityListPanel> fullPanelList = await panelsProvider.GetItems(networkOptions);
+            IEnumerable<EntityListPanel> fullPanelList = await panelsProvider.GetItems(networkOptions) ?? new List<EntityListPanel>();
             IEnumerable<NewsClusterDefinition> definitions = await clusterDefinitionProvider.GetItems(networkOptions);
             // A null definitions list yields null rather than an empty list, so callers must tell
             // "no definitions" apart from "no matching panels".
