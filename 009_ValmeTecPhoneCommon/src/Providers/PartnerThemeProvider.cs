@@ -53,8 +53,8 @@ namespace ValmeTec.Phone.Common.Providers
         public async Task<PartnerTheme> GetPartnerThemeAsync()
         {
             ResponseData response = await GetNetworkResponse(NetworkOptions.None);
-            // Null if the response held no dictionary; that null is handed to PartnerTheme as is.
-            Dictionary<string, string> themeIndex = response.DataObject as Dictionary<string, string>;
+            // Null if there was no response or it held no dictionary; that null is handed to PartnerTheme as is.
+            Dictionary<string, string> themeIndex = response?.DataObject as Dictionary<string, string>;
             return new Common.ViewModels.PartnerTheme(themeIndex, banner);
         }
     }
