@@ -13,8 +13,8 @@ namespace ValmeTec.Phone.Common
 	{
 		protected override void OnContentChanged(object oldContent, object newContent)
 		{
-			// Content must be non-null. The short type name, not the full name, is the key.
-			base.ContentTemplate = SelectTemplate(newContent.GetType().Name, this);
+			// Null content clears the template. The short type name, not the full name, is the key.
+			base.ContentTemplate = newContent == null ? null : SelectTemplate(newContent.GetType().Name, this);
 		}
 
 		protected DataTemplate SelectTemplate(string identifier, DependencyObject item)
