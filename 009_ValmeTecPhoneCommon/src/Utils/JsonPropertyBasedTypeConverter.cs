@@ -31,13 +31,26 @@ namespace ValmeTec.Phone.Common.Utils
         /// <returns> Gets the type of the object. </returns>
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            // JObject.Load needs the reader on a start-object token; a JSON null, array or scalar
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
+
+            // JObject.Load needs the reader on a start-object token; an array or scalar
             // here throws JsonReaderException.
             JObject jObject = JObject.Load(reader);
             // The subclass picks the concrete type from the loaded properties, and whatever it
             // returns is used as is.
             object objectTobeBuilt = this.GetTypedObject(objectType, jObject);
             return objectTobeBuilt;
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether this converter writes Json; writing uses the default serialization.
+        /// </summary>
+        public override bool CanWrite
+        {
+            get { return false; }
         }
 
         /// <summary>
