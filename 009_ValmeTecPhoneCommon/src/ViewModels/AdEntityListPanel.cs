@@ -31,8 +31,8 @@ namespace ValmeTec.Phone.Common.ViewModels
         /// </summary>
         public async override void PanelLoad()
         {
-            // The base load runs first; the ad is inserted at its own position afterwards, so
-            // Position must not exceed the item count at that moment or Insert throws.
+            // The base load runs first; the ad is inserted at its own position afterwards, and
+            // a Position past the item count at that moment places the ad at the end.
             base.PanelLoad();
 
             IAdService adService = ApplicationService.Container.Resolve<IAdService>();
@@ -44,7 +44,7 @@ namespace ValmeTec.Phone.Common.ViewModels
                 EntityModel model = new EntityModel();
                 model.Type = EntityType.Ad;
                 model.Data = adItem;
-                this.Items.Insert(adItem.Position, ApplicationService.Container.Resolve<EntityViewModel, EntityModel>(model));
+                this.Items.Insert(Math.Min(adItem.Position, this.Items.Count), ApplicationService.Container.Resolve<EntityViewModel, EntityModel>(model));
             }
         }
     }
