@@ -316,6 +316,11 @@ namespace ValmeTec.Phone.Common.ViewModels
 
         public void UpdateFilteredResults(string filter)
         {
+            if (this.availableSourceGroups == null)
+            {
+                return;
+            }
+
             if (this.SelectedSources != null)
             {
                 // Detach first so that replacing SelectedSources with a rebuilt collection is not
