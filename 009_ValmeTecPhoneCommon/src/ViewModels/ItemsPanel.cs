@@ -152,6 +152,7 @@ namespace ValmeTec.Phone.Common.ViewModels
             // Clearing keeps the same collection and its handler; the next PanelLoad replaces it
             // anyway.
             this.Items.Clear();
+            this.prefetched = false;
             IsVirtualized = true;
             this.PanelVirtualized();
         }
