@@ -129,13 +129,15 @@ namespace ValmeTec.Phone.Common.ViewModels
 
             // Get persisted items from custom provider
             IEnumerable<EntityListPanel> persistedPanels = await persistedEntitiesProvider.GetItems(networkOptions);
+            persistedItems.Clear();
+            deletedItems.Clear();
             foreach (EntityListPanel panel in persistedPanels)
             {
                 panel.Realize();
                 ITileManager tileManager = ApplicationService.Container.TryResolveNamed<ITileManager, string, Uri>("GroupedEntityListPanels", panel.Title, new Uri(panel.QueryString, UriKind.Relative));
                 selected.Add(new EntityGroup(panel.Title, panel.Items, panel.ReadMore, tileManager, false));
-                // The titles are appended to whatever the lists already hold, so a refresh adds
-                // each saved title again instead of rebuilding the list.
+                // The lists are cleared before this loop, so a refresh rebuilds them from the
+                // saved titles.
                 persistedItems.Add(panel.Title);
             }
 
