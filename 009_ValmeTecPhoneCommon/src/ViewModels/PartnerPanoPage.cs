@@ -93,8 +93,8 @@ namespace ValmeTec.Phone.Common.ViewModels
         }
 
         /// <summary>
-        /// Any state other than Ready disables all four commands; they are re-enabled only when the
-        /// app bar is built again or a toggle runs.
+        /// Any state other than Ready disables all four commands; returning to Ready restores them
+        /// from the stored favourite and pin state.
         /// </summary>
         private void PartnerPanoPage_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -104,6 +104,11 @@ namespace ValmeTec.Phone.Common.ViewModels
                 this.DeleteCommand.CanExecuteValue = false;
                 this.PinCommand.CanExecuteValue = false;
                 this.UnPinCommand.CanExecuteValue = false;
+            }
+            else if ((sender is PartnerPanoPage) && (e.PropertyName == "State") && this.tileManager != null)
+            {
+                this.ToggleFavoriteButtons(!this.settings.IsEntityAdded(this.partnerPageMetadataProvider.SourceId, EntityTypes.source));
+                this.TogglePinnedButtons(!this.tileManager.IsPagePinned());
             }
         }
 
@@ -121,24 +126,31 @@ namespace ValmeTec.Phone.Common.ViewModels
                                                     new Uri(string.Format(UrlUtils.PartnerPanoPageUrl, this.partnerPageMetadataProvider.SourceId, this.partnerPageMetadataProvider.Market), UriKind.Relative));
 
             // Initialize Add/Delete button functionality.
-            this.AddCommand = new DelegateExecuteCommand(this.Add_Click);
-            this.DeleteCommand = new DelegateExecuteCommand(this.Delete_Click);
-            this.PinCommand = new DelegateExecuteCommand(AddAndPinTile);
-            this.UnPinCommand = new DelegateExecuteCommand(UnPinTile);
+            this.AddCommand = this.AddCommand ?? new DelegateExecuteCommand(this.Add_Click);
+            this.DeleteCommand = this.DeleteCommand ?? new DelegateExecuteCommand(this.Delete_Click);
+            this.PinCommand = this.PinCommand ?? new DelegateExecuteCommand(AddAndPinTile);
+            this.UnPinCommand = this.UnPinCommand ?? new DelegateExecuteCommand(UnPinTile);
             if (this.tileManager != null)
             {
                 this.ToggleFavoriteButtons(!this.settings.IsEntityAdded(this.partnerPageMetadataProvider.SourceId, EntityTypes.source));
                 this.TogglePinnedButtons(!this.tileManager.IsPagePinned());
 
-                // Get the relevant SourceModel
-                var sourceProvider = ApplicationService.Container.Resolve<IItemsProvider<SourceModel>, string>(this.partnerPageMetadataProvider.Market);
-                var sources = await sourceProvider.GetItems(NetworkOptions.None);
-                // A null source list is treated as empty; with no match, matchingSource is null
-                // and serializes to the JSON text "null".
-                var matchingSource = (sources != null ? sources.ToList() : new List<SourceModel>())
-                                        .Where(s => s.Id == this.partnerPageMetadataProvider.SourceId)
-                                        .FirstOrDefault();
-                this.entityMetadata = JsonConvert.SerializeObject(matchingSource);
+                try
+                {
+                    // Get the relevant SourceModel
+                    var sourceProvider = ApplicationService.Container.Resolve<IItemsProvider<SourceModel>, string>(this.partnerPageMetadataProvider.Market);
+                    var sources = await sourceProvider.GetItems(NetworkOptions.None);
+                    // A null source list is treated as empty; with no match, matchingSource is null
+                    // and serializes to the JSON text "null".
+                    var matchingSource = (sources != null ? sources.ToList() : new List<SourceModel>())
+                                            .Where(s => s.Id == this.partnerPageMetadataProvider.SourceId)
+                                            .FirstOrDefault();
+                    this.entityMetadata = JsonConvert.SerializeObject(matchingSource);
+                }
+                catch (Exception e)
+                {
+                    this.pageLogger.LogInfo(e.ToString());
+                }
             }
             else
             {
