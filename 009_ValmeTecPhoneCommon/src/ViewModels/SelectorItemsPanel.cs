@@ -79,6 +79,7 @@ namespace ValmeTec.Phone.Common.ViewModels
             set
             {
                 this.SetProperty(ref this.filterText, value);
+                this.Filter();
             }
         }
 
@@ -118,9 +119,17 @@ namespace ValmeTec.Phone.Common.ViewModels
         private void Load(NetworkOptions networkOptions = NetworkOptions.None)
         {
             this.State = PanelState.Loading;
-            // Blocks on the provider task; any exception inside it is caught in GetItems, which
-            // sets the Error state.
-            this.GetItems(this.queryableItemsProvider.GetItems(networkOptions).Result);
+            // Blocks on the provider task; any exception from it or from GetItems sets the
+            // Error state.
+            try
+            {
+                this.GetItems(this.queryableItemsProvider.GetItems(networkOptions).Result);
+            }
+            catch (Exception ex)
+            {
+                this.panelLogger.LogInfo(ex.ToString());
+                this.State = PanelState.Error;
+            }
             // Selection is reapplied after every reload because Items was cleared and rebuilt.
             this.SetSelectedItems();
             // Error set during GetItems is kept; otherwise an empty result shows NoResults, for
@@ -136,7 +145,15 @@ namespace ValmeTec.Phone.Common.ViewModels
             this.State = PanelState.ReLoading;
             // Same flow as Load but with the filter text, using the ReLoading state so existing
             // content is kept visible.
-            this.GetItems(this.queryableItemsProvider.GetFilteredItems(this.FilterText).Result);
+            try
+            {
+                this.GetItems(this.queryableItemsProvider.GetFilteredItems(this.FilterText).Result);
+            }
+            catch (Exception ex)
+            {
+                this.panelLogger.LogInfo(ex.ToString());
+                this.State = PanelState.Error;
+            }
             this.SetSelectedItems();
             this.State = this.State != PanelState.Error && this.Items.Count > 0 ? PanelState.Ready : PanelState.NoResults;
         }
