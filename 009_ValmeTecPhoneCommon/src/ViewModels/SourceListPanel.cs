@@ -301,7 +301,7 @@ namespace ValmeTec.Phone.Common.ViewModels
             {
                 return selection;
             }
-            // Changing the selection re-evaluates pin and unpin only in reorder mode. A null
+            // Changing the selection re-evaluates pin, unpin and delete only in reorder mode. A null
             // selection leaves the previous button states as they were.
             set
             {
@@ -311,6 +311,7 @@ namespace ValmeTec.Phone.Common.ViewModels
                     var pinned = selection.IsSourcePinned();
                     UnpinAppBarCommand.CanExecuteValue = pinned;
                     PinAppBarCommand.CanExecuteValue = !pinned;
+                    DeleteAppBarCommand.CanExecuteValue = true;
                 }
             }
         }
