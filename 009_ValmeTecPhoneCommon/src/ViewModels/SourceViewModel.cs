@@ -144,9 +144,14 @@ namespace ValmeTec.Phone.Common.ViewModels
         /// <returns>hash code of id.</returns>
         public override int GetHashCode()
         {
-            // Hashes the Id case-sensitively while Equals ignores case, so Ids differing only in
-            // case can hash apart in sets and dictionaries. A null Id throws here.
-            return this.Id.GetHashCode();
+            // Hashes the Id with the same case-insensitive comparison that Equals uses; without an
+            // Id, falls back to the reference hash, matching the fallback in Equals.
+            if (string.IsNullOrWhiteSpace(this.Id))
+            {
+                return base.GetHashCode();
+            }
+
+            return StringComparer.CurrentCultureIgnoreCase.GetHashCode(this.Id);
         }
 
         /// <summary>
