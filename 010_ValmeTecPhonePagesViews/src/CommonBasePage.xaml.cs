@@ -730,13 +730,13 @@ namespace ValmeTec.Phone.Pages.Views
             var isRightDirection = AppBase.RootFrame.FlowDirection == FlowDirection.RightToLeft;
             // In portrait the bar sits at the bottom: 30 when minimized, else 72. In landscape it
             // takes 72 on the side the bar is on, with the side flipped for right-to-left flow.
-            // LandscapeLeft has no case and keeps the previous margin.
+            // LandscapeLeft shares the Landscape case.
             if (Orientation == PageOrientation.Portrait || Orientation == PageOrientation.PortraitUp)
             {
                 var margin = ApplicationBar.Mode == ApplicationBarMode.Minimized ? AppBarMinimizedModeMargin : AppBarDefaultModeMargin;
                 this.Margin = new Thickness(0, 0, 0, margin);
             }
-            else if (Orientation == PageOrientation.Landscape)
+            else if (Orientation == PageOrientation.Landscape || Orientation == PageOrientation.LandscapeLeft)
             {
                 this.Margin = isRightDirection ? new Thickness(AppBarDefaultModeMargin, 0, 0, 0) : new Thickness(0, 0, AppBarDefaultModeMargin, 0);
             }
