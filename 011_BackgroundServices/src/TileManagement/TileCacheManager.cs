@@ -29,8 +29,9 @@ namespace BackgroundServices.TileManagement
         public ShellTileData GetUnexpiredTileUpdateData(string tileId)
         {
             TileUpdateData tileUpdateData = null;
-            // An unknown id leaves tileUpdateData null, and the switch below then throws.
-            tileUpdateDataEntries.TryGetValue(tileId, out tileUpdateData);
+            // An unknown id leaves tileUpdateData null, and no data is returned for it.
+            if (!tileUpdateDataEntries.TryGetValue(tileId, out tileUpdateData))
+                return null;
 
             ShellTileData tileData = null;
             switch (tileUpdateData.TileTemplateType)
