@@ -82,12 +82,11 @@ namespace Microsoft.SpeechService.Client.AppSearch
                             }
                         }
 
-                        // If none of the potential matches' rules are satisfied, stop producing results
+                        // If none of the potential matches' rules are satisfied, skip this parse result
                         if (result.EntityMatches.Count() == 0)
                         {
-                            // Stops the whole sequence, not just this parse: any later parse
-                            // results are never searched once one parse keeps no entity matches.
-                            yield break;
+                            // Skips only this parse: later parse results are still searched.
+                            continue;
                         }
 
                         yield return result;
