@@ -52,12 +52,12 @@ namespace Microsoft.SpeechService.Client.AppSearch
 
         public override int GetHashCode()
         {
-            // Without text or a grammar match, this falls back to the reference hash even though
-            // Equals may still hold, so such suggestions are unreliable as dictionary keys.
-            if (this.SuggestionText != null && this.GrammarMatch != null)
+            // Without an entity match list, this falls back to the reference hash; Equals cannot
+            // compare such suggestions either.
+            if (this.EntityMatches != null)
             {
                 var hashBuilder = new StringBuilder();
-                hashBuilder.Append(this.SuggestionText).Append(this.GrammarMatch.GetHashCode());
+                hashBuilder.Append(this.SuggestionText).Append(this.GrammarMatch == null ? 0 : this.GrammarMatch.GetHashCode());
 
                 foreach (var match in this.EntityMatches)
                 {
