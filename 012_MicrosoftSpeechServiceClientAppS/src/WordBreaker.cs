@@ -82,16 +82,15 @@ namespace Microsoft.SpeechService.Client.AppSearch
             // matches overlap on the shared space.
             string editedString = text.Replace(" " + wordToRemove + " ", " ");
 
-            // StartsWith ignores word boundaries, and Replace removes every remaining "word "
-            // occurrence, not only the leading one.
-            if (editedString.StartsWith(wordToRemove))
+            // Only a whole leading or trailing word is removed.
+            if (editedString.StartsWith(wordToRemove + " ", System.StringComparison.Ordinal))
             {
-                editedString = editedString.Replace(wordToRemove + " ", string.Empty);
+                editedString = editedString.Substring(wordToRemove.Length + 1);
             }
 
-            if (editedString.EndsWith(wordToRemove))
+            if (editedString.EndsWith(" " + wordToRemove, System.StringComparison.Ordinal))
             {
-                editedString = editedString.Replace(" " + wordToRemove, string.Empty);
+                editedString = editedString.Substring(0, editedString.Length - wordToRemove.Length - 1);
             }
 
             // A text equal to the word is reduced to empty.
