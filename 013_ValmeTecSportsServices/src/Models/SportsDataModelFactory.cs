@@ -10,7 +10,8 @@ namespace ValmeTec.Sports.Services.Models
     {
         /// <summary>
         /// Returns the view model built for the query's scenario, or null when there is no
-        /// response. As a side effect the result is written back into the response's DataObject.
+        /// response. As a side effect the result is written back into the response's DataObject,
+        /// except for scenario None, whose result is the response itself.
         /// </summary>
         public static object Create(IUiQuery uiQuery, ResponseData dataResponse)
         {
@@ -75,7 +76,10 @@ namespace ValmeTec.Sports.Services.Models
 
             // Runs after the switch, so cases that read DataObject, such as search, still see the
             // payload the service delivered.
-            dataResponseArray[0].DataObject = sportsDataModel;
+            if (!ReferenceEquals(sportsDataModel, dataResponse))
+            {
+                dataResponseArray[0].DataObject = sportsDataModel;
+            }
 
             return (sportsDataModel);
         }
