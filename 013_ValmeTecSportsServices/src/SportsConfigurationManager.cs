@@ -83,6 +83,8 @@ namespace ValmeTec.Sports.Services
             Instance.AllSportsInfo = sportsData;
 
             var leagues = Instance.LeagueInfoTable;
+            leagues.Clear();
+            Instance.SupportedLeagues.Clear();
             // Names that do not parse as a League are skipped, so unknown leagues from the server
             // never reach the tables.
             foreach (LeagueMetaInfoSchema info in sportsData.LeaguesInfo)
@@ -91,19 +93,18 @@ namespace ValmeTec.Sports.Services
                 League league = League.None;
                 if (Enum.TryParse(leagueId, out league))
                 {
-                    // SupportedLeagues is added to on every call and never cleared, so calling
-                    // this twice lists each league twice.
-                    Instance.SupportedLeagues.Add(league);
                     // For a duplicated league name the first entry wins; later ones are ignored in
-                    // the table.
+                    // the table and the supported list.
                     if (!leagues.ContainsKey(league))
                     {
+                        Instance.SupportedLeagues.Add(league);
                         leagues[league] = info;
                     }
                 }
             }
 
             var sports = Instance.SportInfoTable;
+            sports.Clear();
             foreach (SportMetaInfoSchema info in sportsData.SportsInfo)
             {
                 var sportId = info.SportName;
