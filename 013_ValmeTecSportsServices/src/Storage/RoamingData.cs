@@ -59,14 +59,21 @@ namespace ValmeTec.Sports.Services.Storage
 
             foreach (var league in leagues)
             {
-                // A name is recorded here only after its removal succeeds. A failed removal ends
-                // the method with the names removed so far already gone.
+                // A name is recorded here only after its removal succeeds. A failed removal adds
+                // the names removed so far back and ends the method.
                 if (RoamingDataManager.Instance.TryRemoveFromCollection(SportsEntityCollectionType.MyLeagues.ToString(), league))
                 {
                     modifiedLeagues.Add(league, league.ToString());
                 }
                 else
                 {
+                    foreach (var removed in leagues)
+                    {
+                        if (modifiedLeagues.ContainsKey(removed))
+                        {
+                            RoamingDataManager.Instance.TryAddToCollection(SportsEntityCollectionType.MyLeagues.ToString(), removed);
+                        }
+                    }
                     return;
                 }
             }
