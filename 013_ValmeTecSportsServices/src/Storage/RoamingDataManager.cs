@@ -315,7 +315,7 @@ namespace ValmeTec.Sports.Services.Storage
             }
 
             string entities = (string)roamingCollectionsContainer[collectionName];
-            string[] serializedEntities = entities.Split(new char[] { RoamingDataManager.CollectionItemSeparator });
+            string[] serializedEntities = entities.Split(new char[] { RoamingDataManager.CollectionItemSeparator }, StringSplitOptions.RemoveEmptyEntries);
 
             Type entityType = this.roamingCollectionsDictionary[collectionName];
 
