@@ -160,6 +160,9 @@ namespace ValmeTec.Sports.Services.Storage
                 // index.
                 if (type == SettingsType.AutoRefresh || type == SettingsType.AutoRefreshInterval)
                 {
+                    // Loads the stored index into the cache if it has not been read yet.
+                    object storedIndex;
+                    TryReadSetting(SettingsType.AutoRefreshInterval, out storedIndex);
                     // Iterates over a copy, because assigning into a dictionary while enumerating
                     // it throws.
                     List<KeyValuePair<RefreshIntervalMode, int>> copy = new List<KeyValuePair<RefreshIntervalMode, int>>(currentRefreshIntervals);
