@@ -169,9 +169,9 @@ namespace ValmeTec.Sports.Services.TypeDefs.Request
             var league = GetParamFromConfig(configuration, "leagueType") ;
 
             var _entityType = SportsEntityType.Unknown;
-            // Enum.TryParse without ignoreCase is case-sensitive, so "league" does not match
+            // Enum.TryParse with ignoreCase is case-insensitive, so "league" matches
             // SportsEntityType.League. It also accepts numeric strings.
-            var isEntityTypeValid = Enum.TryParse(entityType, out _entityType);
+            var isEntityTypeValid = Enum.TryParse(entityType, true, out _entityType);
             if (!isEntityTypeValid) return null;
 
             var _leagueType = League.Unknown;
@@ -180,6 +180,8 @@ namespace ValmeTec.Sports.Services.TypeDefs.Request
             // LeagueName is set before the entity type branch, so it keeps the parsed league even
             // when the entity type is unsupported.
             LeagueName = _leagueType;
+
+            if (entityId == null && _entityType != SportsEntityType.League) return null;
 
             var serviceName = BackendServiceName.None;
             var formatStr = "{0}.svc/{1}/{2}/{3}"; // servicename/scenario/LeagueName/id
@@ -194,8 +196,8 @@ namespace ValmeTec.Sports.Services.TypeDefs.Request
             {
                 // teampage: {entry}&pageType=entity&pageId=null&entityType=team&leagueType=MLB_US
                 serviceName = BackendServiceName.TeamV1;
-                // entityId is null when it is absent or empty, so calling ToString on it throws
-                // NullReferenceException for team, player and match pages.
+                // entityId is null when it is absent or empty, so team, player and match pages
+                // without it return null above.
                 endpoint = string.Format(formatStr, serviceName, BackendScenarioName.PageData, LeagueName.ToString(), entityId.ToString());
             }
 
