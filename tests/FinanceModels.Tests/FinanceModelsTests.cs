@@ -64,6 +64,20 @@ namespace PhoneTests
         }
 
         [Fact]
+        public void InstrumentListsInsertRemoveAddAndClearLikeAList()
+        {
+            InstrumentItemList list = new InstrumentItemList("NYQ.EQT.FNHL");
+            list.Insert(0, new InstrumentItem("IND.IND.VLI"));
+            list.RemoveAt(1);
+            list.Add(new InstrumentItem("NCM.EQT.KSTR"));
+
+            Assert.Equal("IND.IND.VLI,NCM.EQT.KSTR", list.ToString());
+            Assert.Equal(new[] { "IND.IND.VLI", "NCM.EQT.KSTR" }, list.Select(item => item.RTInstrument));
+            list.Clear();
+            Assert.Empty(list);
+        }
+
+        [Fact]
         public void LanguageMatchTriesEachCodeThenItsBaseThenASiblingThenTheDefault()
         {
             LanguageValueCollection names = new LanguageValueCollection
