@@ -36,6 +36,16 @@ namespace PhoneTests
         }
 
         [Fact]
+        public void OfflineRebuildLeavesATileWithoutCachedDataAsItIs()
+        {
+            Host(Reset, new[] { "pin", "/Page.xaml?tileId=T3", "Pinned" });
+
+            new TileUpdateHelper(TileCacheManager.Instance()).UpdateTile("T3");
+
+            Assert.Contains("  Title: Pinned", Tile(Host(new[] { "tiles" }), 2));
+        }
+
+        [Fact]
         public void TileIdIsTheValueOfItsQueryKey()
         {
             Assert.Equal("A", TileManager.ExtractTileId(new Uri("/Main.xaml?x=1&tileId=A", UriKind.Relative)));
