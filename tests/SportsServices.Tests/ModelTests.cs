@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.AppEx.Sports.Schemas.Sdi;
 using Microsoft.AppEx.Sports.Schemas.TypeDefs;
-using Platform;
 using ValmeTec.Sports.Services;
 using ValmeTec.Sports.Services.Models.Common;
 using ValmeTec.Sports.Services.TypeDefs;
@@ -25,7 +25,7 @@ namespace PhoneTests
             MixedListControlDataModel leaders = Assert.IsType<MixedListControlDataModel>(Request(Endpoint("LeagueV1.svc/Leaders/NFL_US", "MixedListCluster")).DataObject);
             Assert.IsType<LeagueScheduleDataModel>(Request(Endpoint("LeagueV1.svc/Schedule/NFL_US", "LeagueSchedule")).DataObject);
             Assert.IsType<NewsPageDataModel>(Request(Endpoint("LeagueV1.svc/News/NFL_US", "TeamNews")).DataObject);
-            Assert.IsType<ResponseData>(Request(Endpoint("LeagueV1.svc/News/NFL_US", "None")).DataObject);
+            Assert.IsType<SdiResponse>(Request(Endpoint("LeagueV1.svc/News/NFL_US", "None")).DataObject);
 
             Assert.True(leaders.IsValid);
             Assert.Equal(2, ((LeadingEntitiesType)leaders.Data).Entities.Count);
