@@ -20,6 +20,7 @@ namespace PhoneTests
         {
             PageQuery team = new PageQuery("Entity", "null", new Dictionary<string, string> { { "entityId", "12" }, { "entityType", "Team" }, { "leagueType", "NFL_US" } });
             PageQuery scoreboard = new PageQuery("scoreboard", "top", new Dictionary<string, string>());
+            PageQuery league = new PageQuery("entity", "null", new Dictionary<string, string> { { "entityType", "league" }, { "leagueType", "NFL_US" } });
 
             Assert.True(team.IsValid);
             Assert.Equal(UiScenarioEnum.EntityPageData, team.UiScenario);
@@ -27,6 +28,7 @@ namespace PhoneTests
             Assert.Equal("TeamV1.svc/PageData/NFL_US/12/", Values(team)["endpoint"]);
             Assert.Equal("&entityId=12&entityType=Team&leagueType=NFL_US", Values(team)["requestParams"]);
             Assert.Equal(DataSource.NearLiveEndpointDataSource, team.BackendQueryList[0].DataSourceName);
+            Assert.Equal("LeagueV1.svc/PageData/NFL_US/", Values(league)["endpoint"]);
             Assert.Equal(UiScenarioEnum.ScoreboardPageData, scoreboard.UiScenario);
             Assert.Equal(League.AllSports, scoreboard.LeagueName);
             Assert.Equal("AppConfigV1.svc/PageData/top/", Values(scoreboard)["endpoint"]);
@@ -36,7 +38,6 @@ namespace PhoneTests
         public void PageQueriesThatCannotBeRoutedAreInvalid()
         {
             Assert.False(new PageQuery("entity", null, null).IsValid);
-            Assert.False(new PageQuery("entity", "null", new Dictionary<string, string> { { "entityType", "league" }, { "leagueType", "NFL_US" } }).IsValid);
             Assert.False(new PageQuery("entity", "null", new Dictionary<string, string> { { "entityType", "League" }, { "leagueType", "XFL_US" } }).IsValid);
             Assert.False(new PageQuery("entity", "null", new Dictionary<string, string> { { "entityType", "Today" }, { "leagueType", "NFL_US" } }).IsValid);
             Assert.Null(new PageQuery("entity", "null", new Dictionary<string, string>()).BackendQueryList);
