@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading.Tasks;
 using Platform;
 using Platform.DataServices;
@@ -71,6 +72,30 @@ namespace PhoneTests
             finally
             {
                 Host(NetworkOn);
+            }
+        }
+
+        [Fact]
+        public async Task OfflineWithNothingCachedAnImageAndAnUncachedSourceAreAnsweredFromTheLocalDataFile()
+        {
+            string localDataFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            File.WriteAllText(localDataFile, "{\"headline\":\"Packaged story\"}");
+            QueryServiceOptions options = new QueryServiceOptions { LocalDataFile = localDataFile };
+            Host(NetworkOff);
+            try
+            {
+                ResponseData image = await new ImageService("PlatformImageCache").DownloadImageAsync(Url("/platform/images/" + Guid.NewGuid().ToString("N") + ".png"), options);
+                ResponseData notifications = await new QueryService("NotificationRESTService").DownloadDataAsync(new Dictionary<string, string> { ["command"] = "list" }, null, null, options);
+
+                Assert.True(image.IsLocalResponse);
+                Assert.Equal(File.ReadAllBytes(localDataFile), image.DataByteArray);
+                Assert.True(notifications.IsLocalResponse);
+                Assert.Contains("Packaged story", notifications.DataString);
+            }
+            finally
+            {
+                Host(NetworkOn);
+                File.Delete(localDataFile);
             }
         }
 
