@@ -38,6 +38,17 @@ namespace PhoneTests
         }
 
         [Fact]
+        public void ListAdOfAClusterKeepsTheStandardSizeAfterTheClusterAd()
+        {
+            IAdService ads = NewAdService();
+
+            ads.GetAdAsync(AdContext.Cluster, NetworkOptions.None, "world").Wait();
+            Ad list = ads.GetAdAsync(AdContext.L2, "world").Result;
+
+            Assert.Equal(("cluster-world", 432, 72), (list.AdUnitId, list.Width, list.Height));
+        }
+
+        [Fact]
         public void VideoAdCarriesItsProviderAndFrequencies()
         {
             Ad video = NewAdService().GetAdAsync(AdContext.Video, NetworkOptions.None).Result;
