@@ -1,7 +1,10 @@
 using System;
 using System.Linq;
+using Platform.Utilities;
 using ValmeTec.Phone.Common;
 using ValmeTec.Phone.Common.Providers;
+using ValmeTec.Phone.Common.Providers.BedrockProviders;
+using ValmeTec.Phone.Common.Utils;
 using ValmeTec.Phone.Controls;
 using Xunit;
 
@@ -11,6 +14,15 @@ namespace PhoneTests
     public class ArticleTests
     {
         static Article GetArticle(string id) => CommonApp.Container.Resolve<IArticleProvider, string>("en-us").GetArticle(id).Result;
+
+        /// <summary>An article read from the article service's JSON: a title image of one size (its name, width and height), then the blocks.</summary>
+        static Article ReadArticle(string imageSize, int width, int height, params string[] blocks) => ArticleProvider.ConvertDataToArticle(
+            JsonNet.Deserialize<ValmeTec.Client.Types.ArticleJson.ArticleDisplayJson>(
+                "{\"title\": {\"headline\": \"Late goal\", \"titleImage\": {\"attributes\": {\"__type\": \"TitleImageData:#ValmeTec.Client.Types.ArticleJson\", \"image\": {\"caption\": \"The keeper\", \"images\": " +
+                $"[{{\"name\": \"{imageSize}\", \"url\": \"http://test/keeper.jpg\", \"width\": {width}, \"height\": {height}}}]}}}}}}}}, \"blocks\": [{string.Join(", ", blocks)}]}}",
+                JsonNet.CreateSettingsFromConverter(new BedrockDataPropertyBasedTypeConverter())), "en-us", true, "T1", null);
+
+        const string OnlyBody = "{\"blockType\": \"ContentData\", \"attributes\": {\"__type\": \"ContentData:#ValmeTec.Client.Types.ArticleJson\", \"content\": \"<p>Only half.</p>\"}}";
 
         [Fact]
         public void ArticleReaderGetsTheBlocksOfTheArticle()
@@ -55,6 +67,31 @@ namespace PhoneTests
             Assert.Equal("The keeper", ((FocusImage)article[2]).Caption);
             // Without ad units of its own, the article gets the next article ad of the ads feed.
             Assert.Equal("article-1", ((InlineAd)article[4]).Ad.AdUnitId);
+        }
+
+        [Fact]
+        public void PortraitTitleImageFollowsABodyThatIsTheLastBlock()
+        {
+            Article article = ReadArticle("Original", 400, 600, OnlyBody);
+
+            Assert.Equal(new[] { BlockType.Headline, BlockType.Body, BlockType.FocusImage }, article.Select(block => block.BlockType).Take(3));
+            Assert.Equal("The keeper", ((FocusImage)article[2]).Caption);
+        }
+
+        [Fact]
+        public void TitleImageWithoutItsOriginalSizeLeavesTheRestOfTheArticle()
+        {
+            Article article = ReadArticle("Screen", 800, 450, OnlyBody);
+
+            Assert.Equal(new[] { BlockType.Headline, BlockType.Body }, article.Select(block => block.BlockType).Take(2));
+        }
+
+        [Fact]
+        public void BlockWithoutAttributesIsSkipped()
+        {
+            Article article = ReadArticle("Original", 800, 450, "{\"blockType\": \"InlineImageData\", \"attributes\": null}", OnlyBody);
+
+            Assert.Equal(new[] { BlockType.FocusImage, BlockType.Headline, BlockType.Body }, article.Select(block => block.BlockType).Take(3));
         }
 
         [Fact]
