@@ -63,6 +63,23 @@ namespace PhoneTests
         }
 
         [Fact]
+        public void AClusterEditorRefreshedSavesEachClusterOnce()
+        {
+            ForgetChoices();
+            var edit = (NewsClusterEditPanel)((PanelPage)CommonApp.Container.ResolveNamed<IPageViewModel, string>("NewsClusterEdit", "en-us")).Panel;
+            Assert.Equal(PanelState.Ready, CommonApp.Settled(edit));
+            var loaded = edit.SelectedItems;
+            edit.PanelRefresh();
+            CommonApp.WaitFor(() => edit.SelectedItems != loaded);
+
+            edit.SelectedItems.Remove(edit.SelectedItems[0]);
+            edit.PersistItems();
+            Assert.Equal("Sports", CommonApp.Setting("newsClusterList"));
+            Assert.Equal("World", CommonApp.Setting("deletedNewsClusterList"));
+            ForgetChoices();
+        }
+
+        [Fact]
         public void PartnerFavouriteAndTileAreKeptUnderTheirKeys()
         {
             ForgetChoices();

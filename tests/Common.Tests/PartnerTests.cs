@@ -41,6 +41,19 @@ namespace PhoneTests
         }
 
         [Fact]
+        public void ARefreshedPartnerPageOffersAddAndPinAgain()
+        {
+            PartnerPanoPage page = PartnerPage();
+            Assert.True(page.AddCommand.CanExecute(null) && page.PinCommand.CanExecute(null));
+
+            // The refresh menu item reloads the page, which passes through Loading.
+            page.PageReload();
+            CommonApp.Settled(page);
+            CommonApp.WaitFor(() => page.AddCommand.CanExecute(null) && page.PinCommand.CanExecute(null));
+            Assert.True(page.AddCommand.CanExecute(null) && page.PinCommand.CanExecute(null));
+        }
+
+        [Fact]
         public void PartnerSectionPageShowsEveryCategoryWithItsAd()
         {
             var page = (PartnerPanoPage)CommonApp.Container.ResolveNamed<IPageViewModel, string, string, int, string>("PartnerMultiNews", "testwire", "sports", 3, "en-us");

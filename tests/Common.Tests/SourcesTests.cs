@@ -54,6 +54,24 @@ namespace PhoneTests
         }
 
         [Fact]
+        public void TypingInTheSearchWhileOfflineLeavesTheOfflinePanel()
+        {
+            TestPhone.Host(new[] { "network", "off" });
+            try
+            {
+                var panel = (GroupedSourceListPanels)((PanelPage)CommonApp.Container.ResolveNamed<IPageViewModel, string, string>("SourcesSearch", "Sources", "en-us")).Panel;
+                Assert.Equal(PanelState.OfflineError, CommonApp.Settled(panel));
+
+                panel.UpdateFilteredResults("metro");
+                Assert.Equal(PanelState.OfflineError, panel.State);
+            }
+            finally
+            {
+                TestPhone.Host(new[] { "network", "on" });
+            }
+        }
+
+        [Fact]
         public void SourceLeftOutOnSavingLosesItsStartTile()
         {
             GroupedSourceListPanels panel = SourcesPanel();
