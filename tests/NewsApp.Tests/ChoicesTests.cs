@@ -129,5 +129,16 @@ namespace PhoneTests
             Assert.StartsWith(Environment.NewLine + "page: " + partner, screens[5]);
             Assert.Contains(Registrations.Values, channel => channel.StartsWith("urn:push-channel:"));
         }
+
+        [Fact]
+        public void NotificationsTurnedOffRightAfterAStartAreUnregistered()
+        {
+            string shown = HostProcesses(new[] { "launch", "--", "tap settings", "toggle 1" }, new[] { "settings" }, new[] { "launch", "--", "tap settings", "toggle 1" }, new[] { "settings" });
+            string token = Regex.Match(shown, "IsoNotificationServiceProviderToken: (\\w+)").Groups[1].Value;
+
+            Assert.NotEmpty(token);
+            Assert.Single(Regex.Matches(shown, "IsoNotificationServiceProviderToken"));
+            Assert.DoesNotContain(Registrations.Keys, key => key.EndsWith("/" + token));
+        }
     }
 }
