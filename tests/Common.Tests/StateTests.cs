@@ -19,8 +19,10 @@ namespace PhoneTests
         [Fact]
         public void TopicWithoutHeadlinesShowsNoResults()
         {
-            // The panel is Loading until the answer comes, which may be before this line runs.
-            Assert.Equal(PanelState.NoResults, CommonApp.Settled(TopicPanel("quiet day", out _)));
+            // The panel passes Ready on its way from Loading to NoResults.
+            var panel = TopicPanel("quiet day", out _);
+            CommonApp.WaitFor(() => panel.State == PanelState.NoResults);
+            Assert.Equal(PanelState.NoResults, panel.State);
         }
 
         [Fact]
