@@ -45,7 +45,7 @@ namespace ValmeTec.Phone.FinanceBackgroundAgent
     TileData tileData;
     public List<IndicesSymbolInfo> GetFullInstrument()
     {
-      bool count = true;
+      bool useDefaults = true;
       object appsetting = null;
       GlobSettings globset;
       List<IndicesSymbolInfo> indicesList = null;
@@ -66,7 +66,7 @@ namespace ValmeTec.Phone.FinanceBackgroundAgent
           indicesList = globset.HomePageIndices;  //traverse through each selected indices
           locationId = globset.currentMarket;
           appTitle = settings["LocAppTitle"] as string;
-          count = false;
+          useDefaults = false;
         }
       }
       catch (Exception)
@@ -74,7 +74,7 @@ namespace ValmeTec.Phone.FinanceBackgroundAgent
       }
       // Defaults: two indices, because UpdateAppTileData reads indicesList[0] for the front and
       // indicesList[1] for the back.
-      if (count)
+      if (useDefaults)
       {
         locationId = "en-US";
         appTitle = "Finance";
