@@ -10,7 +10,7 @@ namespace ValmeTec.Phone.WeatherBackgroundAgent
     public abstract class TileDataProviderBase
     {
         public abstract object GetData(AppTileCategory appTileCategory, Uri uri);
-        public abstract void GetImageData(AppTileType appTileCategory, object tileData);
+        public abstract void GetImageData(AppTileType tileType, object tileData);
 
         public virtual string GetLockscreenFileName(string lastName)
         {
