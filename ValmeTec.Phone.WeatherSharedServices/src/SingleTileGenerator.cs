@@ -102,7 +102,7 @@ namespace ValmeTec.Phone.WeatherSharedServices
                 tileGenerator.SetImageBytes(ms.GetBuffer());
                 // Tile data is set again after SetImageBytes so the generator rebuilds with the
                 // cropped image.
-                tileGenerator.SetTileData((Object)this.APPTileData);
+                tileGenerator.SetTileData(this.APPTileData);
 
                 // Tile data is dropped here, so a second lockscreen call on this instance runs
                 // without data.
@@ -315,8 +315,8 @@ namespace ValmeTec.Phone.WeatherSharedServices
                     int head = ((int)size.Width * i) + j;
                     int tail = ((int)size.Width * i) + ((int)size.Width - 1 - j);
                     int mid = lockScreenBitmap.Pixels[head];
-                    lockScreenBitmap.Pixels.SetValue((int)lockScreenBitmap.Pixels[tail], head);
-                    lockScreenBitmap.Pixels.SetValue((int)mid, tail);
+                    lockScreenBitmap.Pixels.SetValue(lockScreenBitmap.Pixels[tail], head);
+                    lockScreenBitmap.Pixels.SetValue(mid, tail);
                 }
             }
         }

@@ -10,7 +10,7 @@ namespace ValmeTec.Phone.WeatherSharedServices
     {
         private static Lazy<WeatherConfigurationCache> instance = new Lazy<WeatherConfigurationCache>(() => new WeatherConfigurationCache());
         private static List<Type> knownTypes = new List<Type>() { typeof(Dictionary<string, GeocodeLocation>) };
-        public static readonly string FileName = (string) "WeatherConfigurationCache.txt";
+        public static readonly string FileName = "WeatherConfigurationCache.txt";
         private static Mutex mutex = new Mutex(false, "WeatherConfigurationCacheMutex");
         private Dictionary<string, object> configuration = new Dictionary<string, object>();
 

@@ -245,7 +245,7 @@ namespace Platform.Networking
             return new XElement(
                 "DataProvider",
                 new XAttribute("Type", "Local"),
-                new XCData(Encoding.UTF8.GetString(this.dataBuffer, 0, (int)this.dataBuffer.Length)));
+                new XCData(Encoding.UTF8.GetString(this.dataBuffer, 0, this.dataBuffer.Length)));
         }
 
         /// <summary>

@@ -230,7 +230,7 @@ namespace ValmeTec.Phone.Common.ViewModels
             if(item != null)
             {
                 Items.Remove(item);
-                ShellTile tile = ShellTile.ActiveTiles.FirstOrDefault(x => string.Compare(((Uri)x.NavigationUri).ToString(), item.QueryString, StringComparison.OrdinalIgnoreCase) == 0);
+                ShellTile tile = ShellTile.ActiveTiles.FirstOrDefault(x => string.Compare(x.NavigationUri.ToString(), item.QueryString, StringComparison.OrdinalIgnoreCase) == 0);
                 if (tile != null)
                 {
                     tile.Delete();

@@ -382,7 +382,7 @@ namespace ValmeTec.Sports.Services.Storage
                 return false;
             }
 
-            settingValue = (object)roamingSettingsContainer[settingName];
+            settingValue = roamingSettingsContainer[settingName];
             return true;
         }
 

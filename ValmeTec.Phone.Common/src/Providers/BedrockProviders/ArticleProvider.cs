@@ -296,7 +296,7 @@ namespace ValmeTec.Phone.Common.Providers.BedrockProviders
                 if (articleObj.Blocks.Count > 0)
                 {
                     int bodyCount = 0;
-                    var blocks = (List<Block>)articleObj.Blocks;
+                    var blocks = articleObj.Blocks;
                     blocks.ForEach(block =>
                     {
                         // A portrait title image is not placed before the text; it is held back

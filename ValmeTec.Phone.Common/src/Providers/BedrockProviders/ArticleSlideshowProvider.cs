@@ -101,9 +101,7 @@ namespace ValmeTec.Phone.Common.Providers.BedrockProviders
             // Add the inline images
             if (brArticle.Blocks.Count > 0)
             {
-                // The cast assumes Blocks is a concrete List<Block>; any other collection type
-                // throws here.
-                List<Block> blocks = (List<Block>)brArticle.Blocks;
+                List<Block> blocks = brArticle.Blocks;
                 blocks.ForEach(delegate(Block block)
                 {
                     // Only image blocks with InlineImageData attributes and an image produce

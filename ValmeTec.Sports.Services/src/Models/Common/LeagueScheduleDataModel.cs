@@ -62,7 +62,7 @@ namespace ValmeTec.Sports.Services.Models.Common
          CurrentTimeFrame = 0;
          CurrentTimeFrameWindowFirstItemIndex = 0;
 
-         this.UiQuery = (IUiQuery)uiQuery;
+         this.UiQuery = uiQuery;
          NextRefreshInterval = SettingsManager.DefaultRefreshInterval;
          HashCode = -1;
 

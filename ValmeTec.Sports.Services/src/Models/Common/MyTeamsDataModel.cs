@@ -58,7 +58,7 @@ namespace ValmeTec.Sports.Services.Models.Common
                     {
                         // Add throws if two data objects parse to the same league, so the response
                         // must carry at most one favourite teams schema per league.
-                        FavoriteTeamsData.Add((League)league, favoriteTeamsData.FavoriteTeamsInfo);
+                        FavoriteTeamsData.Add(league, favoriteTeamsData.FavoriteTeamsInfo);
                     }
                 }
             }
