@@ -236,14 +236,14 @@ namespace ValmeTec.Sports.Services.SportsSearch.SearchableEntities
 
             // The league entity must be in the league index for sub-rules to match; a missing
             // league fails the rule.
-            ISearchableEntity player = SportsSearchDataset.Instance.GetEntity(this.PrimaryLeague.ToString(), SearchableEntityType.League.ToString());
+            ISearchableEntity league = SportsSearchDataset.Instance.GetEntity(this.PrimaryLeague.ToString(), SearchableEntityType.League.ToString());
             bool satisfyRule = true;
 
             if (rule.SubRules != null && rule.SubRules.Count() > 0)
             {
-                satisfyRule = player != null
+                satisfyRule = league != null
                     && GrammarItemMatchRuleHelper.IsCurrentMarketIncluded(rule)
-                    && SportsGrammarItemMatchRuleHelper.IsLeagueIncludedInRule(rule, ((League)player).Id);
+                    && SportsGrammarItemMatchRuleHelper.IsLeagueIncludedInRule(rule, ((League)league).Id);
             }
             return satisfyRule;
         }
