@@ -66,12 +66,12 @@ namespace ValmeTec.Phone.Common.Mock
             try
             {
                 // The path is relative to the application package, so the file must be bundled
-                // with the app. GetResourceStream returns null for an unknown path, and obj.Stream
-                // then throws NullReferenceException.
-                var obj = Application.GetResourceStream(new Uri(filename, UriKind.Relative));
+                // with the app. GetResourceStream returns null for an unknown path, and
+                // resourceStream.Stream then throws NullReferenceException.
+                var resourceStream = Application.GetResourceStream(new Uri(filename, UriKind.Relative));
 
                 // using reader to read entire file in at once
-                using (var reader = new StreamReader(obj.Stream))
+                using (var reader = new StreamReader(resourceStream.Stream))
                 {
                     // Disposing the reader also closes the resource stream. The whole file is read
                     // into one string before parsing.
@@ -96,10 +96,10 @@ namespace ValmeTec.Phone.Common.Mock
             // parameter, because C# prefers the candidate that needs no default arguments.
             try
             {
-                var obj = Application.GetResourceStream(new Uri(filename, UriKind.Relative));
+                var resourceStream = Application.GetResourceStream(new Uri(filename, UriKind.Relative));
 
                 // using reader to read entire file in at once
-                using (var reader = new StreamReader(obj.Stream))
+                using (var reader = new StreamReader(resourceStream.Stream))
                 {
                     return CreateFromJsonString<TModel>(reader.ReadToEnd());
                 }
@@ -131,8 +131,8 @@ namespace ValmeTec.Phone.Common.Mock
         /// <returns>The newly created model.</returns>
         public static JObject CreateFromJsonFile(string fileName)
         {
-            var obj1 = Application.GetResourceStream(new Uri(fileName, UriKind.Relative));
-            using (var reader = new StreamReader(obj1.Stream))
+            var resourceStream = Application.GetResourceStream(new Uri(fileName, UriKind.Relative));
+            using (var reader = new StreamReader(resourceStream.Stream))
             {
                 // JObject.Parse requires a JSON object at the root; a root array or plain value
                 // throws.
@@ -147,8 +147,8 @@ namespace ValmeTec.Phone.Common.Mock
         /// <returns>The newly created css model.</returns>
         public static StyleSheet CreateFromCssFile(string fileName)
         {
-            var obj1 = Application.GetResourceStream(new Uri(fileName, UriKind.Relative));
-            using (var reader = new StreamReader(obj1.Stream))
+            var resourceStream = Application.GetResourceStream(new Uri(fileName, UriKind.Relative));
+            using (var reader = new StreamReader(resourceStream.Stream))
             {
                 var parser = new CssParser();
                 StyleSheet styleSheet = parser.Parse(reader.ReadToEnd(), false);
