@@ -247,7 +247,6 @@ namespace ValmeTec.Phone.Common
                                 // explicit position, since 1000 is the same default article ads
                                 // get.
                                 clusterAd.Position = i.AdClusterPosition ?? 1000;
-                                clusterAd.Position = clusterAd.Position;
                                 newClusterAds.Add(key, clusterAd);
                             }
                         }
