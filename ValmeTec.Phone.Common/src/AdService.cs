@@ -57,9 +57,7 @@ namespace ValmeTec.Phone.Common
         /// <returns>Ad model object for the requested context</returns>
         public async Task<Ad> GetAdAsync(AdContext context, string contextKey = null)
         {
-            var ad = await GetAdAsync(context, NetworkOptions.None, contextKey);
-
-            return ad;
+            return await GetAdAsync(context, NetworkOptions.None, contextKey);
         }
 
         /// <summary>
@@ -69,9 +67,7 @@ namespace ValmeTec.Phone.Common
         /// <returns>Ad model object for the requested context</returns>
         public async Task<Ad> GetAdAsync(AdContext context, NetworkOptions networkOptions = NetworkOptions.None)
         {
-            var ad = await GetAdAsync(context, networkOptions, null);
-
-            return ad;
+            return await GetAdAsync(context, networkOptions, null);
         }
 
         /// <summary>

@@ -56,8 +56,7 @@ namespace ValmeTec.Phone.Common.Providers
                 return null;
             }
 
-            var adInformation = (AdInformation)responseData.DataObject;
-            return adInformation;
+            return (AdInformation)responseData.DataObject;
         }
     }
 }
