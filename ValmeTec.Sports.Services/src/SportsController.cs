@@ -162,7 +162,7 @@ namespace ValmeTec.Sports.Services
             if (string.IsNullOrEmpty(responseData.ResponseId))
             {
                 ISportsBaseDataModel dm = responseData.DataObject as ISportsBaseDataModel;
-                if (dm != null && dm.HashCode != -1)
+                if (dm != null && dm.HashCode != SportsStaticData.DefaultHashCode)
                 {
                     responseToReturn.Etag = dm.HashCode.ToString();
                 }

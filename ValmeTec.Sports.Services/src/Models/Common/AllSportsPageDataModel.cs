@@ -27,7 +27,7 @@ namespace ValmeTec.Sports.Services.Models.Common
       {
          // Set defaults for non-overwritten data parameters
          IsValid = false;
-         HashCode = -1;
+         HashCode = SportsStaticData.DefaultHashCode;
 
          if ((responseData != null) && (responseData.DataObject != null))
          {

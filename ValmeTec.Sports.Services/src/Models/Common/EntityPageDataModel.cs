@@ -24,7 +24,7 @@ namespace ValmeTec.Sports.Services.Models.Common
 
          IsValid = false;
          NextRefreshInterval = -1;
-         HashCode = -1;
+         HashCode = SportsStaticData.DefaultHashCode;
          IsNoData = false;
 
          if ((responseData != null) && (responseData.DataObject != null))

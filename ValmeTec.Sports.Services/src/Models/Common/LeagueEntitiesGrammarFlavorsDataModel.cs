@@ -34,7 +34,7 @@ namespace ValmeTec.Sports.Services.Models.Common
         {
             Query = query;
             NextRefreshInterval = SettingsManager.DefaultRefreshInterval;
-            HashCode = -1;
+            HashCode = SportsStaticData.DefaultHashCode;
             LeagueRosterMap = new Dictionary<string, LeagueRosterSchema>();
 
             this.League = Query.LeagueName;

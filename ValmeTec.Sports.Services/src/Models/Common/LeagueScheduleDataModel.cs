@@ -64,7 +64,7 @@ namespace ValmeTec.Sports.Services.Models.Common
 
          this.UiQuery = uiQuery;
          NextRefreshInterval = SettingsManager.DefaultRefreshInterval;
-         HashCode = -1;
+         HashCode = SportsStaticData.DefaultHashCode;
 
          IsValid = false;
          LeagueScheduleSchema leagueSchedule = null;
