@@ -247,16 +247,16 @@ namespace Platform.DataServices
         /// <param name="now">Current time in UTC</param>
         /// <returns>True if the either the task has just been scheduled, or if the task was last
         /// run and supposed to be run again after a past time</returns>
-        public bool IsUnscheduledOrUnscheduledButExpiredTask(DateTimeOffset now)
+        public bool IsUnscheduledOrScheduledButExpiredTask(DateTimeOffset now)
         {
             // A period of 0 is always eligible. A positive period is eligible if the task never
             // ran or if its last run plus the period is strictly before now: with a period of 30
             // and a last run at 10:00, the task becomes eligible after 10:30. A negative period is
             // never eligible. A running task is never eligible.
-            bool isUnscheduleOrUnscheduledButExpired = (this.PrefetchPeriodInMinutes == 0) ||
+            bool isUnscheduledOrScheduledButExpired = (this.PrefetchPeriodInMinutes == 0) ||
                 (this.PrefetchPeriodInMinutes > 0 && (this.LastRunTime == default(DateTimeOffset) ||
                 DateTimeOffset.Compare(this.LastRunTime.AddMinutes(this.PrefetchPeriodInMinutes), now) < 0));
-            return isUnscheduleOrUnscheduledButExpired && !this.IsRunning;
+            return isUnscheduledOrScheduledButExpired && !this.IsRunning;
         }
 
         /// <summary>method Dispose

@@ -251,7 +251,7 @@ namespace Platform.DataServices
 
             // Lower numeric priority values come first, and among equal priorities the oldest
             // creation time comes first; tasks that are running or not yet due are left out.
-            var items = taskList.Where(i=> i.IsUnscheduledOrUnscheduledButExpiredTask(now))
+            var items = taskList.Where(i=> i.IsUnscheduledOrScheduledButExpiredTask(now))
                                 .OrderBy(i => (int)i.Priority).ThenBy(i => i.CreationTime);
 
             // Take returns fewer than n items when fewer tasks are eligible.
