@@ -4,6 +4,7 @@ namespace ValmeTec.Phone.Common.ViewModels
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
+    using System.Threading.Tasks;
     using ValmeTec.Phone.Common.Providers;
     using ValmeTec.Phone.Common.SelectionManagers;
     using ValmeTec.Phone.Common.Utils;
@@ -119,17 +120,9 @@ namespace ValmeTec.Phone.Common.ViewModels
         private void Load(NetworkOptions networkOptions = NetworkOptions.None)
         {
             this.State = PanelState.Loading;
-            // Blocks on the provider task; any exception from it or from GetItems sets the
-            // Error state.
-            try
-            {
-                this.GetItems(this.queryableItemsProvider.GetItems(networkOptions).Result);
-            }
-            catch (Exception ex)
-            {
-                this.panelLogger.LogInfo(ex.ToString());
-                this.State = PanelState.Error;
-            }
+            // Blocks on the provider task inside GetItems; any exception from it is caught there,
+            // which sets the Error state.
+            this.GetItems(this.queryableItemsProvider.GetItems(networkOptions));
             // Selection is reapplied after every reload because Items was cleared and rebuilt.
             this.SetSelectedItems();
             // Error set during GetItems is kept; otherwise an empty result shows NoResults, for
@@ -145,15 +138,7 @@ namespace ValmeTec.Phone.Common.ViewModels
             this.State = PanelState.ReLoading;
             // Same flow as Load but with the filter text, using the ReLoading state so existing
             // content is kept visible.
-            try
-            {
-                this.GetItems(this.queryableItemsProvider.GetFilteredItems(this.FilterText).Result);
-            }
-            catch (Exception ex)
-            {
-                this.panelLogger.LogInfo(ex.ToString());
-                this.State = PanelState.Error;
-            }
+            this.GetItems(this.queryableItemsProvider.GetFilteredItems(this.FilterText));
             this.SetSelectedItems();
             this.State = this.State != PanelState.Error && this.Items.Count > 0 ? PanelState.Ready : PanelState.NoResults;
         }
@@ -161,11 +146,13 @@ namespace ValmeTec.Phone.Common.ViewModels
         /// <summary>
         /// Get all items
         /// </summary>
-        /// <param name="items">Items collection</param>
-        protected void GetItems(IEnumerable<object> items)
+        /// <param name="itemsTask">The provider task that gives the items</param>
+        protected void GetItems(Task<IEnumerable<IIdentifierModel>> itemsTask)
         {
             try
             {
+                // A faulted task throws here, before the list is cleared.
+                IEnumerable<object> items = itemsTask.Result;
                 // Clearing first means a failure part way through leaves a partial list, and the
                 // state becomes Error.
                 this.Items.Clear();
