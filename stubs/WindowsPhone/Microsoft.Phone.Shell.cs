@@ -110,13 +110,14 @@ namespace Microsoft.Phone.Shell
             }
         }
 
-        /// <summary>Properties left null keep what the tile showed; a new template replaces it all.</summary>
+        /// <summary>Properties left null keep what the tile showed; a new template replaces it all. No
+        /// data throws, as on the phone.</summary>
         public void Update(ShellTileData data)
         {
             lock (Sync)
             {
                 if (data == null)
-                    return;
+                    throw new ArgumentNullException(nameof(data));
                 if (Data == null || Data.GetType() != data.GetType())
                     Data = (ShellTileData)Activator.CreateInstance(data.GetType());
                 foreach (PropertyInfo property in data.GetType().GetProperties())

@@ -38,11 +38,15 @@ namespace PhoneTests
         [Fact]
         public void OfflineRebuildLeavesATileWithoutCachedDataAsItIs()
         {
-            Host(Reset, new[] { "pin", "/Page.xaml?tileId=T3", "Pinned" });
+            Host(Reset, new[] { "pin", "/Page.xaml?tileId=T3", "Pinned" }, new[] { "pin", "/Page.xaml?tileId=T4", "Iconic" });
+            IsolatedStorageSettings.ApplicationSettings["T4"] = new TileUpdateData { TileId = "T4", TileTemplateType = TileTemplateType.ICONIC };
 
             new TileUpdateHelper(TileCacheManager.Instance()).UpdateTile("T3");
+            new TileUpdateHelper(TileCacheManager.Instance()).UpdateTile("T4");
 
-            Assert.Contains("  Title: Pinned", Tile(Host(new[] { "tiles" }), 2));
+            string shown = Host(new[] { "tiles" });
+            Assert.Contains("  Title: Pinned", Tile(shown, 2));
+            Assert.Contains("  Title: Iconic", Tile(shown, 3));
         }
 
         [Fact]

@@ -27,7 +27,8 @@ namespace BackgroundServices.TileManagement
 
         public void UpdateTile(TileUpdateData tileUpdateData)
         {
-            // ICONIC templates write no images but are still saved and applied.
+            // ICONIC templates write no images; they are still saved, and the update below leaves
+            // their tile as it is.
             if (tileUpdateData != null && tileUpdateData.TileInfo != null)
             {
                 switch (tileUpdateData.TileTemplateType)

@@ -33,8 +33,9 @@ namespace BackgroundServices.TileManagement
                 appTile = ShellTile.ActiveTiles.First(x => x.NavigationUri.ToString().Contains(tileId));
 
             ShellTileData oneTileData = tileCacheManager.GetUnexpiredTileUpdateData(tileId);
-            // A null tile data value, as returned for ICONIC, is passed straight to Update.
-            appTile.Update(oneTileData);
+            // No tile data, as returned for ICONIC or an unknown id, leaves the tile as it is.
+            if (oneTileData != null)
+                appTile.Update(oneTileData);
         }
 
         /// <summary>
