@@ -192,7 +192,7 @@ namespace ValmeTec.Sports.Services.Utilities
         {
             { "RW", "NhlRightWingPlayerPositionAbbr" },
             { "LW", "NhlLeftWingPlayerPositionAbbr" },
-            { "G", "NhlLeftWingPlayerPositionAbbr" },
+            { "G", "NhlGoaliePlayerPositionAbbr" },
             { "D" ,"NhlDefensePlayerPositionAbbr"},
             { "C" ,"NhlCenterPlayerPositionAbbr"}
         };
