@@ -267,8 +267,9 @@ namespace ValmeTec.Sports.Services
         public static string GetEditorialCollectionMarket(EditorialCollectionType collectionType)
         {
             var market = Globalization.GetCurrentMarket();
-            // Only "en-" markets can be redirected. Every other market is returned as it is.
-            var marketEnWW = market.StartsWith("en-", StringComparison.OrdinalIgnoreCase);
+            // Only the worldwide English market can be redirected. Every other market is returned
+            // as it is.
+            var marketEnWW = market.Equals("en-WW", StringComparison.OrdinalIgnoreCase);
             if (!marketEnWW)
             {
                 return market;
