@@ -182,9 +182,9 @@ namespace ValmeTec.Sports.Services
                     sportsType = Sport.StockCar;
                     break;
                 case League.IndyCar:
+                case League.F1:
                     sportsType = Sport.OpenWheel;
                     break;
-                case League.F1:
                 case League.FantasyF1:
                 case League.FantasyNFL:
                 case League.FantasyBB:

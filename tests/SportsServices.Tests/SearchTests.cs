@@ -82,6 +82,7 @@ namespace PhoneTests
             Assert.Equal("Premier League", Query("epl table").EntityMatches.Single().MatchingEntity.Name);
             Assert.Null(Query("pro football table"));
             Assert.Null(Query("fantasy draft"));
+            Assert.Equal("OpenWheel", Utils.GetSportsFromLeague("F1"));
         }
     }
 }
