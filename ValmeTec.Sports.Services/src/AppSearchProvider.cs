@@ -777,8 +777,8 @@ namespace ValmeTec.Sports.Services
                     // state, such as retrying failed batches.
                     this.CreateAsyncQueryByState();
                     // The wait covers only the latest grammar load. Results can come back before
-                    // all rosters are loaded.
-                    bool result = await this.basicInitializationOp;
+                    // all rosters are loaded, and none come before a grammar load has started.
+                    bool result = this.basicInitializationOp != null && await this.basicInitializationOp;
 
                     if (result && this.searchBase != null)
                     {
@@ -945,7 +945,7 @@ namespace ValmeTec.Sports.Services
 
                     this.CreateAsyncQueryByState();
                     // This waits only for the grammar load, as in QueryAsync.
-                    bool result = await this.basicInitializationOp;
+                    bool result = this.basicInitializationOp != null && await this.basicInitializationOp;
 
                     if (result && this.searchBase != null)
                     {

@@ -42,6 +42,15 @@ namespace PhoneTests
         IEnumerable<string> Teams(string text) => ((List<LookupResult>)search.AutoCompleteEntitiesAsync(text, AppSearchProvider.EntityTypeTeam).AsTask().Result).Select(result => result.MatchingEntity.Name);
 
         [Fact]
+        public void AProviderNotYetInitialisedFindsNothing()
+        {
+            AppSearchProvider notStarted = new AppSearchProvider();
+
+            Assert.Null(notStarted.QueryAsync("seahawks").AsTask().Result);
+            Assert.Null(notStarted.AutoCompleteEntitiesAsync("seattle", AppSearchProvider.EntityTypeTeam).AsTask().Result);
+        }
+
+        [Fact]
         public void QueriesAreNormalisedBeforeMatching()
         {
             SearchResult result = Query("  The SEAHAWKS   fixtures please ");
