@@ -105,9 +105,18 @@ namespace System.Windows.Media.Imaging
         public int PixelWidth => Bitmap?.Width ?? 0;
         public int PixelHeight => Bitmap?.Height ?? 0;
 
+        /// <summary>
+        /// Decodes the picture; as on the phone, a BitmapImage given both DecodePixelWidth and
+        /// DecodePixelHeight gets exactly that size, and given one of them gets that side with the
+        /// other scaled to keep the picture's ratio.
+        /// </summary>
         public void SetSource(Stream streamSource)
         {
             Bitmap = SKBitmap.Decode(streamSource) ?? throw new Exception("The image cannot be decoded");
+            int width = (this as BitmapImage)?.DecodePixelWidth ?? 0, height = (this as BitmapImage)?.DecodePixelHeight ?? 0;
+            if (width > 0 || height > 0)
+                Bitmap = Bitmap.Resize(Bitmap.Info.WithSize(width > 0 ? width : Math.Max(1, (int)Math.Round((double)Bitmap.Width * height / Bitmap.Height)),
+                    height > 0 ? height : Math.Max(1, (int)Math.Round((double)Bitmap.Height * width / Bitmap.Width))), SKFilterQuality.High);
         }
     }
 

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.IO.IsolatedStorage;
 using System.Net.Http;
 using System.Runtime.Serialization;
+using SkiaSharp;
 using ValmeTec.Phone.WeatherBackgroundAgent;
 using ValmeTec.Phone.WeatherSharedServices;
 using Xunit;
@@ -125,6 +128,40 @@ namespace PhoneTests
             Assert.Equal("°F", home.Unit);
             Assert.False(home.isHiLoAvailable);
             Assert.Null(home.TodayHi);
+        }
+
+        [Fact]
+        public void ALandscapePictureIsCroppedToTheSmallTileNotSqueezed()
+        {
+            Configure();
+            WeatherAppTileData paris = (WeatherAppTileData)new WeatherTileDataProvider().GetData(AppTileCategory.Secondary, new Uri(ParisTile, UriKind.Relative));
+            // 400x200: the left quarter red, the middle half green, the right quarter blue.
+            using (SKBitmap picture = new SKBitmap(400, 200))
+            using (SKCanvas canvas = new SKCanvas(picture))
+            {
+                canvas.Clear(SKColors.Lime);
+                using (SKPaint red = new SKPaint { Color = SKColors.Red }, blue = new SKPaint { Color = SKColors.Blue })
+                {
+                    canvas.DrawRect(0, 0, 100, 200, red);
+                    canvas.DrawRect(300, 0, 100, 200, blue);
+                }
+                using (SKData jpeg = picture.Encode(SKEncodedImageFormat.Jpeg, 100))
+                    paris.ImageBytes = jpeg.ToArray();
+            }
+            SingleTileGenerator generator = new SingleTileGenerator(AppTileType.FlipSmall);
+            generator.SetTileData(paris, "Landscape", "Paris");
+
+            Assert.NotNull(generator.GetLocalImagePath());
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            using (Stream file = store.OpenFile(generator.GetImageFilePath(), FileMode.Open))
+            using (SKBitmap tile = SKBitmap.Decode(file))
+            {
+                Assert.Equal((159, 159), (tile.Width, tile.Height));
+                // Cropped, the tile is the middle half, green to its left edge; squeezed, that edge
+                // would be red. Column 3 is left of the texts, which start 5 pixels in.
+                SKColor edge = tile.GetPixel(3, 80);
+                Assert.True(edge.Green > edge.Red && edge.Green > edge.Blue, "left edge " + edge);
+            }
         }
 
         [Fact]

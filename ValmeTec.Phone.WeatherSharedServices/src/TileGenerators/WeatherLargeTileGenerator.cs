@@ -273,9 +273,9 @@ namespace ValmeTec.Phone.WeatherSharedServices.TileGenerators
                             MemoryStream memStream = new MemoryStream(TileData.ImageBytes);
                             var bitmap = new BitmapImage();
                             bitmap.CreateOptions = BitmapCreateOptions.None;
-                            // Decoding straight to the tile size keeps the bitmap no larger than
-                            // the tile.
-                            bitmap.DecodePixelHeight = TILE_HEIGHT;
+                            // Decoding to the tile's width alone keeps the picture's ratio and
+                            // memory low; a photo narrower than the wide tile then comes out at
+                            // least as tall as it, and UniformToFill crops the rest.
                             bitmap.DecodePixelWidth = TILE_WIDTH;
                             bitmap.SetSource(memStream);
                             root.Background = new ImageBrush{ImageSource=bitmap,Opacity=FrontImageOpacity,Stretch = Stretch.UniformToFill};

@@ -260,10 +260,10 @@ namespace ValmeTec.Phone.WeatherSharedServices.TileGenerators
                     // BitmapCreateOptions.None decodes at once inside SetSource rather than later,
                     // so the picture is ready before the tile is arranged and rendered.
                     bi.CreateOptions = BitmapCreateOptions.None;
-                    // Decoding at 336x336 keeps memory down for large pictures, which matters when
-                    // this runs in a background agent.
+                    // Decoding to the tile's height of 336 alone keeps the picture's ratio and
+                    // memory down for large pictures, which matters when this runs in a background
+                    // agent; UniformToFill then crops the rest of a wider picture.
                     bi.DecodePixelHeight = TILE_HEIGHT;
-                    bi.DecodePixelWidth = TILE_WIDTH;
                     bi.SetSource(ms);
                     mainGrid.Background = new ImageBrush()
                     {

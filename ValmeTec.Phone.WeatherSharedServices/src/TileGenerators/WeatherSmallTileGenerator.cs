@@ -208,10 +208,9 @@ namespace ValmeTec.Phone.WeatherSharedServices.TileGenerators
                             MemoryStream memStream = new MemoryStream(TileData.ImageBytes);
                             var bitmap = new BitmapImage();
                             bitmap.CreateOptions = BitmapCreateOptions.None;
-                            // Decoding straight to the tile size keeps memory low, since the
-                            // bitmap is never larger than the tile.
+                            // Decoding to the tile's height alone keeps the picture's ratio and
+                            // memory low; UniformToFill then crops the rest of a wider picture.
                             bitmap.DecodePixelHeight = TILE_HEIGHT;
-                            bitmap.DecodePixelWidth = TILE_WIDTH;
                             bitmap.SetSource(memStream);
                             // UniformToFill covers the whole tile and crops whatever falls outside
                             // it, and FrontImageOpacity lets the picture be dimmed.
