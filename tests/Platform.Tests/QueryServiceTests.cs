@@ -100,6 +100,25 @@ namespace PhoneTests
         }
 
         [Fact]
+        public async Task ANocacheAnswerWithABodyLeavesTheCachedEntryAndIsAnsweredFromIt()
+        {
+            // Both topics share one cache entry; busy.json comes with "X-AppEx: nocache" and an error body.
+            // The content server can't answer an error status with a body (its 404 has none), so nocache stands for it.
+            QueryService headlines = new QueryService("Headlines");
+            QueryServiceOptions sharedEntry = new QueryServiceOptions { CustomCacheKey = Guid.NewGuid().ToString("N") };
+
+            ResponseData good = await headlines.DownloadDataAsync(Topic("world"), null, null, sharedEntry);
+            ResponseData nocache = await headlines.DownloadDataAsync(Topic("busy"), null, null, sharedEntry);
+            ResponseData afterwards = await headlines.DownloadDataAsync(Topic("world"), null, null, sharedEntry);
+
+            Assert.False(good.IsCachedResponse);
+            Assert.True(nocache.IsCachedResponse);
+            Assert.Contains("Bridge opens", nocache.DataString);
+            Assert.True(afterwards.IsCachedResponse);
+            Assert.Contains("Bridge opens", afterwards.DataString);
+        }
+
+        [Fact]
         public async Task MissingFeedAndUnknownDataSourceFailWithTheirCodes()
         {
             PlatformException missing = await Assert.ThrowsAsync<PlatformException>(async () => await new QueryService("Headlines").FetchDataAsync(Topic("missing"), null));

@@ -565,8 +565,8 @@ namespace Platform.DataServices
             }
             finally
             {
-                // This is to remove the network task when handling a new NotFound case, 
-                // because we do not process the networkProviderResponse 
+                // This is to remove the network task when handling a new NotFound case, or a failed
+                // answer dropped in favour of the cache entry, because we do not process the networkProviderResponse
                 if (networkProviderResponse == null)
                 {
                     QueryServiceOperation.RemovePendingNetworkTask(taskDescriptor);
@@ -701,7 +701,9 @@ namespace Platform.DataServices
 
             if (dataProviderResponse != null)
             {
-                // Check the status code, but we still want to look at the response and send it back in event of a bad HTTP status code.
+                // Check the status code. When nothing is cached, the response is still sent back in event of a bad HTTP status code.
+                // When a cache entry exists, null is returned instead, so the caller answers from the cache entry and the
+                // error body is neither handed back nor written over that entry.
                 //
                 if (!dataProviderResponse.IsSuccessStatusCode && dataProviderResponse.StatusCode != HttpStatusCode.NotModified)
                 {
@@ -715,6 +717,11 @@ namespace Platform.DataServices
                     else
                     {
                         QueryServiceFailure(taskDescriptor, PlatformExceptionCode.NetworkFailureBadHttpStatusCode, null, cachedDataAvailable);
+                    }
+
+                    if (cachedDataAvailable)
+                    {
+                        return null;
                     }
                 }
                 else if (dataProviderResponse.ContainsResponseHeader("X-AppEx", "badid"))
@@ -733,6 +740,13 @@ namespace Platform.DataServices
                 else if (dataProviderResponse.ContainsResponseHeader("X-AppEx", "nocache"))
                 {
                     QueryServiceFailure(taskDescriptor, PlatformExceptionCode.NetworkFailureBadHttpStatusCode, null, cachedDataAvailable);
+
+                    // As for a bad status, a body sent with nocache is not used when a cache entry
+                    // exists. A 304 carries no body and still refreshes the entry as before.
+                    if (cachedDataAvailable && dataProviderResponse.StatusCode != HttpStatusCode.NotModified)
+                    {
+                        return null;
+                    }
                 }
             }
 
