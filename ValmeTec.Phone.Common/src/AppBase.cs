@@ -130,9 +130,9 @@ namespace ValmeTec.Phone.Common
             InstrumentationService = ApplicationService.Container.Resolve<IInstrumentationService, PhoneApplicationFrame>(RootFrame);
             InstrumentationService.Start();
 
-            // CEIP starts from the permission's default, not the stored user choice;
-            // OnSettingsChanged updates it when Privacy changes later.
-            InstrumentationService.IsCeipEnabled = PermissionMap.keyToInfoMap[Permission.Privacy].DefaultValue;
+            // CEIP starts from the user's stored Privacy choice (the permission's default until one is
+            // stored); OnSettingsChanged updates it when Privacy changes later.
+            InstrumentationService.IsCeipEnabled = ApplicationService.Container.Resolve<AppPermissionSettings>().GetValueOrDefault(Permission.Privacy, PermissionMap.keyToInfoMap[Permission.Privacy].DefaultValue);
 
             int appCacheSizeOnActivate = Platform.DataServices.CacheService.CacheSizeInBytes;
             InstrumentationService.LogSysInfo("CacheSizeOnActivate", appCacheSizeOnActivate.ToString(), "Cache");

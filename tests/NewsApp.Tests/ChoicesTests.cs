@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -66,6 +67,22 @@ namespace PhoneTests
             Assert.Contains("HeaderText=Update only on Wi-Fi, SettingValue=False", screens[1]);
             Assert.Contains("HeaderText=Update only on Wi-Fi, SettingValue=True", screens[2]);
             Assert.Contains("HeaderText=Update only on Wi-Fi, SettingValue=True", screens[3]);
+        }
+
+        [Fact]
+        public void UsageDataTurnedOffStaysOffAtTheNextLaunch()
+        {
+            // The settings page's privacy toggle (the fifth) keeps the choice as a bool under "Privacy".
+            string shown = HostProcesses(new[] { "launch", "--", "tap settings", "toggle 4" }, new[] { "settings" });
+            Assert.Contains("setting Privacy: False", shown);
+
+            // The same choice laid in this process's store, and the app launched here, in the phone's
+            // language as the host's own Main gives it.
+            Host(Set("Privacy", "false"));
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
+            Launch();
+
+            Assert.False(ValmeTec.Phone.Common.ApplicationService.InstrumentationService.IsCeipEnabled);
         }
 
         [Fact]
