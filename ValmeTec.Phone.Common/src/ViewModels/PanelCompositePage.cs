@@ -173,7 +173,8 @@ namespace ValmeTec.Phone.Common.ViewModels
                 }
             }
 
-            // A page that never reached Ready tries loading again when the app resumes.
+            // A page whose load failed tries loading again when the app resumes; one still loading
+            // is left to finish.
             this.RefreshIfError();
         }
 
@@ -202,7 +203,7 @@ namespace ValmeTec.Phone.Common.ViewModels
                 }
             }
 
-            // Regaining the connection retries a load that ended in error or never finished.
+            // Regaining the connection retries a load that ended in error.
             this.RefreshIfError();
         }
 
@@ -221,9 +222,9 @@ namespace ValmeTec.Phone.Common.ViewModels
 
         private void RefreshIfError()
         {
-            // Any state other than Ready triggers a load, including Loading, so a load already in
-            // progress can be started a second time.
-            if (this.State != PageState.Ready)
+            // Ready and Loading are left alone: a load in progress is not started a second time,
+            // since both loads would append their panels and every panel would show twice.
+            if (this.State != PageState.Ready && this.State != PageState.Loading)
             {
                 this.InitializeAsync();
             }
