@@ -305,9 +305,11 @@ namespace ValmeTec.Phone.FinanceBackgroundAgent
           Inst = Instrument;
          string url = TileDataHelper.GetRealTimeQuotesourceUrl(Instrument, resultantType);
         var resultAsyncTask = TileHTTPHelper.GetAsync(url);
-        // Blocks on the task; a failed request throws from here.
-        var response = resultAsyncTask.Result;
-        var result = resultAsyncTask.Result.StatusCode;
+        // Blocks on the task; a request that gets no answer, as with no network, is handled like
+        // a failed one below.
+        HttpResponseMessage response = null;
+        try { response = resultAsyncTask.Result; } catch (AggregateException) { }
+        var result = response?.StatusCode;
         resultAsyncTask = null;
         if (result == System.Net.HttpStatusCode.OK && response != null)
         {

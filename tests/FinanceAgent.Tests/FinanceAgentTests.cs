@@ -88,5 +88,14 @@ namespace PhoneTests
             Assert.Contains("  BackBackgroundImage: /Assets/Logos/Finance_FlipCycle_Medium.png", primary);
             Assert.DoesNotContain("BackgroundImage", Tile(shown, 2));
         }
+
+        [Fact]
+        public void WithoutNetworkTheRunCompletesAndThePrimaryTileKeepsItsArt()
+        {
+            string shown = HostProcesses(FinanceApp(true, HomePageIndices, new[] { "offline" }.Concat(RunAgent).ToArray()));
+
+            Assert.Contains("agent Valmetec.Phone.FinanceBackgroundAgent.ScheduledAgent: completed", shown);
+            Assert.Contains("  BackgroundImage: /Assets/Logos/Finance_FlipCycle_Medium.png", Tile(shown, 1));
+        }
     }
 }
