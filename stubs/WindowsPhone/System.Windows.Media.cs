@@ -105,18 +105,9 @@ namespace System.Windows.Media.Imaging
         public int PixelWidth => Bitmap?.Width ?? 0;
         public int PixelHeight => Bitmap?.Height ?? 0;
 
-        /// <summary>
-        /// Decodes the picture; as on the phone, a BitmapImage given both DecodePixelWidth and
-        /// DecodePixelHeight gets exactly that size, and given one of them gets that side with the
-        /// other scaled to keep the picture's ratio.
-        /// </summary>
-        public void SetSource(Stream streamSource)
+        public virtual void SetSource(Stream streamSource)
         {
             Bitmap = SKBitmap.Decode(streamSource) ?? throw new Exception("The image cannot be decoded");
-            int width = (this as BitmapImage)?.DecodePixelWidth ?? 0, height = (this as BitmapImage)?.DecodePixelHeight ?? 0;
-            if (width > 0 || height > 0)
-                Bitmap = Bitmap.Resize(Bitmap.Info.WithSize(width > 0 ? width : Math.Max(1, (int)Math.Round((double)Bitmap.Width * height / Bitmap.Height)),
-                    height > 0 ? height : Math.Max(1, (int)Math.Round((double)Bitmap.Height * width / Bitmap.Width))), SKFilterQuality.High);
         }
     }
 
@@ -135,6 +126,21 @@ namespace System.Windows.Media.Imaging
         public BitmapCreateOptions CreateOptions { get; set; }
         public int DecodePixelWidth { get; set; }
         public int DecodePixelHeight { get; set; }
+
+        /// <summary>
+        /// As on the phone, both decode sizes give exactly that size, and one of them gives that side
+        /// with the other scaled to keep the picture's ratio.
+        /// </summary>
+        public override void SetSource(Stream streamSource)
+        {
+            base.SetSource(streamSource);
+            if (DecodePixelWidth <= 0 && DecodePixelHeight <= 0)
+                return;
+            double ratio = (double)Bitmap.Width / Bitmap.Height;
+            int width = DecodePixelWidth > 0 ? DecodePixelWidth : Math.Max(1, (int)Math.Round(DecodePixelHeight * ratio));
+            int height = DecodePixelHeight > 0 ? DecodePixelHeight : Math.Max(1, (int)Math.Round(DecodePixelWidth / ratio));
+            Bitmap = Bitmap.Resize(Bitmap.Info.WithSize(width, height), SKFilterQuality.High);
+        }
     }
 
     public class WriteableBitmap : BitmapSource
