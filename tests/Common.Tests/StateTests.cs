@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using ValmeTec.Phone.Common;
 using ValmeTec.Phone.Common.Providers;
@@ -20,43 +18,21 @@ namespace PhoneTests
             return (EntityListPanel)page.Panel;
         }
 
-        /// <summary>
-        /// The settings page's panels, held back until the test releases them; counts the loads
-        /// asked for and those whose panels the page has added.
-        /// </summary>
+        /// <summary>The settings page's panels, held back until the test releases them; counts the loads asked for.</summary>
         sealed class HeldSettingsProvider : ICompositePageMetadataProvider
         {
             readonly ICompositePageMetadataProvider settings = CommonApp.Container.Resolve<ISettingsPanelsProvider>();
             readonly TaskCompletionSource<bool> released = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-            int loads, loadsAdded;
 
-            public int Loads => Volatile.Read(ref loads);
-
-            public int LoadsAdded => Volatile.Read(ref loadsAdded);
+            public int Loads { get; private set; }
 
             public void Release() => released.SetResult(true);
 
             public async Task<CompositePageMetadata> GetMetadataAsync()
             {
-                Interlocked.Increment(ref loads);
+                Loads++;
                 await released.Task;
-                CompositePageMetadata metadata = await settings.GetMetadataAsync();
-                metadata.Panels = Added(metadata.Panels);
-                return metadata;
-            }
-
-            /// <summary>The page adds the panels in a foreach, which ends this enumeration once it has added them all.</summary>
-            IEnumerable<IPanelViewModel> Added(IEnumerable<IPanelViewModel> panels)
-            {
-                try
-                {
-                    foreach (IPanelViewModel panel in panels)
-                        yield return panel;
-                }
-                finally
-                {
-                    Interlocked.Increment(ref loadsAdded);
-                }
+                return await settings.GetMetadataAsync();
             }
         }
 
@@ -128,8 +104,8 @@ namespace PhoneTests
 
             // The app comes back (the host's activate) before the page's panels have come.
             ((INavigationTarget)page).OnResume();
+            Assert.Equal(1, provider.Loads);
             provider.Release();
-            CommonApp.WaitFor(() => provider.LoadsAdded == provider.Loads);
 
             Assert.Equal(PageState.Ready, CommonApp.Settled(page));
             Assert.Equal(new[] { typeof(PermissionsSettingsPanel), typeof(AboutSettingsPanel) }, page.Panels.Select(panel => panel.GetType()));
